@@ -1,0 +1,44 @@
+using System.Windows.Forms;
+using PDFEditor.FileTypeAssoc;
+using PDFEditor.Properties;
+
+
+namespace PDFEditor.FileTypeAssoc
+{
+    public class CheckDefault
+    {
+        /// <summary>
+        /// Asks once at startup whether to become the PDF default, unless the user turned the check
+        /// off. Reload picks up settings saved by another instance.
+        /// </summary>
+        public static void EnsureCheckAtStartup(Form parent)
+        {
+            PDFEditor.Properties.Settings.Default.Reload();
+            // Despite the variable name, true means the check should run.
+            bool IGNOREDEFAULT = Settings.Default.CheckDefault;
+
+            if (IGNOREDEFAULT == false)
+            {
+                // Skip check
+                return;
+            }
+
+            bool isRegDefaultSuccess = AssociatePdfExtension.IsAssociated();
+
+            if (isRegDefaultSuccess == false)
+            {
+                FrmSetAsDefault lStartForm = new FrmSetAsDefault();
+                lStartForm.SkipCheckAtStartup = true;
+                DialogResult lResult = lStartForm.ShowDialog(parent);
+                if (lResult == DialogResult.Yes)
+                {
+                    AssociatePdfExtension.Associate();
+                }
+
+                //settings/preferences
+                Settings.Default.CheckDefault = !lStartForm.SkipCheckAtStartup;
+                Settings.Default.Save();
+            }
+        }
+    }
+}

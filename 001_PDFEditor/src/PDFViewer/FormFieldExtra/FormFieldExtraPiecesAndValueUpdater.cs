@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+
+namespace PDFEditor.PDFViewer.FormFieldExtra
+{
+    public abstract class FormFieldExtraPiecesAndValueUpdater : IPiecesAndValueUpdater
+    {
+        /// <summary>
+        /// Handle side in pixels at 100% zoom; the half size is kept as a float so centring does
+        /// not round at 3.
+        /// </summary>
+        protected const int DRAG_HANDLE_SIZE = 7;
+        protected const float HALF_DRAG_HANDLE_SIZE = 3.5F;
+
+        protected FormFieldExtraPieces _lastCalculatedPieces;
+
+        /// <summary>
+        /// The minimum box is three handles wide and high so the handles can never overlap.
+        /// Example: zoom 2.0 gives 42x42.
+        /// </summary>
+        public virtual Size GetMinimumSizeBox(double zoomLevel)
+        {
+            //this is the total size.
+            Size sz = new Size(
+                (int)(zoomLevel * (DRAG_HANDLE_SIZE * 3)),
+                (int)(zoomLevel * (DRAG_HANDLE_SIZE * 3))
+                );
+
+            return sz;
+        }
+
+        /// <summary>
+        /// Centres a handle on (left, top) and scales it with the zoom. Example: left 100, top 50,
+        /// zoom 2.0 gives the rectangle (93, 43, 7x2=14, 14).
+        /// </summary>
+        protected static Rectangle CreateGrabHadle(double left, double top, double zoomLevel)
+        {
+            double zoomedHalfSize = HALF_DRAG_HANDLE_SIZE * zoomLevel;
+            Rectangle rect = new Rectangle(
+                (int)(left - zoomedHalfSize),
+                (int)(top - zoomedHalfSize),
+                (int)(2 * zoomedHalfSize),
+                (int)(2 * zoomedHalfSize));
+
+            return rect;
+        }
+
+        protected static double GetZoomedHalfDragHandleSize(FormFieldExtraValue value)
+        {
+            double zoomedHalfSize = HALF_DRAG_HANDLE_SIZE * value.ZoomLevel;
+            return zoomedHalfSize;
+        }
+
+
+        /// <summary>
+        /// Example: 90 degrees gives PI/2, about 1.5708.
+        /// </summary>
+        public static double DegreeToRadians(int degrees)
+        {
+            double radians = (Math.PI * degrees) / 180;
+            return radians;
+        }
+
+        /// <summary>
+        /// Stays null until a derived class assigns it.
+        /// </summary>
+        public FormFieldExtraPieces LastCalculatedPieces { get { return _lastCalculatedPieces; } }
+
+    }//end class
+
+}//end ns

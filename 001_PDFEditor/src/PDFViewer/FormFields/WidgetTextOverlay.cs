@@ -1,0 +1,15 @@
+using PDFEditor.PDFViewer.MainView;
+using PDFEditor.PDFViewer.Sidebar.BasicField;
+using PDFEditor.PDFViewer.TextField;
+
+namespace PDFEditor.PDFViewer.FormFields
+{
+    public class WidgetTextOverlay : Widget
+    {
+        public WidgetTextOverlay(): base()
+        {
+            // Marks this widget as an extra control rather than a standard form field.
+            this._isExtraControl = true;
+        }
+    }
+}

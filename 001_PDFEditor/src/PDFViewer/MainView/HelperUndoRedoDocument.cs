@@ -1,0 +1,557 @@
+using PDFEditor.PDFViewer.FormFieldExtra;
+using PDFEditor.PDFViewer.FormFields;
+using PDFEditor.PDFViewer.ImageOverlay;
+using PDFEditor.PDFViewer.IO;
+using PDFEditor.PDFViewer.Tools;
+using PDFEditor.PDFViewer.UndoRedo;
+using O2S.Components.PDFView4NET;
+using O2S.Components.PDFView4NET.Graphics;
+using System.Drawing;
+using System;
+
+namespace PDFEditor.PDFViewer.MainView
+{
+    /// <summary>
+    /// Static helpers that apply undo and redo records to the open document; each method reads the
+    /// page's fields through the view's reader and then forces the view to re-read them.
+    /// </summary>
+    public class HelperUndoRedoDocument
+    {
+        /// <summary>
+        /// Puts a field back into a recorded state. Form fields are found by page, name and widget
+        /// index; watermarks, signatures and text overlays are found by ID among the page's fields.
+        /// </summary>
+        public static void UpdateFieldWithStsate(IPdfView pdfView, StateInformation stateInfo, object state)
+        {
+            // A null record is ignored, so a caller can pass the result of an empty undo or redo
+            // stack directly.
+            if (stateInfo == null)
+                return;
+
+            switch (stateInfo.FieldType)
+            {
+                case EFieldType.Textbox:
+                    pdfView.GetImageReader().UpdateFieldValue(stateInfo.PageNumber, stateInfo.Name, stateInfo.WidgetIndex, state);
+                    break;
+
+                case EFieldType.Combobox:
+                    pdfView.GetImageReader().UpdateFieldValue(stateInfo.PageNumber, stateInfo.Name, stateInfo.WidgetIndex, state);
+                    break;
+
+                case EFieldType.Listbox:
+                    pdfView.GetImageReader().UpdateFieldValue(stateInfo.PageNumber, stateInfo.Name, stateInfo.WidgetIndex, state);
+                    break;
+
+                case EFieldType.Checkbox:                    
+                    pdfView.GetImageReader().UpdateFieldValue(stateInfo.PageNumber, stateInfo.Name, stateInfo.WidgetIndex, state);
+                    break;
+
+                // Watermarks, signatures and text overlays carry no field name, so the matching
+                // field is found by comparing the ID stored in its value with the recorded ID.
+                case EFieldType.Watermark:
+                    GraphicItem g = pdfView.GetImageReader().GetPageFields(stateInfo.PageNumber);
+                    foreach (IField f in g.Fields)
+                    {
+                        if (f.FieldType == EFieldType.Watermark)
+                        {
+                            // The cast assumes every Watermark field holds an ImageOverlayValue; a
+                            // field of another value type would throw here.
+                            if (((ImageOverlayValue)f.Value).Id != stateInfo.ID)
+                                continue;
+
+                            // The state is applied to the field first, so the value passed to the
+                            // reader already holds the restored state.
+                            f.SetCurrentState(state);
+                            ImageOverlayValue ii = (ImageOverlayValue)f.Value;
+                            pdfView.GetImageReader().UpdateWatermark(ii);                            
+                        }
+                    }
+                    break;
+
+                case EFieldType.Signature:
+                    GraphicItem g2 = pdfView.GetImageReader().GetPageFields(stateInfo.PageNumber);
+                    foreach (IField f in g2.Fields)
+                    {
+                        if (f.FieldType == EFieldType.Signature)
+                        {
+                            if (((ImageOverlayValue)f.Value).Id != stateInfo.ID)
+                                continue;
+
+                            f.SetCurrentState(state);
+                            ImageOverlayValue ii = (ImageOverlayValue)f.Value;
+                            pdfView.GetImageReader().UpdateSignature(stateInfo.PageNumber, ii);
+                        }
+                    }
+                    break;
+
+                case EFieldType.Radiobox:
+                    pdfView.GetImageReader().UpdateFieldValue(stateInfo.PageNumber, stateInfo.Name, stateInfo.WidgetIndex, state);
+                    break;
+                case EFieldType.TextOverlay:
+                    GraphicItem gt = pdfView.GetImageReader().GetPageFields(stateInfo.PageNumber);
+                    foreach (IField f in gt.Fields)
+                    {
+                        if (f.FieldType == EFieldType.TextOverlay)
+                        {
+                            if (((TextOverlay.TextOverlayValue)f.Value).Id != stateInfo.ID)
+                                continue;
+
+                            f.SetCurrentState(state);
+                            TextOverlay.TextOverlayValue ii = (TextOverlay.TextOverlayValue)f.Value;
+                            pdfView.GetImageReader().UpdateTextOverlay(stateInfo.PageNumber, ii);
+                        }
+                    }
+                    break;
+                case EFieldType.RadioCheckbox:
+                    pdfView.GetImageReader().UpdateFieldValue(stateInfo.PageNumber, stateInfo.Name, stateInfo.WidgetIndex, state);
+                    break;
+                                  
+            }
+
+            // Rounds down to the first page of the set that holds the recorded page. For example,
+            // with 2 visible slots and page 5, the set starts at page 4 and the highlighted offset
+            // is 1.
+            int origPage = stateInfo.PageNumber - (stateInfo.PageNumber % pdfView.VisiblePageSlots);       
+            pdfView.CurrentPage = origPage; 
+            // This is the inverse of the page computation in NotifyControlChanged, which records
+            // HighlightedPageInSet + CurrentPage.
+            pdfView.HighlightedPageInSet = stateInfo.PageNumber - pdfView.CurrentPage;
+            pdfView.ForceReReadFields(suspendPageChanged: false);
+            pdfView.AsControl.Invalidate();
+            
+
+        }
+
+        /// <summary>
+        /// Rebuilds a watermark, signature or text overlay from its stored creation parameters,
+        /// reusing the original ID so that later records still match it. Other field types do
+        /// nothing.
+        /// </summary>
+        public static void RedoControlCreated(IPdfView pdfView, StateInformation stateInfo)
+        {
+            
+
+                
+                    IFileReader reader = pdfView.GetImageReader();
+                    ExtraFieldCreationParameters p = stateInfo.CreationParameters;
+
+
+                    switch (stateInfo.FieldType)
+                    {
+                        case EFieldType.Watermark:
+                            // The image is loaded again from its file path, so this throws if the
+                            // file has been moved or deleted since the control was created.
+                            Image image = Image.FromFile(p.FileName);
+
+                            ImageOverlay.ImageOverlayValue tmp1 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
+                            tmp1.Id = stateInfo.ID;
+                            tmp1.CreationParameters = p;
+                            tmp1.Image = image;
+                            tmp1.Angle = p.Angle;
+                            tmp1.ZoomLevel = p.ZoomLevel;
+                            tmp1.Location = p.Location;
+                            tmp1.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            tmp1.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+
+                            // The rebuilt location is remembered here, so later moves are measured
+                            // from the restored position.
+                            tmp1.RememberThisLocation(tmp1.Location);
+
+                            reader.AddWatermark(tmp1);                            
+                            
+                            pdfView.CloseWidget();
+                            pdfView.ForceReReadFields(suspendPageChanged: false);
+
+                            return;
+                        case EFieldType.Signature:
+
+                            Image image2 = Image.FromFile(p.FileName);
+
+                            ImageOverlay.ImageOverlayValue tmp2 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
+                            tmp2.Id = stateInfo.ID;
+                            tmp2.CreationParameters = p;
+                            tmp2.Image = image2;
+                            tmp2.Angle = p.Angle;
+                            tmp2.ZoomLevel = p.ZoomLevel;
+                            tmp2.Location = p.Location;
+                            tmp2.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            tmp2.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+
+                            tmp2.RememberThisLocation(tmp2.Location);
+                            reader.AddSignature(stateInfo.PageNumber, tmp2);                            
+                            
+                            pdfView.CloseWidget();
+                            pdfView.ForceReReadFields(suspendPageChanged: false);
+
+                            return;
+                        case EFieldType.TextOverlay:
+                            // Text overlays have no image file; a fresh 150 by 50 bitmap acts as
+                            // the surface, and the text and style come from the creation
+                            // parameters.
+                            Image image3 = new Bitmap(150, 50);
+
+                            TextOverlay.TextOverlayValue tmp3 = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
+                            tmp3.Id = stateInfo.ID;
+                            tmp3.CreationParameters = p;
+                            tmp3.Image = image3;
+                            tmp3.Angle = p.Angle;
+                            tmp3.ZoomLevel = p.ZoomLevel;
+                            tmp3.Location = p.Location;
+                            tmp3.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            tmp3.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+
+                            tmp3.RememberThisLocation(tmp3.Location);
+                            tmp3.Textbehind = p.Textbehind;
+                            tmp3.StyleSettings = p.StyleSettings;
+                            reader.AddTextOverlay(stateInfo.PageNumber, tmp3);                            
+                            
+                            pdfView.CloseWidget();
+                            pdfView.ForceReReadFields(suspendPageChanged: false);
+
+                            return;
+                    }
+                
+        }
+
+        /// <summary>
+        /// Redoing a deletion removes every extra field on the recorded page whose ID matches. This
+        /// does the same work as UndoControlCreated.
+        /// </summary>
+        public static void RedoControlDeleted(IPdfView pdfView, StateInformation stateInfo)
+        {
+            
+
+                
+                    IFileReader reader = pdfView.GetImageReader();
+                    GraphicItem g = reader.GetPageFields(stateInfo.PageNumber);
+
+                    for (int i = 0; i < g.Fields.Count; i++)
+                    {
+                        // Ordinary form fields have no ID, so they are skipped before the cast.
+                        if (!(g.Fields[i].Value is FormFieldExtraValue))
+                            continue;
+
+                        if (((FormFieldExtraValue)g.Fields[i].Value).Id != stateInfo.ID)
+                            continue;
+
+                        //Now lets delete this control
+
+                        switch (g.Fields[i].FieldType)
+                        {
+                            case EFieldType.Watermark:
+                                reader.DeleteWatermark((ImageOverlayValue)g.Fields[i].Value);
+                                break;
+
+                            case EFieldType.Signature:
+                                reader.DeleteSignature(stateInfo.PageNumber, (ImageOverlayValue)g.Fields[i].Value);
+                                break;
+
+                            case EFieldType.TextOverlay:
+                                reader.DeleteTextOverlay(stateInfo.PageNumber, (TextOverlay.TextOverlayValue)g.Fields[i].Value);
+                                break;
+                        }
+                        
+                        // The view is refreshed after each matching field, inside the loop.
+                        pdfView.ForceReReadFields(suspendPageChanged: false);
+                        pdfView.ForceUpdateUI();
+                    }
+
+                
+        }
+
+        /// <summary>
+        /// Undoing a creation removes the field again, found by its ID on the recorded page.
+        /// </summary>
+        public static void UndoControlCreated(IPdfView pdfView, StateInformation stateInfo)
+        {
+            
+                
+                    IFileReader reader = pdfView.GetImageReader();
+                    GraphicItem g = reader.GetPageFields(stateInfo.PageNumber);
+
+                    for (int i = 0; i < g.Fields.Count; i++)
+                    {
+                        if (!(g.Fields[i].Value is FormFieldExtraValue))
+                            continue;
+
+                        if (((FormFieldExtraValue)g.Fields[i].Value).Id != stateInfo.ID)
+                            continue;
+
+                        //Now lets delete this control
+
+                        switch (g.Fields[i].FieldType)
+                        {
+                            case EFieldType.Watermark:
+                                reader.DeleteWatermark((ImageOverlayValue)g.Fields[i].Value);
+                                break;
+
+                            case EFieldType.Signature:
+                                reader.DeleteSignature(stateInfo.PageNumber, (ImageOverlayValue)g.Fields[i].Value);
+                                break;
+
+                            case EFieldType.TextOverlay:
+                                reader.DeleteTextOverlay(stateInfo.PageNumber, (TextOverlay.TextOverlayValue)g.Fields[i].Value);
+                                break;
+                        }
+                        
+                        pdfView.ForceReReadFields(suspendPageChanged: false);
+                        pdfView.ForceUpdateUI();
+                    }
+
+                
+        }
+
+        /// <summary>
+        /// Undoing a deletion recreates the field from its creation parameters, then applies the
+        /// state it had just before deletion. Without the second step, only the original creation
+        /// settings would return.
+        /// </summary>
+        public static void UndoControlDeleted(IPdfView pdfView, StateInformation stateInfo)
+        {
+            
+                
+                    IFileReader reader = pdfView.GetImageReader();
+                    ExtraFieldCreationParameters p = stateInfo.CreationParameters;
+
+
+                    switch (stateInfo.FieldType)
+                    {
+                        case EFieldType.Watermark:
+                            Image image = Image.FromFile(p.FileName);
+
+                            ImageOverlay.ImageOverlayValue tmp1 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
+                            tmp1.Id = stateInfo.ID;
+                            tmp1.CreationParameters = p;
+                            tmp1.Image = image;
+                            tmp1.Angle = p.Angle;
+                            tmp1.ZoomLevel = p.ZoomLevel;
+                            tmp1.Location = p.Location;
+                            tmp1.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            tmp1.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+
+                            tmp1.RememberThisLocation(tmp1.Location);
+
+                            reader.AddWatermark(tmp1);
+                            pdfView.CloseWidget();
+
+                            break;
+                        case EFieldType.Signature:
+
+                            Image image2 = Image.FromFile(p.FileName);
+
+                            ImageOverlay.ImageOverlayValue tmp2 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
+                            tmp2.Id = stateInfo.ID;
+                            tmp2.CreationParameters = p;
+                            tmp2.Image = image2;
+                            tmp2.Angle = p.Angle;
+                            tmp2.ZoomLevel = p.ZoomLevel;
+                            tmp2.Location = p.Location;
+                            tmp2.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            tmp2.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+
+                            tmp2.RememberThisLocation(tmp2.Location);
+                            reader.AddSignature(stateInfo.PageNumber, tmp2);
+                            pdfView.CloseWidget();
+
+                            break;
+                        case EFieldType.TextOverlay:
+                            Image image3 = new Bitmap(150, 50);
+
+                            TextOverlay.TextOverlayValue tmp3 = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
+                            tmp3.Id = stateInfo.ID;
+                            tmp3.CreationParameters = p;
+                            tmp3.Image = image3;
+                            tmp3.Angle = p.Angle;
+                            tmp3.ZoomLevel = p.ZoomLevel;
+                            tmp3.Location = p.Location;
+                            tmp3.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            tmp3.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+
+                            tmp3.RememberThisLocation(tmp3.Location);
+                            tmp3.Textbehind = p.Textbehind;
+                            tmp3.StyleSettings = p.StyleSettings;
+                            reader.AddTextOverlay(stateInfo.PageNumber, tmp3);
+                            pdfView.CloseWidget();
+
+                            break;
+                    }
+
+                    // The page fields are read again after adding, so the newly created field is
+                    // included in the search.
+                    GraphicItem g = reader.GetPageFields(stateInfo.PageNumber);
+
+                    foreach (IField f in g.Fields)
+                    {
+                        if (!(f.Value is FormFieldExtraValue))
+                            continue;
+
+                        if (((FormFieldExtraValue)f.Value).Id != stateInfo.ID)
+                            continue;
+
+                        //Now lets add the created field
+
+                        f.SetCurrentState(stateInfo.OldState);
+                        switch (f.FieldType)
+                        {
+                            case EFieldType.Watermark:
+                                reader.UpdateWatermark((ImageOverlayValue)f.Value);
+                            break;
+
+                            case EFieldType.Signature:
+                            reader.UpdateSignature(stateInfo.PageNumber, (ImageOverlayValue)f.Value);
+                            break;
+
+                            case EFieldType.TextOverlay:
+                                reader.UpdateTextOverlay(stateInfo.PageNumber, (TextOverlay.TextOverlayValue)f.Value);
+                            break;
+                        }
+                        
+                    }
+
+                    pdfView.ForceReReadFields(suspendPageChanged: false);
+                
+        }
+
+        /// <summary>
+        /// Records an undo entry only if the widget's root field differs from the given earlier
+        /// state. Form fields are keyed by name, while extra fields are keyed by ID and creation
+        /// parameters.
+        /// </summary>
+        public static void NotifyControlChanged(IPdfView pdfView, Widget w, object stateOfCurrentlyActiveObject, EUserOperationType userOperationType, bool updateStateReference = false)
+        {
+            if (!w.RootField.IsChanged(stateOfCurrentlyActiveObject))
+                return;
+
+            object newstate = w.RootField.GetCurrentState();
+            
+            StateInformation stateInfo = new StateInformation();
+            stateInfo.UserOperationType = userOperationType;
+            stateInfo.FieldType = w.RootField.FieldType;
+            stateInfo.OldState = stateOfCurrentlyActiveObject;
+            stateInfo.NewState = newstate;
+            stateInfo.WidgetIndex = w.Index;
+            // The absolute page number is stored so that UpdateFieldWithStsate can recompute the
+            // visible page set from it later.
+            stateInfo.PageNumber = pdfView.HighlightedPageInSet + pdfView.CurrentPage;
+
+            switch (stateInfo.FieldType)
+            {
+                case EFieldType.Textbox:
+                    stateInfo.Name = w.RootField.Name;
+                    break;
+                case EFieldType.Combobox:
+                    stateInfo.Name = w.RootField.Name;
+                    break;
+                case EFieldType.Listbox:
+                    stateInfo.Name = w.RootField.Name;
+                    break;
+                case EFieldType.Checkbox:
+                    stateInfo.Name = w.RootField.Name;
+                    break;
+                case EFieldType.Watermark:
+                    stateInfo.ID = ((ImageOverlayValue)w.RootField.Value).Id;
+                    stateInfo.CreationParameters = ((ImageOverlayValue)w.RootField.Value).CreationParameters;
+                    break;
+                case EFieldType.Signature:
+                    stateInfo.ID = ((ImageOverlayValue)w.RootField.Value).Id;
+                    stateInfo.CreationParameters = ((ImageOverlayValue)w.RootField.Value).CreationParameters;
+                    break;
+                case EFieldType.Radiobox:
+                    stateInfo.Name = w.RootField.Name;
+                    break;
+                case EFieldType.TextOverlay:
+                    stateInfo.ID = ((TextOverlay.TextOverlayValue)w.RootField.Value).Id;
+                    stateInfo.CreationParameters = ((TextOverlay.TextOverlayValue)w.RootField.Value).CreationParameters;
+                    break;
+                case EFieldType.RadioCheckbox:
+                    stateInfo.Name = w.RootField.Name;
+                    break;
+            }
+
+            // Adding a state clears the redo stack.
+            pdfView.StateManager.AddState(stateInfo);           
+            // This assigns only the local parameter, so the caller's reference is not changed.
+            if(updateStateReference == true)
+                stateOfCurrentlyActiveObject = newstate;
+
+
+        }
+
+        /// <summary>
+        /// Must run before the field is removed; it looks the field up on the page to capture its
+        /// type and creation parameters, and records nothing if the field is no longer present.
+        /// </summary>
+        public static void NotifyExtraControlDeleted(IPdfView pdfView, object stateOfCurrentlyActiveObject, string ID, int pageNumber)
+        {
+            
+                
+                    IFileReader reader = pdfView.GetImageReader();
+                    GraphicItem items = reader.GetPageFields(pageNumber);
+
+                    foreach (IField field in items.Fields)
+                    {
+                        
+                        FormFieldExtraValue v = field.Value as FormFieldExtraValue;
+
+                        if (v == null)
+                            continue;
+
+                        if (v.Id != ID)
+                            continue;
+
+                        StateInformation stateInfo = new StateInformation();
+                        stateInfo.UserOperationType = EUserOperationType.ControlDeleted;
+                        stateInfo.FieldType = field.FieldType;
+                        stateInfo.OldState = stateOfCurrentlyActiveObject;
+                        stateInfo.NewState = null;
+                        stateInfo.WidgetIndex = 0;
+                        stateInfo.CreationParameters = v.CreationParameters;
+                        stateInfo.ID = ID;
+                        stateInfo.PageNumber = pageNumber;
+
+                        pdfView.StateManager.AddState(stateInfo);
+                    }
+
+                
+        }        
+        
+        /// <summary>
+        /// Must run after the field has been added to the page, since the new state is read from
+        /// the field as found there.
+        /// </summary>
+        public static void NotifyExtraControlCreated(IPdfView pdfView, string ID, int pageNumber)
+        {
+            
+                
+                    IFileReader reader = pdfView.GetImageReader();
+                    GraphicItem items = reader.GetPageFields(pageNumber);
+
+                    foreach (IField field in items.Fields)
+                    {
+                        FormFieldExtraValue v = field.Value as FormFieldExtraValue;
+
+                        if (v == null)
+                            continue;
+
+                        if (v.Id != ID)
+                            continue;
+
+                        StateInformation stateInfo = new StateInformation();
+                        stateInfo.UserOperationType = EUserOperationType.ControlCreated;
+                        stateInfo.FieldType = field.FieldType;
+                        stateInfo.OldState = null;
+                        stateInfo.NewState = field.GetCurrentState();
+                        stateInfo.WidgetIndex = 0;
+                        stateInfo.CreationParameters = v.CreationParameters;
+                        stateInfo.ID = ID;
+                        stateInfo.PageNumber = pageNumber;
+
+                        pdfView.StateManager.AddState(stateInfo);
+                    }
+
+                
+        }
+
+        
+    }
+}

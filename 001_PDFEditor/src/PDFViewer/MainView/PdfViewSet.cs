@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using PDFEditor.PDFViewer;
+using PDFEditor.PDFViewer.FormFields;
+using System;
+
+namespace PDFEditor.PDFViewer.MainView
+{
+    /// <summary>
+    /// Page view that shows a run of consecutive pages, one cell per page, using an NSetLayout
+    /// chosen by the display mode.
+    /// </summary>
+    public class PdfViewSet : PdfViewBase
+    {
+        #region Generated region
+
+        private IContainer components;
+
+        #endregion Generated region
+
+        #region Properties
+
+        protected override ILayoutTemplate GetNewDefaultLayout()
+        {
+            ILayoutTemplate layoutTemplate = new NSetLayout(1, 1, 15);
+            return layoutTemplate;
+        }
+
+        protected override void SetLayout()
+        {
+            // A display mode not listed here leaves the current layout in place.
+            switch (_displayMode)
+            {
+                case EDisplayMode.SingleSet:
+                    _layoutTemplate = new NSetLayout(1, 1, 15);
+                    break;
+                case EDisplayMode.TwinSet:
+                    _layoutTemplate = new NSetLayout(2, 2, 15);
+                    break;
+                case EDisplayMode.NSet:
+                    _layoutTemplate = new NSetLayout(1, 2, 15);
+                    break;
+            }
+        }
+
+        #endregion Properties
+
+        #region Functions
+
+        protected override void ReadLayoutData(int pageNumber)
+        {
+            // Cells are filled from pageNumber onward, so pageNumber 4 with two cells asks the
+            // reader for pages 4 and 5.
+            int displayCells = _layoutTemplate.DisplayCells;
+            List<int> list = new List<int>();
+            List<PDFEditor.PDFViewer.GraphicItem> list2 = new List<PDFEditor.PDFViewer.GraphicItem>();
+            for (int i = 0; i < displayCells; i++)
+            {
+                PDFEditor.PDFViewer.GraphicItem page = _imageReader.GetPage(pageNumber + i, !FillMode);
+                list.Add(pageNumber + i);
+                list2.Add(page);
+            }
+            // The layout gets the first page images before any better image is requested, so the
+            // view has something to draw while the better images are read.
+            _layoutTemplate.SetData(list2.ToArray(), this);
+            for (int j = 0; j < list.Count; j++)
+            {
+                _imageReader.GetBetterPageImage(list[j], !FillMode);
+            }
+        }
+
+        protected override void ReadLayoutDataFields(int pageNumber)
+        {
+            int displayCells = _layoutTemplate.DisplayCells;
+            List<PDFEditor.PDFViewer.GraphicItem> list = new List<PDFEditor.PDFViewer.GraphicItem>();
+            for (int i = 0; i < displayCells; i++)
+            {
+                PDFEditor.PDFViewer.GraphicItem pageFields = _imageReader.GetPageFields(pageNumber + i);
+                // Fields are given their stacking order here, before the layout places them above
+                // the page.
+                ZIndexSorter.UpdateZIndex(pageFields.Fields, null, null);
+                list.Add(pageFields);
+            }
+            _layoutTemplate.SetDataFields(list.ToArray(), this);
+        }
+
+        #endregion Functions
+
+        #region Init
+        
+        public PdfViewSet()
+        {
+        }
+
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            // Hands focus back to the parent after a click on the view.
+            this.Parent.Focus();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.PDFView_MouseDown);
+            this.ResumeLayout(false);
+        }
+
+        #endregion Init
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace PdfViewNet
+{
+    public class EngineV1 : IDisposable
+    {
+        private unsafe PDFiumV1* _generalManager;
+        private bool _engineInitialized;
+
+        public unsafe EngineV1()
+        {
+            _engineInitialized = false;
+
+            // Allocates 232 bytes for the native object; if adn throws, flag stays false and
+            // finally deletes the block.
+            PDFiumV1* pdFiumV = (PDFiumV1*)Module1.@new(232u);
+            bool flag = false;
+            try
+            {
+                if (pdFiumV != null)
+                {
+                    this._generalManager = Module1.adn(pdFiumV);
+                    flag = true;
+                    // The finally still runs after this return, but flag is already true, so the
+                    // block is kept.
+                    return;
+                }
+                this._generalManager = null;
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    Module1.delete(pdFiumV);
+            }
+        }
+
+        private unsafe void ReleaseEngine()
+        {
+            // yl runs only after InitEngine and before CloseEngine; the pointer is cleared either
+            // way.
+            if (_engineInitialized)
+            {
+                Module1.yl(_generalManager);
+            }
+            this._generalManager = null;
+        }
+
+        public unsafe void InitEngine()
+        {
+            Module1.yk(_generalManager);
+            _engineInitialized = true;
+        }
+
+        public unsafe void CloseEngine()
+        {
+            // Clearing the flag keeps a later Dispose from calling yl again.
+            if (_engineInitialized)
+            {
+                Module1.yl(_generalManager);
+                _engineInitialized = false;
+            }
+        }
+
+        public FileManager OpenFile(string filename)
+        {
+            return new FileManager(filename);
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+                ReleaseEngine();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
