@@ -62,18 +62,18 @@ namespace PDFMailer.MAPI
         private void Cleanup(ref MapiMessage msg)
         {
             int fileDescSize;
-            int ptr = 0;
+            IntPtr ptr = IntPtr.Zero;
 
             // Frees the marshaled strings in each descriptor before releasing the block itself.
             if (msg.files != IntPtr.Zero)
             {
                 fileDescSize = Marshal.SizeOf(typeof(MapiFileDesc));
-                ptr = (int)msg.files;
+                ptr = msg.files;
 
                 for (int i = 0; i < msg.fileCount; i++)
                 {
-                    Marshal.DestroyStructure((System.IntPtr)ptr, typeof(MapiFileDesc));
-                    ptr += fileDescSize;
+                    Marshal.DestroyStructure(ptr, typeof(MapiFileDesc));
+                    ptr = IntPtr.Add(ptr, fileDescSize);
                 }
 
                 Marshal.FreeHGlobal(msg.files);

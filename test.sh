@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Builds the three parts and runs every test, installing first what a bare machine lacks.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+packages=(mono-complete xvfb xauth gcc)
+missing=()
+for p in "${packages[@]}"; do
+  dpkg -s "$p" >/dev/null 2>&1 || missing+=("$p")
+done
+if [ ${#missing[@]} -gt 0 ]; then
+  sudo=""; [ "$(id -u)" -eq 0 ] || sudo="sudo"
+  $sudo apt-get update
+  DEBIAN_FRONTEND=noninteractive $sudo apt-get install -y --no-install-recommends "${missing[@]}"
+fi
+
+dotnet build PDFEditor.sln
+runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+xvfb-run -a mono "$runner" tests/bin/PDFEditor.Tests.dll -parallel none "$@"
