@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using System.Runtime.TargetedPatchingOptOut;
+using System.Runtime;
 using System.Windows.Forms;
 
 namespace PDFEditor.CtrlOverrides

@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PDFEditor.PDFViewer.ImageOverlay;
-using PDFEditor.Util;
 using PDFEditor.TTF;
 using CustomColorPicker;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 
-using TalbeRen.Windows.Forms;
 
 namespace PDFEditor.MainWindowControl
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
 
-using TalbeRen.Windows.Forms;
 
 namespace PDFEditor.MainWindowControl
 {

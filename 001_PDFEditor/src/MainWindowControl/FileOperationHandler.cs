@@ -1,7 +1,6 @@
 namespace PDFEditor.MainWindowControl
 {
     using PDFViewer.MainView;
-    using PDFViewer.Components.TabControls;
     using System.Windows.Forms;
 
     public class FileOperationHandler

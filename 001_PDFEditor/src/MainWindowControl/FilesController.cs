@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Aspose.Pdf;
-using Aspose.Pdf.Generator;
 
 using PDFEditor.CtrlOverrides;
 using PdfViewNet;
