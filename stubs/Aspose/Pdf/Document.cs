@@ -138,8 +138,9 @@ namespace Aspose.Pdf
         private static (bool Bold, bool Italic, string HalfPoints) GetStyle(PdfWord word)
         {
             Letter letter = word.Letters[0];
-            return (letter.FontDetails.IsBold || letter.FontName.IndexOf("Bold", StringComparison.OrdinalIgnoreCase) >= 0,
-                letter.FontDetails.IsItalic || letter.FontName.IndexOf("Italic", StringComparison.OrdinalIgnoreCase) >= 0 || letter.FontName.IndexOf("Oblique", StringComparison.OrdinalIgnoreCase) >= 0,
+            string fontName = letter.FontName ?? string.Empty;
+            return (letter.FontDetails.IsBold || fontName.IndexOf("Bold", StringComparison.OrdinalIgnoreCase) >= 0,
+                letter.FontDetails.IsItalic || fontName.IndexOf("Italic", StringComparison.OrdinalIgnoreCase) >= 0 || fontName.IndexOf("Oblique", StringComparison.OrdinalIgnoreCase) >= 0,
                 ((int)Math.Round(letter.PointSize * 2)).ToString());
         }
 
