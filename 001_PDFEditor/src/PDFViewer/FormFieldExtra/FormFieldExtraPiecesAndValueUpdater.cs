@@ -66,6 +66,18 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         /// </summary>
         public FormFieldExtraPieces LastCalculatedPieces { get { return _lastCalculatedPieces; } }
 
+        public abstract FormFieldExtraPieces ForViewPortSize(FormFieldExtraValue value, Size fullContainerZoomedSize);
+        public abstract FormFieldExtraPieces ForForcedResize(FormFieldExtraValue value, Size fullContainerZoomedSize);
+        public abstract FormFieldExtraPieces ForControlInitialization(FormFieldExtraValue value);
+
+        /// <summary>
+        /// Only image overlays can be rotated; a rotation otherwise lays the control out anew.
+        /// </summary>
+        public virtual FormFieldExtraPieces ForUserRotate(FormFieldExtraValue value)
+        {
+            return ForControlInitialization(value);
+        }
+
     }//end class
 
 }//end ns

@@ -117,7 +117,11 @@ namespace PDFEditor.PDFViewer.FormFields
 		protected override object ReadWinformsControlValue(Control control)
 		{
 			// The list holds NamedValue items, so the stored field value is the option's Value,
-			// not the Name shown to the user.
+			// not the Name shown to the user. With nothing selected the field is left empty.
+			if ((control as CustomCombobox).SelectedItem == null)
+			{
+				return "";
+			}
 			return ((NamedValue)(control as CustomCombobox).SelectedItem).Value;
 		}
 

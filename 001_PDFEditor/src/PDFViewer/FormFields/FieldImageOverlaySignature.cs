@@ -352,7 +352,7 @@ namespace PDFEditor.PDFViewer.FormFields
         public object GetWinFormsControlValue(Control control)
         {
             ImageOverlay.ImageOverlay mycontrol = control as ImageOverlay.ImageOverlay;
-            _value = mycontrol.Value;
+            _value = (ImageOverlayValue)mycontrol.Value;
 
             _value.RealUserControl = false;
 

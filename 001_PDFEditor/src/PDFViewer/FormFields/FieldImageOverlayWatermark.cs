@@ -380,7 +380,7 @@ namespace PDFEditor.PDFViewer.FormFields
         {
             ImageOverlay.ImageOverlay mycontrol = (ImageOverlay.ImageOverlay)sender;
             _value.RealUserControl = false;
-            _value = mycontrol.Value;
+            _value = (ImageOverlayValue)mycontrol.Value;
             ImageOverlayValue temp = (ImageOverlayValue)_value.Clone();
             // The shared value holds a page-independent, unzoomed location that each copy
             // re-anchors on its own page.
@@ -408,7 +408,7 @@ namespace PDFEditor.PDFViewer.FormFields
         {
             ImageOverlay.ImageOverlay mycontrol = control as ImageOverlay.ImageOverlay;
             _value.RealUserControl = false;
-            _value = mycontrol.Value;
+            _value = (ImageOverlayValue)mycontrol.Value;
             ImageOverlayValue temp = (ImageOverlayValue)_value.Clone();
             if (temp.ContainerPage != null)
             {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PDFEditor;
 using PDFEditor.PDFViewer;
 using PDFEditor.PDFViewer.FormFields;
-using PDFEditor.PDFViewer.FreeText;
 using PDFEditor.PDFViewer.ImageOverlay;
 using PDFEditor.PDFViewer.MainView;
 using PDFEditor.PDFViewer.TextOverlay;

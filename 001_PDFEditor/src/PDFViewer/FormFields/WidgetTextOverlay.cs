@@ -1,6 +1,4 @@
 using PDFEditor.PDFViewer.MainView;
-using PDFEditor.PDFViewer.Sidebar.BasicField;
-using PDFEditor.PDFViewer.TextField;
 
 namespace PDFEditor.PDFViewer.FormFields
 {

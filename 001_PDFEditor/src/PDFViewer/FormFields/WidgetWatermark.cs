@@ -1,5 +1,4 @@
 using PDFEditor.PDFViewer.MainView;
-using PDFEditor.PDFViewer.Sidebar.BasicField;
 
 namespace PDFEditor.PDFViewer.FormFields
 {

@@ -331,9 +331,9 @@ namespace PDFEditor.PDFViewer.IO
                 // this proxy afterwards.
                 if (this._internalReader != null)
                 {
-                    IFileReader _concreteReader = _internalReader as IFileReader;
-                    _concreteReader.ThumbnailLoaded -= _concreteReader_ThumbnailLoaded;
-                    _concreteReader.PageReadCompleted -= _concreteReader_PageReadCompleted;
+                    IFileReader _oldConcreteReader = _internalReader as IFileReader;
+                    _oldConcreteReader.ThumbnailLoaded -= _concreteReader_ThumbnailLoaded;
+                    _oldConcreteReader.PageReadCompleted -= _concreteReader_PageReadCompleted;
 
                     this._internalReader.TaskStarted -= _internalReader_TaskStarted;
                     this._internalReader.TaskStoped -= _internalReader_TaskStoped;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using PDFEditor.Common;
 using PDFEditor.PDFViewer.IO.PDFRead;
 using PDFEditor.PDFViewer.ImageOverlay;
 using PDFEditor.PDFViewer.TextOverlay;

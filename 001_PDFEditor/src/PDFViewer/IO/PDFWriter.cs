@@ -1,5 +1,4 @@
 using PDFEditor.PDFViewer.FormFields;
-using PDFEditor.PDFViewer.FormFields.Helpers;
 using PDFEditor.PDFViewer.FormFieldExtra;
 using PDFEditor.PDFViewer.ImageOverlay;
 using PDFEditor.PDFViewer.Maths;
@@ -157,6 +156,12 @@ namespace PDFEditor.PDFViewer.IO
                     formField = new FieldTextbox();
                     break;
             }
+            // Unsupported fields are read as nothing; an empty widget list lets callers that walk
+            // the widgets pass over them.
+            if (formField.Widgets == null)
+            {
+                formField.Widgets = new List<Widget>();
+            }
             return formField;
         }
 
@@ -293,7 +298,7 @@ namespace PDFEditor.PDFViewer.IO
         {
             for (int i = 0; i < page.Fields.Count; i++)
             {
-                FormFieldType fType = page.Fields[i].FieldType;
+                EFieldType fType = page.Fields[i].FieldType;
             }
         }
 

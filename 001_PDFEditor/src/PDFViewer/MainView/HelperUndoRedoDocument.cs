@@ -2,10 +2,7 @@ using PDFEditor.PDFViewer.FormFieldExtra;
 using PDFEditor.PDFViewer.FormFields;
 using PDFEditor.PDFViewer.ImageOverlay;
 using PDFEditor.PDFViewer.IO;
-using PDFEditor.PDFViewer.Tools;
 using PDFEditor.PDFViewer.UndoRedo;
-using O2S.Components.PDFView4NET;
-using O2S.Components.PDFView4NET.Graphics;
 using System.Drawing;
 using System;
 
@@ -116,7 +113,7 @@ namespace PDFEditor.PDFViewer.MainView
             // This is the inverse of the page computation in NotifyControlChanged, which records
             // HighlightedPageInSet + CurrentPage.
             pdfView.HighlightedPageInSet = stateInfo.PageNumber - pdfView.CurrentPage;
-            pdfView.ForceReReadFields(suspendPageChanged: false);
+            pdfView.ForceReReadFields(skipRedraw: false);
             pdfView.AsControl.Invalidate();
             
 
@@ -160,7 +157,7 @@ namespace PDFEditor.PDFViewer.MainView
                             reader.AddWatermark(tmp1);                            
                             
                             pdfView.CloseWidget();
-                            pdfView.ForceReReadFields(suspendPageChanged: false);
+                            pdfView.ForceReReadFields(skipRedraw: false);
 
                             return;
                         case EFieldType.Signature:
@@ -181,7 +178,7 @@ namespace PDFEditor.PDFViewer.MainView
                             reader.AddSignature(stateInfo.PageNumber, tmp2);                            
                             
                             pdfView.CloseWidget();
-                            pdfView.ForceReReadFields(suspendPageChanged: false);
+                            pdfView.ForceReReadFields(skipRedraw: false);
 
                             return;
                         case EFieldType.TextOverlay:
@@ -206,7 +203,7 @@ namespace PDFEditor.PDFViewer.MainView
                             reader.AddTextOverlay(stateInfo.PageNumber, tmp3);                            
                             
                             pdfView.CloseWidget();
-                            pdfView.ForceReReadFields(suspendPageChanged: false);
+                            pdfView.ForceReReadFields(skipRedraw: false);
 
                             return;
                     }
@@ -252,7 +249,7 @@ namespace PDFEditor.PDFViewer.MainView
                         }
                         
                         // The view is refreshed after each matching field, inside the loop.
-                        pdfView.ForceReReadFields(suspendPageChanged: false);
+                        pdfView.ForceReReadFields(skipRedraw: false);
                         pdfView.ForceUpdateUI();
                     }
 
@@ -294,7 +291,7 @@ namespace PDFEditor.PDFViewer.MainView
                                 break;
                         }
                         
-                        pdfView.ForceReReadFields(suspendPageChanged: false);
+                        pdfView.ForceReReadFields(skipRedraw: false);
                         pdfView.ForceUpdateUI();
                     }
 
@@ -408,7 +405,7 @@ namespace PDFEditor.PDFViewer.MainView
                         
                     }
 
-                    pdfView.ForceReReadFields(suspendPageChanged: false);
+                    pdfView.ForceReReadFields(skipRedraw: false);
                 
         }
 

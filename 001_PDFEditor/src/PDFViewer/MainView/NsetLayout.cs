@@ -259,10 +259,10 @@ namespace PDFEditor.PDFViewer.MainView
         public void SetDataFields(GraphicItem[] pages, Control container)
         {
             // Only field lists are copied; images and layout stay. pages must be at least as long
-            // as the array given to SetData.
+            // as the array given to SetData. A slot past the last page holds no page to take them.
             for (int i = 0; i < _pages.Length; i++)
             {
-                if (pages[i]!= null)
+                if (pages[i]!= null && _pages[i] != null)
                 {
                     _pages[i].Fields = pages[i].Fields;
                 }

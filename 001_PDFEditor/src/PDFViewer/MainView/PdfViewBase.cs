@@ -7,7 +7,6 @@ using PDFEditor.CtrlOverrides;
 using PDFEditor.PDFViewer.FormFields;
 using PDFEditor.PDFViewer.IO;
 using PDFEditor.PDFViewer.IO.PDFRead;
-using PDFEditor.PDFViewer.Resources;
 using PDFEditor.PDFViewer.UndoRedo;
 
 namespace PDFEditor.PDFViewer.MainView
@@ -875,6 +874,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         protected void ForceRedraw()
         {
+            Invalidate();
         }
 
         protected override void OnPaint(PaintEventArgs pe)

@@ -132,14 +132,13 @@ namespace PDFEditor.PDFViewer.MainView
             }
         }
 
-        private Point GetDefaulControlCreationLocation(Size controlSize, out Rectangle availableRoom, out bool isPageVisible)
+        private static Point GetDefaulControlCreationLocation(Zoomable zoombable, double zoomLevel, Rectangle visibleArea, Size controlSize, out Rectangle availableRoom, out bool isPageVisible)
         {
             Rectangle rVal = new Rectangle();
-            Zoomable zoombable = _layoutTemplate.GetZoombable(_layoutTemplate.HoveredRectangleIndex);
-            Rectangle highlightedRectangle = zoombable.GetDrawingRectangle(_zoomLevel);
+            Rectangle highlightedRectangle = zoombable.GetDrawingRectangle(zoomLevel);
             isPageVisible = true;
-            int verticalScroll = VerticalScrollbar.Value;
-            int horizontalScroll = HorizontalScrollbar.Value;
+            int verticalScroll = visibleArea.Top;
+            int horizontalScroll = visibleArea.Left;
 
             // Pixels of the page hidden above the visible area. This is 0 when the page top is on
             // screen.
@@ -150,7 +149,7 @@ namespace PDFEditor.PDFViewer.MainView
             }
 
             // Bottom edge of the visible area, in content coordinates.
-            int denormalizedTop = verticalScroll + ClientRectangle.Height;
+            int denormalizedTop = verticalScroll + visibleArea.Height;
             // Pixels of the page hidden below the visible area, clamped to 0 below.
             int denormalizedBottom = highlightedRectangle.Bottom - denormalizedTop;
             if (denormalizedBottom < 0)
@@ -165,7 +164,7 @@ namespace PDFEditor.PDFViewer.MainView
                 denormalizedRight = 0;
             }
 
-            int actualRightDrawingBoundary = (horizontalScroll + Parent.ClientRectangle.Width);
+            int actualRightDrawingBoundary = (horizontalScroll + visibleArea.Width);
             // Pixels of the page hidden past the right edge of the parent's client area.
             int denormalizedLeftForLeft = highlightedRectangle.Right - actualRightDrawingBoundary;
             if (denormalizedLeftForLeft < 0)
@@ -181,10 +180,10 @@ namespace PDFEditor.PDFViewer.MainView
                                   highlightedRectangle.Height - denormalizedBottom - denormalizedLeft);
             // Divide by the zoom to convert to unzoomed page units, which is where field
             // rectangles live. For example, 400 pixels at zoom 2 becomes 200.
-            rVal = new Rectangle((int)(1.0 * rVal.Left / _zoomLevel),
-                                 (int)(1.0 * rVal.Top / _zoomLevel),
-                                 (int)(1.0 * rVal.Width / _zoomLevel),
-                                 (int)(1.0 * rVal.Height / _zoomLevel));
+            rVal = new Rectangle((int)(1.0 * rVal.Left / zoomLevel),
+                                 (int)(1.0 * rVal.Top / zoomLevel),
+                                 (int)(1.0 * rVal.Width / zoomLevel),
+                                 (int)(1.0 * rVal.Height / zoomLevel));
             availableRoom = rVal;
             // Centre the control in the visible part of the page, clamped so it never starts at a
             // negative coordinate.
@@ -212,10 +211,9 @@ namespace PDFEditor.PDFViewer.MainView
             return newLeftUpperCorner;
         }
 
-        private bool IsLocationAvailable(Point location)
+        private static bool IsLocationAvailable(IFileReader reader, int pageNumber, Point location)
         {
-            GraphicItem page = _layoutTemplate.GetPage(_layoutTemplate.HoveredRectangleIndex);
-            page = _imageReader.GetPageFields(_layoutTemplate.HoveredRectangleIndex);
+            GraphicItem page = reader.GetPageFields(pageNumber);
             if ((page != null)
                 && (page.Fields != null))
             {
@@ -237,7 +235,7 @@ namespace PDFEditor.PDFViewer.MainView
             return true;
         }
 
-        private Point TryGetAnotherLocation(Point initialLocation, Size controlSize, Rectangle availableRoom, ref int bandNumber)
+        private static Point TryGetAnotherLocation(Point initialLocation, Size controlSize, Rectangle availableRoom, ref int bandNumber)
         {
             // First try a diagonal step of 21 units left and down, as long as the control still
             // fits in the available room.
@@ -295,10 +293,20 @@ namespace PDFEditor.PDFViewer.MainView
 
         public override Point GetNextAvailableLocation(Size controlSize, out bool isPageVisible)
         {
+            Rectangle visibleArea = new Rectangle(HorizontalScrollbar.Value, VerticalScrollbar.Value, Parent.ClientRectangle.Width, ClientRectangle.Height);
+            return GetNextAvailableLocation(_layoutTemplate, _imageReader, _layoutTemplate.HoveredRectangleIndex, _zoomLevel, visibleArea, controlSize, out isPageVisible);
+        }
+
+        /// <summary>
+        /// Also places new overlays in the set views. visibleArea is the part of the view on screen,
+        /// in the view's coordinates; new overlays avoid the corners of the fields of pageNumber.
+        /// </summary>
+        internal static Point GetNextAvailableLocation(ILayoutTemplate layout, IFileReader reader, int pageNumber, double zoomLevel, Rectangle visibleArea, Size controlSize, out bool isPageVisible)
+        {
             Rectangle availableRoom;
-            Point initialLocation = GetDefaulControlCreationLocation(controlSize, out availableRoom, out isPageVisible);
+            Point initialLocation = GetDefaulControlCreationLocation(layout.GetZoombable(layout.HoveredRectangleIndex), zoomLevel, visibleArea, controlSize, out availableRoom, out isPageVisible);
             Point rVal = new Point(initialLocation.X, initialLocation.Y);
-            if (IsLocationAvailable(initialLocation))
+            if (IsLocationAvailable(reader, pageNumber, initialLocation))
             {
                 return initialLocation;
             }
@@ -315,7 +323,7 @@ namespace PDFEditor.PDFViewer.MainView
                     {
                         return initialLocation;
                     }
-                    locationIsAvailable = IsLocationAvailable(rVal);
+                    locationIsAvailable = IsLocationAvailable(reader, pageNumber, rVal);
                 }
                 return rVal;
             }
@@ -485,7 +493,7 @@ namespace PDFEditor.PDFViewer.MainView
             while (_numberOfAvailableThreads > 0 && _pagesQueuedForHDImage.Count > 0)
             {
                 Thread.Sleep(100);//if I ask for too many pages in quick succession, I am getting a crash as two threads attempt to preprocessPixelLine at the same time
-                _numberOfAvailableThreads++;
+                _numberOfAvailableThreads--;
                 GetNextHDImage_Asynch();
             }
         }
@@ -572,7 +580,8 @@ namespace PDFEditor.PDFViewer.MainView
             int dataRectangles = _layoutTemplate.DisplayCells;
             List<GraphicItem> datasets = new List<GraphicItem>();
             GraphicItem itemDs;
-            for (int i = 0; i < dataRectangles; i++)
+            // Near the end of the document fewer pages than cells are left.
+            for (int i = 0; i < dataRectangles && pageNumber + i < PagesCount; i++)
             {
                 itemDs = _imageReader.GetPage(pageNumber + i, !FillMode);
                 pagesRequiredForHDPages.Add(pageNumber + i);

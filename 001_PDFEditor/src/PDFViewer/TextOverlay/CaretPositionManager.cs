@@ -2,8 +2,6 @@ namespace PDFEditor.PDFViewer.TextOverlay
 {
     using System;
 
-    using CustomPictureBox;
-
     /// <summary>
     /// Tracks the caret and the active selection as indexes into the text behind the overlay, and
     /// maps them to display lines and drawing coordinates through the text draw manager.

@@ -2,8 +2,6 @@ namespace PDFEditor.PDFViewer.TextOverlay
 {
     using System;
 
-    using CustomPictureBox;
-
     /// <summary>
     /// Edits the text behind the overlay by rebuilding the whole string around the selection, then
     /// moves the caret to match.

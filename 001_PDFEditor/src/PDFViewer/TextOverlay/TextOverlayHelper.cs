@@ -1,6 +1,4 @@
-using PDFEditor.PDFViewer.TextBehind;
 using System;
-using Win32;
 using System.Windows.Forms;
 using System.Drawing;
 

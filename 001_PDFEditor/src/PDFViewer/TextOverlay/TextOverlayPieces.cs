@@ -1,5 +1,4 @@
 using PDFEditor.PDFViewer.FormFieldExtra;
-using PDFEditor.PDFViewer.TextBehind;
 
 namespace PDFEditor.PDFViewer.TextOverlay
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -10,20 +11,86 @@ namespace PDFEditor.PDFViewer.TextOverlay
     /// </summary>
     public class Win32CaretManager : IDisposable
     {
-        [DllImport("user32.dll", SetLastError = true)]
-        static extern bool CreateCaret(IntPtr hWnd, IntPtr hBmp, int w, int h);
-        [DllImport("user32.dll", SetLastError = true)]
-        static extern bool SetCaretPos(int x, int y);
-        [DllImport("user32.dll", SetLastError = true)]
-        static extern bool ShowCaret(IntPtr hWnd);
-        [DllImport("user32.dll", SetLastError = true)]
-        static extern bool DestroyCaret();
-        [DllImport("user32.dll", SetLastError = true)]
-        static extern bool HideCaret(IntPtr hWnd);
+        [DllImport("user32.dll", EntryPoint = "CreateCaret", SetLastError = true)]
+        static extern bool User32CreateCaret(IntPtr hWnd, IntPtr hBmp, int w, int h);
+        [DllImport("user32.dll", EntryPoint = "SetCaretPos", SetLastError = true)]
+        static extern bool User32SetCaretPos(int x, int y);
+        [DllImport("user32.dll", EntryPoint = "ShowCaret", SetLastError = true)]
+        static extern bool User32ShowCaret(IntPtr hWnd);
+        [DllImport("user32.dll", EntryPoint = "DestroyCaret", SetLastError = true)]
+        static extern bool User32DestroyCaret();
+        [DllImport("user32.dll", EntryPoint = "HideCaret", SetLastError = true)]
+        static extern bool User32HideCaret(IntPtr hWnd);
 
         const int DEFAULT_HEIGHT = 10;
         private bool _caretCreated;
         private Control _control;
+
+        /// <summary>
+        /// user32 exists only on Windows. Elsewhere the caret is a thin line drawn in the control,
+        /// blinking on a timer; the methods below stand for the user32 calls of the same name.
+        /// </summary>
+        private static readonly bool HasUser32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
+        private Panel _drawnCaret;
+        private Timer _blinkTimer;
+
+        private bool CreateCaret(IntPtr hWnd, IntPtr hBmp, int w, int h)
+        {
+            if (HasUser32)
+                return User32CreateCaret(hWnd, hBmp, w, h);
+            // Like the Win32 caret, it starts hidden and replaces the previous one.
+            DestroyDrawnCaret();
+            _drawnCaret = new Panel { BackColor = Color.Black, Size = new Size(w, Math.Max(h, 1)), Visible = false };
+            _blinkTimer = new Timer { Interval = Math.Max(SystemInformation.CaretBlinkTime, 100) };
+            _blinkTimer.Tick += (sender, e) => _drawnCaret.Visible = !_drawnCaret.Visible;
+            _control.Controls.Add(_drawnCaret);
+            return true;
+        }
+
+        private bool SetCaretPos(int x, int y)
+        {
+            if (HasUser32)
+                return User32SetCaretPos(x, y);
+            _drawnCaret.Location = new Point(x, y);
+            return true;
+        }
+
+        private bool ShowCaret(IntPtr hWnd)
+        {
+            if (HasUser32)
+                return User32ShowCaret(hWnd);
+            _drawnCaret.Visible = true;
+            _blinkTimer.Start();
+            return true;
+        }
+
+        private bool HideCaret(IntPtr hWnd)
+        {
+            if (HasUser32)
+                return User32HideCaret(hWnd);
+            _blinkTimer.Stop();
+            _drawnCaret.Visible = false;
+            return true;
+        }
+
+        private bool DestroyCaret()
+        {
+            if (HasUser32)
+                return User32DestroyCaret();
+            DestroyDrawnCaret();
+            return true;
+        }
+
+        private void DestroyDrawnCaret()
+        {
+            if (_drawnCaret == null)
+                return;
+            _blinkTimer.Dispose();
+            // Disposing a child control also takes it out of its parent.
+            _drawnCaret.Dispose();
+            _blinkTimer = null;
+            _drawnCaret = null;
+        }
 
         public Win32CaretManager(Control control)
         {
@@ -133,7 +200,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 }
             }
 
-            if (_caretCreated)
+            // The drawn caret is a control, which the finalizer's thread must not touch.
+            if (_caretCreated && (disposing || HasUser32))
             {
                 DestroyCaret();
             }

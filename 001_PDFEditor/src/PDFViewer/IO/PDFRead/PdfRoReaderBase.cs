@@ -211,10 +211,10 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                             case ERenderTarget.Bitmap:
                                 _pdfDocViewer.RenderPage(IntPtr.Zero);
                                 break;
-                            case ERenderTarget.Graphics:
+                            case ERenderTarget.DC:
                                 _pdfDocViewer.RenderPage(IntPtr.Zero);
-                                // In Graphics mode the stored page size is replaced by the
-                                // rendered page's size. PageSize and GetPageSizes then reflect the
+                                // In DC mode the stored page size is replaced by the rendered
+                                // page's size. PageSize and GetPageSizes then reflect the
                                 // last page rendered.
                                 _pageSize = new Size(_pdfDocViewer.PageWidth,
                                     _pdfDocViewer.PageHeight);
