@@ -15,6 +15,19 @@ namespace PDFEditor.Properties
         }
 
         /// <summary>
+        /// Mono's settings provider writes every setting that was not changed as empty, which then
+        /// reads back as "" or the default; so each one is set again before saving.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+            {
+                this[property.Name] = this[property.Name];
+            }
+            base.Save();
+        }
+
+        /// <summary>
         /// Whether to ask at start-up to become the default PDF application.
         /// </summary>
         [UserScopedSetting]
