@@ -22,14 +22,10 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     unsafe public static extern void* EncodePointer(void* Ptr);
 
-    [DllImport("", EntryPoint="??0id@locale@std@@QAE@I@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("libc", EntryPoint="??0id@locale@std@@QAE@I@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.locale.id* ConstructLocaleId(std.locale.id* p0, uint p1);
-
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe PDFiumV1* ConstructPdfium(PDFiumV1* p0);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -48,223 +44,262 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
 
-    [DllImport("", EntryPoint="\x3fnew@@YAPAXI@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="malloc", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* @new(uint p0);
+    internal static extern unsafe void* @new(nuint p0);
 
-    [DllImport("", EntryPoint="\x3f$malloc_base@@YAPAXI@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f$malloc_base@@YAPAXI@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* MallocBase(uint p0);
 
-    [DllImport("", EntryPoint="\x3f$free_base@@YAXPAX@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f$free_base@@YAXPAX@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FreeBase(void* p0);
 
-    [DllImport("", EntryPoint="?delete@@YAXPAX@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="free", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete(void* p0);
 
-    [DllImport("", EntryPoint="\x3f_Xbad_alloc@std@@YAXXZ", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f_Xbad_alloc@std@@YAXXZ", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void ThrowBadAlloc();
 
-    [DllImport("", EntryPoint="\x3f_Xlength_error@std@@YAXPBD@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f_Xlength_error@std@@YAXPBD@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ThrowLengthError(sbyte* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDF_GetPageSizeByIndex(void* p0, int p1, double* p2, double* p3);
 
-    [DllImport("", EntryPoint="fread", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="fread", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+    internal static extern unsafe nuint fread(void* p0, nuint p1, nuint p2, _iobuf* p3);
 
-    [DllImport("", EntryPoint="malloc", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="malloc", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* malloc(uint p0);
+    internal static extern unsafe void* malloc(nuint p0);
 
-    [DllImport("", EntryPoint="ftell", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="ftell", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int ftell(_iobuf* p0);
+    internal static extern unsafe nint ftell(_iobuf* p0);
 
-    [DllImport("", EntryPoint="fseek", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="fseek", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int fseek(_iobuf* p0, int p1, int p2);
+    internal static extern unsafe int fseek(_iobuf* p0, nint p1, int p2);
 
-    [DllImport("", EntryPoint="fclose", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="fclose", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int fclose(_iobuf* p0);
 
-    [DllImport("", EntryPoint="fwrite", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="fwrite", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
+    internal static extern unsafe nuint fwrite(void* p0, nuint p1, nuint p2, _iobuf* p3);
 
-    [DllImport("", EntryPoint="fopen", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="fopen", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDF_ClosePage(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDFText_ClosePage(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FORM_OnBeforeClosePage(void* p0, void* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDFBitmap_Destroy(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDFBitmap_GetBuffer(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDFBitmap_GetStride(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDF_FFLDraw(void* p0, void* p1, void* p2, int p3, int p4, int p5, int p6, int p7, int p8);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDF_RenderPageBitmap(void* p0, void* p1, int p2, int p3, int p4, int p5, int p6, int p7);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void FPDFBitmap_FillRect(void* p0, int p1, int p2, int p3, int p4, uint p5);
+    internal static extern unsafe void FPDFBitmap_FillRect(void* p0, int p1, int p2, int p3, int p4, nuint p5);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDFBitmap_Create(int p0, int p1, int p2);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FORM_DoPageAAction(void* p0, void* p1, int p2);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FORM_OnAfterLoadPage(void* p0, void* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDFText_LoadPage(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe double FPDF_GetPageHeight(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe double FPDF_GetPageWidth(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDF_LoadPage(void* p0, int p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDFAvail_Destroy(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDF_CloseDocument(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDFDOC_ExitFormFillEnvironment(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FORM_DoDocumentAAction(void* p0, int p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FORM_DoDocumentOpenAction(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FORM_DoDocumentJSAction(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDF_GetPageCount(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDFAvail_IsPageAvail(void* p0, int p1, _FX_DOWNLOADHINTS* p2);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDFAvail_GetFirstPageNum(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void FPDF_SetFormFieldHighlightAlpha(void* p0, byte p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void FPDF_SetFormFieldHighlightColor(void* p0, int p1, uint p2);
+    internal static extern unsafe void FPDF_SetFormFieldHighlightColor(void* p0, int p1, nuint p2);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDFDOC_InitFormFillEnvironment(void* p0, _FPDF_FORMFILLINFO* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDFAvail_IsFormAvail(void* p0, _FX_DOWNLOADHINTS* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe uint FPDF_GetDocPermissions(void* p0);
+    internal static extern unsafe nuint FPDF_GetDocPermissions(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDFAvail_GetDocument(void* p0, sbyte* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDF_LoadCustomDocument(FPDF_FILEACCESS* p0, sbyte* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDFAvail_IsLinearized(void* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FPDFAvail_IsDocAvail(void* p0, _FX_DOWNLOADHINTS* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* FPDFAvail_Create(_FX_FILEAVAIL* p0, FPDF_FILEACCESS* p1);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void FPDF_DestroyLibrary();
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int FSDK_SetUnSpObjProcessHandler(_UNSUPPORT_INFO* p0);
 
+    [DllImport("pdfium", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void FPDF_InitLibrary();
@@ -274,82 +309,82 @@ internal partial class Module1
     [return:MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool CheckFile(sbyte* p0);
 
-    [DllImport("", EntryPoint="\x3f_Xout_of_range@std@@YAXPBD@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f_Xout_of_range@std@@YAXPBD@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ThrowOutOfRange(sbyte* p0);
 
-    [DllImport("", EntryPoint="\x3f_Ugetptr@?$allocator@D@std@@QAEPADH@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f_Ugetptr@?$allocator@D@std@@QAEPADH@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* GetAllocatorPointer(int p0);
 
-    [DllImport("", EntryPoint="\x3f_Uptr@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAADI@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f_Uptr@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAADI@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* GetStringPointer(int p0);
 
-    [DllImport("", EntryPoint="__CxxUnregisterExceptionObject", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__CxxUnregisterExceptionObject", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [DllImport("", EntryPoint="__CxxQueryExceptionSize", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__CxxQueryExceptionSize", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int __CxxQueryExceptionSize();
 
-    [DllImport("", EntryPoint="__CxxDetectRethrow", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__CxxDetectRethrow", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxDetectRethrow(void* p0);
 
-    [DllImport("", EntryPoint="__CxxRegisterExceptionObject", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__CxxRegisterExceptionObject", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [DllImport("", EntryPoint="__CxxExceptionFilter", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__CxxExceptionFilter", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("", EntryPoint="\x3f$ExceptionSafeFetchAssign@Vexception@std@@@fixup_copyCtr@@YAPAU12@QBU12@00@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f$ExceptionSafeFetchAssign@Vexception@std@@@fixup_copyCtr@@YAPAU12@QBU12@00@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe exception* ExceptionSafeFetchAssign(exception* p0, exception* p1);
 
-    [DllImport("", EntryPoint="_CxxThrowException", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+    [DllImport("libc", EntryPoint="_CxxThrowException", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [DllImport("", EntryPoint="__ExceptionPtrCopy", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__ExceptionPtrCopy", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __ExceptionPtrCopy(void* p0, void* p1);
 
-    [DllImport("", EntryPoint="\x3f??1exception@std@@UAE@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport("libc", EntryPoint="\x3f??1exception@std@@UAE@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void DestroyException(exception* p0);
 
-    [DllImport("", EntryPoint="free", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="free", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void free(void* p0);
 
-    [DllImport("", EntryPoint="memmove", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="memmove", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* memmove(void* p0, void* p1, uint p2);
+    internal static extern unsafe void* memmove(void* p0, void* p1, nuint p2);
 
-    [DllImport("", EntryPoint="_hypot", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="_hypot", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern double _hypot(double p0, double p1);
 
-    [DllImport("", EntryPoint="__iob_func", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__iob_func", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe _iobuf* __iob_func();
@@ -358,7 +393,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* _getFiberPtrId();
 
-    [DllImport("", EntryPoint="_amsg_exit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="_amsg_exit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _amsg_exit(int p0);
@@ -372,17 +407,17 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern void Sleep(uint p0);
 
-    [DllImport("", EntryPoint="_cexit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="_cexit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _cexit();
 
-    [DllImport("", EntryPoint="__FrameUnwindFilter", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="__FrameUnwindFilter", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [DllImport("", EntryPoint="terminate", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport("libc", EntryPoint="terminate", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void terminate();
@@ -602,25 +637,35 @@ internal partial class Module1
         return s;
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void ShutdownLibrary(PDFiumV1* s)
     {
-        FPDF_DestroyLibrary();
+        // The library goes only with its last user (see _libraryUsers), so one engine's shutdown
+        // leaves the documents that others opened working.
+        if (--_libraryUsers == 0)
+            FPDF_DestroyLibrary();
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void CloseDocument(PDFiumV1* s)
     {
-        // The form-fill info block is freed here, before FORM_DoDocumentAAction and
-        // FPDFDOC_ExitFormFillEnvironment are called on the form handle.
-        free(s->m_formfillinfo);
         // This runs document action 16 on the form handle before the form environment is torn
         // down, because afterwards the form handle can no longer run actions.
         FORM_DoDocumentAAction(s->m_pFormHandle, 16);
         FPDFDOC_ExitFormFillEnvironment(s->m_pFormHandle);
+        // The form-fill info block must stay valid until the form environment is torn down, so it
+        // is freed only now.
+        free(s->m_formfillinfo);
         // The document is closed before the availability object it was obtained from is destroyed.
         FPDF_CloseDocument(s->m_pDocument);
         FPDFAvail_Destroy(s->m_pPDFAvail);
+        // The file that ym read into memory is no longer read.
+        free(s->_loader.m_pBuf);
+        // The open document kept the library up (see ym); its hold goes with it.
+        ShutdownLibrary(s);
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     [return:MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool LoadPage(PDFiumV1* s, int pageNumber)
     {
@@ -650,6 +695,7 @@ internal partial class Module1
         return true;
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void RenderPage(PDFiumV1* s)
     {
         void* _BgraBuffer;
@@ -684,6 +730,7 @@ internal partial class Module1
         s->_bufferWrited = 1;
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void WritePage(PDFiumV1* s, bd* name)
     {
         sbyte* _StrideTemp1;
@@ -706,6 +753,7 @@ internal partial class Module1
         yv(s, _StrideTemp2, s->_index, (void*)_StrideTemp4, _Stride, s->_bitmapScaledWidth, s->_bitmapScaledHeight);
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe Bitmap GetPageBitmap(PDFiumV1* s)
     {
         Bitmap _Result;
@@ -727,6 +775,9 @@ internal partial class Module1
             IntPtr _StrideTemp2 = _BitmapData.Scan0;
             System.Runtime.InteropServices.Marshal.Copy(_Data, 0, _StrideTemp2, _StrideTemp3);
             _Result.UnlockBits(_BitmapData);
+            // Bitmaps made under Mono have no resolution; the callers scale by it as by the
+            // screen's 96 dpi.
+            _Result.SetResolution(96f, 96f);
         }
         else
         {
@@ -735,6 +786,7 @@ internal partial class Module1
         return _Result;
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void UnloadPage(PDFiumV1* s)
     {
         // The order here is the reverse of RenderPage: free the bitmap, run the page-close action
@@ -788,6 +840,7 @@ internal partial class Module1
         }
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     [return:MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool GetPageSize(PDFiumV1* s, int page_index, double* width, double* height)
     {

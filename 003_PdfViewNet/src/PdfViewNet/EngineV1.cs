@@ -12,15 +12,15 @@ namespace PdfViewNet
         {
             _engineInitialized = false;
 
-            // Allocates 232 bytes for the native object; if adn throws, flag stays false and
-            // finally deletes the block.
+            // Allocates 232 bytes for the native object; if ConstructPdfium throws, flag stays false
+            // and finally deletes the block.
             PDFiumV1* pdFiumV = (PDFiumV1*)Module1.@new(232u);
             bool flag = false;
             try
             {
                 if (pdFiumV != null)
                 {
-                    this._generalManager = Module1.adn(pdFiumV);
+                    this._generalManager = Module1.ConstructPdfium(pdFiumV);
                     flag = true;
                     // The finally still runs after this return, but flag is already true, so the
                     // block is kept.
@@ -38,11 +38,11 @@ namespace PdfViewNet
 
         private unsafe void ReleaseEngine()
         {
-            // yl runs only after InitEngine and before CloseEngine; the pointer is cleared either
-            // way.
+            // ShutdownLibrary runs only after InitEngine and before CloseEngine; the pointer is
+            // cleared either way.
             if (_engineInitialized)
             {
-                Module1.yl(_generalManager);
+                Module1.ShutdownLibrary(_generalManager);
             }
             this._generalManager = null;
         }
@@ -55,10 +55,10 @@ namespace PdfViewNet
 
         public unsafe void CloseEngine()
         {
-            // Clearing the flag keeps a later Dispose from calling yl again.
+            // Clearing the flag keeps a later Dispose from calling ShutdownLibrary again.
             if (_engineInitialized)
             {
-                Module1.yl(_generalManager);
+                Module1.ShutdownLibrary(_generalManager);
                 _engineInitialized = false;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace PdfViewNet
@@ -13,6 +14,25 @@ namespace PdfViewNet
         private int _lastAccessedPage;
         private bool _initialized;
 
+        /// <summary>
+        /// Opens the file in a native state of its own; a file that can't be read or loaded throws.
+        /// </summary>
+        public unsafe FileManager(string filename)
+        {
+            _fileManager = Module1.ConstructPdfium((PDFiumV1*)Module1.@new(232u));
+            IntPtr name = Marshal.StringToHGlobalAnsi(filename);
+            bd fileName;
+            Module1.ConstructString(&fileName, (sbyte*)name);
+            Marshal.FreeHGlobal(name);
+            _initialized = Module1.ym(_fileManager, &fileName);
+            Module1.DestroyString(&fileName);
+            if (!_initialized)
+            {
+                Module1.CloseDocument(_fileManager);
+                throw new IOException("Cannot open the PDF file " + filename);
+            }
+        }
+
         public unsafe int GetPagesCount()
         {
             return _fileManager->PageCount;
@@ -24,12 +44,12 @@ namespace PdfViewNet
             // When a page is already loaded, this runs the same call that ends RenderPage before
             // moving to another page.
             if (_fileManager->IsLoaded)
-                Module1.ys(_fileManager);
+                Module1.UnloadPage(_fileManager);
 
             if (!_initialized)
                 return false;
 
-            if (Module1.yo(_fileManager, pageNumber))
+            if (Module1.LoadPage(_fileManager, pageNumber))
             {
                 // Only a successful move updates _lastAccessedPage, which RenderPage uses to
                 // reload the page.
@@ -67,12 +87,26 @@ namespace PdfViewNet
                 if (!NavigateToPage(res)) return null;
             }
 
-            // Keep this order: the bitmap is read after yp and before ys.
-            Module1.yp(_fileManager);
-            Bitmap result = Module1.yr(_fileManager);
-            Module1.ys(_fileManager);
+            // Keep this order: the bitmap is read after RenderPage and before UnloadPage.
+            Module1.RenderPage(_fileManager);
+            Bitmap result = Module1.GetPageBitmap(_fileManager);
+            Module1.UnloadPage(_fileManager);
 
             return result;
+        }
+
+        /// <summary>
+        /// The size in points of the page at the 0-based index; false, and the sizes untouched, for no
+        /// such page.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool GetPageSizeByIndex(int index, ref double width, ref double height)
+        {
+            if (!_initialized)
+                return false;
+
+            fixed (double* w = &width, h = &height)
+                return Module1.GetPageSize(_fileManager, index, w, h);
         }
 
         public unsafe int GetPageWidth()
@@ -91,7 +125,7 @@ namespace PdfViewNet
             // nothing.
             if (_initialized)
             {
-                Module1.yn(_fileManager);
+                Module1.CloseDocument(_fileManager);
                 _initialized = false;
             }
         }
@@ -99,7 +133,7 @@ namespace PdfViewNet
         private unsafe void ReleaseFile()
         {
             if (_initialized)
-                Module1.yn(_fileManager);
+                Module1.CloseDocument(_fileManager);
 
             _fileManager = null;
         }

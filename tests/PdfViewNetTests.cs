@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using PdfViewNet;
+using Xunit;
+
+namespace PDFEditor.Tests
+{
+    /// <summary>003 driven the way 001's PDFiumWrapperRef drives it: an engine per file, navigate, DPI, form filling, render.</summary>
+    public class PdfViewNetTests
+    {
+        // Page 1 is Letter and empty; page 2 is 300 x 200 pt with a blue box from (50, 50) to (150, 100).
+        static readonly string TwoPages = WritePdf("two-pages.pdf",
+            "<< /Type /Catalog /Pages 2 0 R >>",
+            "<< /Type /Pages /Kids [3 0 R 4 0 R] /Count 2 >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 200] /Contents 5 0 R >>",
+            Stream("0 0 1 rg 50 50 100 50 re f"));
+
+        // One 200 x 100 pt page whose text field fills (20, 20) to (180, 80) and holds "WWW".
+        static readonly string Form = WritePdf("form.pdf",
+            "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R] /DR << /Font << /Helv 5 0 R >> >> >> >>",
+            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 100] /Annots [4 0 R] >>",
+            "<< /Type /Annot /Subtype /Widget /FT /Tx /T (name) /V (WWW) /Rect [20 20 180 80] /P 3 0 R /F 4 /DA (/Helv 30 Tf 0 g) >>",
+            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
+
+        [Fact]
+        public void GivesThePageCountAndEachPageSizeByIndex()
+        {
+            Open(TwoPages, file =>
+            {
+                Assert.Equal(2, file.GetPagesCount());
+                double w = 0, h = 0;
+                Assert.True(file.GetPageSizeByIndex(0, ref w, ref h));
+                Assert.Equal((612.0, 792.0), (w, h));
+                Assert.True(file.GetPageSizeByIndex(1, ref w, ref h));
+                Assert.Equal((300.0, 200.0), (w, h));
+                Assert.False(file.GetPageSizeByIndex(2, ref w, ref h));
+            });
+        }
+
+        [Fact]
+        public void RendersAPageAtTheResolutionAsked()
+        {
+            Open(TwoPages, file =>
+            {
+                foreach (int dpi in new[] { 100, 200 })
+                {
+                    using (Bitmap page = Render(file, 1, dpi, false))
+                    {
+                        int scale = dpi / 100;
+                        Assert.Equal(new Size(300 * scale, 200 * scale), page.Size);
+                        Assert.Equal((300, 200), (file.GetPageWidth(), file.GetPageHeight()));
+                        Assert.Equal(96f, page.HorizontalResolution);
+                        // The box's middle, (100, 75) pt, is 125 pt from the top.
+                        Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), page.GetPixel(100 * scale, 125 * scale).ToArgb());
+                        Assert.Equal(Color.White.ToArgb(), page.GetPixel(200 * scale, 125 * scale).ToArgb());
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void DrawsFormFieldValuesOnlyWithFillForm()
+        {
+            Open(Form, file =>
+            {
+                Assert.Equal(0, DarkPixelsInField(file, false));
+                Assert.True(DarkPixelsInField(file, true) > 100);
+            });
+        }
+
+        [Fact]
+        public void ClosingAnotherEngineLeavesOpenDocumentsWorking()
+        {
+            Open(TwoPages, file =>
+            {
+                Open(Form, other => { });
+                using (Bitmap page = Render(file, 1, 100, false))
+                    Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), page.GetPixel(100, 125).ToArgb());
+            });
+        }
+
+        [Fact]
+        public void OpeningAMissingFileThrows()
+        {
+            using (var engine = new EngineV1())
+            {
+                engine.InitEngine();
+                Assert.Throws<IOException>(() => engine.OpenFile(Path.Combine(Path.GetTempPath(), "no-such-file.pdf")));
+                engine.CloseEngine();
+            }
+        }
+
+        static int DarkPixelsInField(FileManager file, bool fillForm)
+        {
+            int dark = 0;
+            using (Bitmap page = Render(file, 0, 100, fillForm))
+            {
+                for (int x = 20; x < 180; x++)
+                    for (int y = 20; y < 80; y++)
+                        if (page.GetPixel(x, y).GetBrightness() < 0.5f)
+                            dark++;
+            }
+            return dark;
+        }
+
+        static void Open(string path, Action<FileManager> use)
+        {
+            using (var engine = new EngineV1())
+            {
+                engine.InitEngine();
+                FileManager file = engine.OpenFile(path);
+                use(file);
+                file.CloseFile();
+                engine.CloseEngine();
+            }
+        }
+
+        // As PDFiumWrapperRef.LoadPage, then DrawPage.
+        static Bitmap Render(FileManager file, int page, int dpi, bool fillForm)
+        {
+            Assert.True(file.NavigateToPage(page));
+            file.SetDPI(dpi);
+            file.SetFillForm(fillForm);
+            using (Bitmap image = file.RenderPage())
+                return (Bitmap)image.Clone();
+        }
+
+        static string Stream(string content)
+        {
+            return "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream";
+        }
+
+        // Writes objects 1, 2, ... with their cross-reference table; object 1 is the catalog.
+        static string WritePdf(string name, params string[] objects)
+        {
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            foreach (int offset in offsets)
+                pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            string path = Path.Combine(Path.GetTempPath(), "pdfviewnet-" + name);
+            File.WriteAllText(path, pdf.ToString(), Encoding.ASCII);
+            return path;
+        }
+    }
+}
