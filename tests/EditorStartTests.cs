@@ -89,8 +89,8 @@ namespace PDFEditor.Tests
             }
             finally
             {
-                if (Program.Form != before)
-                    Program.Form.Invoke((Action)Program.Form.Close);
+                if (Program.Form != before && ui.IsAlive)
+                    Program.Form.BeginInvoke((Action)Program.Form.Close);
                 Assert.True(ui.Join(30000), "The editor did not close.");
             }
             Assert.Null(failure);
