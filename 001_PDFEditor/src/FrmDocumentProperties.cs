@@ -21,7 +21,7 @@ namespace PDFEditor
             for (int i = 0; i < rows.GetLength(0); i++)
             {
                 Controls.Add(new Label { Name = "lblLabel" + i, Text = rows[i, 0], Location = new Point(13, 13 + 25 * i), AutoSize = true });
-                Controls.Add(new Label { Name = "lblValue" + i, Text = rows[i, 1], Location = new Point(90, 13 + 25 * i), Size = new Size(280, 13), AutoEllipsis = true });
+                Controls.Add(new Label { Name = "lblValue" + i, Text = rows[i, 1], Location = new Point(90, 13 + 25 * i), AutoSize = true });
             }
             Button btnOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(295, 140) };
             Controls.Add(btnOK);
