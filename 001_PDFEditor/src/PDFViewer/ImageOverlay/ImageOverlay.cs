@@ -348,7 +348,12 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             {
                 // Copies the source DPI so DrawImage does not rescale the image by a resolution
                 // mismatch.
-                bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                // libgdiplus gives the bitmaps it makes no resolution (0), which SetResolution
+                // refuses; those are left at theirs.
+                if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                {
+                    bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                }
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
                     graphics.CompositingQuality = CompositingQuality.HighQuality;
@@ -459,7 +464,12 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                 throw new ArgumentNullException("image");
             using (Bitmap bmp = new Bitmap(image.Width, image.Height))
             {
-                bmp.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                // libgdiplus gives the bitmaps it makes no resolution (0), which SetResolution
+                // refuses; those are left at theirs.
+                if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                {
+                    bmp.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                }
                 using (Graphics g = Graphics.FromImage(bmp))
                 {
                     // Translating, rotating and then translating back makes the rotation pivot on

@@ -601,7 +601,12 @@ namespace PDFEditor.PDFViewer.TextOverlay
             using (Bitmap img = new Bitmap(width, height))
             {
                 // Copies the source DPI so the result keeps the same physical size.
-                img.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                // libgdiplus gives the bitmaps it makes no resolution (0), which SetResolution
+                // refuses; those are left at theirs.
+                if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                {
+                    img.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                }
 
                 using (Graphics gr = Graphics.FromImage(img))
                 {
@@ -722,7 +727,12 @@ namespace PDFEditor.PDFViewer.TextOverlay
             }
             using (Bitmap output = new Bitmap(image.Width, image.Height))
             {
-                output.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                // libgdiplus gives the bitmaps it makes no resolution (0), which SetResolution
+                // refuses; those are left at theirs.
+                if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                {
+                    output.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                }
 
                 using (Graphics graphics = Graphics.FromImage(output))
                 {
