@@ -16,4 +16,5 @@ fi
 
 dotnet build PDFEditor.sln
 runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-xvfb-run -a mono "$runner" tests/bin/PDFEditor.Tests.dll -parallel none "$@"
+# The editor keeps its settings and error log under $HOME: each run starts from none.
+HOME="$(mktemp -d)" xvfb-run -a mono "$runner" tests/bin/PDFEditor.Tests.dll -parallel none "$@"

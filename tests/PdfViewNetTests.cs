@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Text;
 using PdfViewNet;
 using Xunit;
 
@@ -12,15 +10,15 @@ namespace PDFEditor.Tests
     public class PdfViewNetTests
     {
         // Page 1 is Letter and empty; page 2 is 300 x 200 pt with a blue box from (50, 50) to (150, 100).
-        static readonly string TwoPages = WritePdf("two-pages.pdf",
+        static readonly string TwoPages = TestPdf.Write("pdfviewnet-two-pages.pdf",
             "<< /Type /Catalog /Pages 2 0 R >>",
             "<< /Type /Pages /Kids [3 0 R 4 0 R] /Count 2 >>",
             "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] >>",
             "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 200] /Contents 5 0 R >>",
-            Stream("0 0 1 rg 50 50 100 50 re f"));
+            TestPdf.Stream("0 0 1 rg 50 50 100 50 re f"));
 
         // One 200 x 100 pt page whose text field fills (20, 20) to (180, 80) and holds "WWW".
-        static readonly string Form = WritePdf("form.pdf",
+        static readonly string Form = TestPdf.Write("pdfviewnet-form.pdf",
             "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R] /DR << /Font << /Helv 5 0 R >> >> >> >>",
             "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
             "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 100] /Annots [4 0 R] >>",
@@ -128,31 +126,6 @@ namespace PDFEditor.Tests
             file.SetFillForm(fillForm);
             using (Bitmap image = file.RenderPage())
                 return (Bitmap)image.Clone();
-        }
-
-        static string Stream(string content)
-        {
-            return "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream";
-        }
-
-        // Writes objects 1, 2, ... with their cross-reference table; object 1 is the catalog.
-        static string WritePdf(string name, params string[] objects)
-        {
-            var pdf = new StringBuilder("%PDF-1.4\n");
-            var offsets = new List<int>();
-            for (int i = 0; i < objects.Length; i++)
-            {
-                offsets.Add(pdf.Length);
-                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
-            }
-            int xref = pdf.Length;
-            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
-            foreach (int offset in offsets)
-                pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-            string path = Path.Combine(Path.GetTempPath(), "pdfviewnet-" + name);
-            File.WriteAllText(path, pdf.ToString(), Encoding.ASCII);
-            return path;
         }
     }
 }
