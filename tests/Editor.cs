@@ -12,11 +12,12 @@ namespace PDFEditor.Tests
     static class Editor
     {
         /// <summary>
-        /// Runs Program.Main on its own UI thread, asks <paramref name="ready"/> on that thread until
-        /// it holds (its asserts fail the test), then closes the window. The set-as-default prompt
-        /// that a first start shows is answered No.
+        /// Runs Program.Main on its own UI thread and polls each step on that thread until it holds
+        /// (a step's asserts fail the test), one after the other, then closes the window, answering
+        /// No to a prompt to save. The set-as-default prompt that a first start shows is answered No.
+        /// A step that opens a modal dialog must do it through <see cref="Later"/>.
         /// </summary>
-        public static void Run(string[] args, Func<Form, bool> ready)
+        public static void Run(string[] args, params Func<Form, bool>[] steps)
         {
             Form before = Program.Form;
             Exception failure = null;
@@ -29,35 +30,93 @@ namespace PDFEditor.Tests
             ui.Start();
             try
             {
-                DateTime deadline = DateTime.Now.AddSeconds(60);
-                while (true)
+                for (int i = 0; i < steps.Length; i++)
                 {
-                    Assert.Null(failure);
-                    Form window = Program.Form;
-                    Func<bool> poll = () =>
+                    DateTime deadline = DateTime.Now.AddSeconds(60);
+                    while (true)
                     {
-                        foreach (FrmSetAsDefault prompt in Application.OpenForms.OfType<FrmSetAsDefault>().ToList())
-                            prompt.DialogResult = DialogResult.No;
-                        return ready(window);
-                    };
-                    if (window != null && window != before && window.Visible && (bool)window.Invoke(poll))
-                        break;
-                    Assert.True(DateTime.Now < deadline, "The editor did not reach the expected state.");
-                    Thread.Sleep(200);
+                        Assert.Null(failure);
+                        Form window = Program.Form;
+                        Func<bool> poll = () =>
+                        {
+                            foreach (FrmSetAsDefault prompt in Application.OpenForms.OfType<FrmSetAsDefault>().ToList())
+                                prompt.DialogResult = DialogResult.No;
+                            return steps[i](window);
+                        };
+                        if (window != null && window != before && window.Visible && (bool)window.Invoke(poll))
+                            break;
+                        Assert.True(DateTime.Now < deadline, "The editor did not reach the state of step " + (i + 1) + ".");
+                        Thread.Sleep(200);
+                    }
                 }
             }
             finally
             {
-                if (Program.Form != before && ui.IsAlive)
-                    Program.Form.BeginInvoke((Action)Program.Form.Close);
-                Assert.True(ui.Join(30000), "The editor did not close.");
+                Form window = Program.Form;
+                if (window != before && ui.IsAlive)
+                {
+                    window.BeginInvoke((Action)window.Close);
+                    for (int i = 0; i < 150 && !ui.Join(200); i++)
+                    {
+                        try { window.BeginInvoke((Action)(() => AnswerMessageBox("No"))); }
+                        catch (InvalidOperationException) { }
+                    }
+                }
+                Assert.False(ui.IsAlive, "The editor did not close.");
             }
             Assert.Null(failure);
         }
 
+        /// <summary>Runs the action after the step that calls it returns, so that a modal dialog it opens does not hold the step.</summary>
+        public static bool Later(Action action)
+        {
+            Program.Form.BeginInvoke(action);
+            return true;
+        }
+
+        /// <summary>Clicks the button of an open message box, as a user would; false while none is open.</summary>
+        public static bool AnswerMessageBox(string button)
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                foreach (Button choice in box.Controls.OfType<Button>())
+                    if (choice.Text.Replace("&", "") == button)
+                    {
+                        choice.PerformClick();
+                        return true;
+                    }
+            return false;
+        }
+
+        /// <summary>Types the path into an open file dialog and clicks Open or Save, as a user would; false while none is open.</summary>
+        public static bool AnswerFileDialog(string path)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToList())
+            {
+                object dialog = Private(form, "owner");
+                if (dialog is FileDialog)
+                {
+                    ((ComboBox)Private(dialog, "fileNameComboBox")).Text = path;
+                    ((Button)Private(dialog, "openSaveButton")).PerformClick();
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static T Field<T>(Form window, string name)
         {
-            return (T)window.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+            return (T)Private(window, name);
+        }
+
+        static object Private(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
         }
 
         public static int DarkPixels(Control control)
