@@ -236,7 +236,7 @@ namespace PDFEditor.MainWindowControl
                 rbButtonZoomOut.Enabled = true;
                 
                 selZoom.Text = string.Format("{0:P0}", _pdfView.ZoomLevel);
-                sliderZoom.Value = (int)(((_pdfView.ZoomLevel * 100.0) > sliderZoom.Maximum) ? sliderZoom.Maximum : (_pdfView.ZoomLevel * 100.0));
+                sliderZoom.Value = (int)Math.Max(sliderZoom.Minimum, Math.Min(sliderZoom.Maximum, _pdfView.ZoomLevel * 100.0));
             }
         }
 
