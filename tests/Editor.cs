@@ -134,5 +134,11 @@ namespace PDFEditor.Tests
                 return dark;
             }
         }
+
+        /// <summary>Raises a control's protected On... method, as the toolkit does for a user's key, click, scroll or drop.</summary>
+        public static void Raise(Control control, string method, EventArgs e)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+        }
     }
 }

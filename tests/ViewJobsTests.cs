@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using PDFEditor.PDFViewer.MainView;
+using Xunit;
+
+namespace PDFEditor.Tests
+{
+    /// <summary>Opening by drop, tabs, view modes, zoom, page navigation and the left panel.</summary>
+    public class ViewJobsTests
+    {
+        /// <summary>Pages one and three are black all over, two and four white.</summary>
+        static string FourPages()
+        {
+            return TestPdf.Write(Path.GetRandomFileName() + " four pages.pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R 5 0 R 6 0 R 7 0 R] /Count 4 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Contents 4 0 R >>",
+                TestPdf.Stream("0 g 0 0 300 400 re f"),
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Contents 4 0 R >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>");
+        }
+
+        static string OnePage(string mediaBox)
+        {
+            return TestPdf.Write(Path.GetRandomFileName() + " one page.pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [" + mediaBox + "] >>");
+        }
+
+        static IPdfViewContainer View(Form window)
+        {
+            return (IPdfViewContainer)Editor.Field<TabControl>(window, "tabControlPages").SelectedTab.Controls["scrollablePdfView"];
+        }
+
+        static string PageBox(Form window)
+        {
+            return Editor.Field<TextBox>(window, "txtPageNumber").Text;
+        }
+
+        /// <summary>The share of the view's area drawn dark, from 0 to 1.</summary>
+        static double Dark(Form window)
+        {
+            Control view = View(window).AsControl;
+            return Editor.DarkPixels(view) / (double)(view.Width * view.Height);
+        }
+
+        static void Run(string[] files, string[] args, params Func<Form, bool>[] steps)
+        {
+            try
+            {
+                Editor.Run(args, steps);
+            }
+            finally
+            {
+                foreach (string file in files)
+                    File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void FilesDroppedOnTheWindowOpenInATabEachOrBringTheirTabForward()
+        {
+            string[] files = { FourPages(), OnePage("0 0 300 400") };
+            Run(files, new[] { files[0] }, window =>
+            {
+                TabControl tabs = Editor.Field<TabControl>(window, "tabControlPages");
+                if (tabs.TabCount != 1)
+                    return false;
+                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+                Editor.Raise(window, "OnDragEnter", drop);
+                Assert.Equal(DragDropEffects.Copy, drop.Effect);
+                Editor.Raise(window, "OnDragDrop", drop);
+                Assert.Equal(2, tabs.TabCount);
+                Assert.Equal(Path.GetFileName(files[1]), tabs.SelectedTab.Text.Trim());
+                Assert.Equal("1 of 1", PageBox(window));
+                return true;
+            });
+        }
+
+        [Fact]
+        public void SelectingATabBringsBackItsPageThumbnailsAndView()
+        {
+            string[] files = { FourPages(), OnePage("0 0 300 400") };
+            ThumbnalisViewer thumbnails = null;
+            TabControl tabs = null;
+            Run(files, files,
+                window =>
+                {
+                    thumbnails = Editor.Field<ThumbnalisViewer>(window, "thumbnalisViewer");
+                    tabs = Editor.Field<TabControl>(window, "tabControlPages");
+                    if (tabs.TabCount != 2)
+                        return false;
+                    tabs.SelectedIndex = 0;
+                    Editor.Field<Button>(window, "btnNextPage").PerformClick();
+                    Editor.Field<Button>(window, "btnNextPage").PerformClick();
+                    Assert.Equal("3 of 4", PageBox(window));
+                    tabs.SelectedIndex = 1;
+                    Assert.Equal("1 of 1", PageBox(window));
+                    Assert.Equal(files[1], thumbnails.GetState().Reader.FileName);
+                    return true;
+                },
+                // The second file's page is white, the first file's third page black.
+                window => Dark(window) < 0.05,
+                window =>
+                {
+                    tabs.SelectedIndex = 0;
+                    Assert.Equal("3 of 4", PageBox(window));
+                    Assert.Equal(files[0], thumbnails.GetState().Reader.FileName);
+                    Assert.Equal(2, thumbnails.SelectItem);
+                    return true;
+                },
+                window => Dark(window) > 0.2);
+        }
+
+        [Fact]
+        public void EachViewModeButtonSetsItsModeMarksItAndFitsThePagesToTheWidth()
+        {
+            List<Func<Form, bool>> steps = new List<Func<Form, bool>> { window => PageBox(window) == "1 of 4" };
+            // Ribbon and status-bar buttons in turn; a twin mode shows the black first page beside
+            // the white second, a single mode the first page alone at the width of the view.
+            foreach (var mode in new[] {
+                Tuple.Create("rbShowOnly2Pages", EDisplayMode.TwinSet), Tuple.Create("btnShow1Column", EDisplayMode.SingleFlow),
+                Tuple.Create("rbShow2Columns", EDisplayMode.TwinFlow), Tuple.Create("btnShowOnly1Page", EDisplayMode.SingleSet) })
+            {
+                string name = mode.Item1.Substring(mode.Item1.IndexOf("Show"));
+                bool twin = mode.Item2 == EDisplayMode.TwinSet || mode.Item2 == EDisplayMode.TwinFlow;
+                steps.Add(window =>
+                {
+                    if (mode.Item1.StartsWith("rb"))
+                        Editor.Field<RibbonButton>(window, mode.Item1).PerformClick();
+                    else
+                        Editor.Field<Button>(window, mode.Item1).PerformClick();
+                    Assert.Equal(mode.Item2, View(window).DisplayMode);
+                    Assert.True(Editor.Field<RibbonButton>(window, "rb" + name).Checked, name);
+                    Assert.Equal(FlatStyle.Standard, Editor.Field<Button>(window, "btn" + name).FlatStyle);
+                    Assert.Equal(string.Format("{0:P0}", View(window).ZoomLevel), Editor.Field<ComboBox>(window, "selZoom").Text);
+                    return true;
+                });
+                steps.Add(window => twin ? Dark(window) > 0.25 && Dark(window) < 0.6 : Dark(window) > 0.7);
+            }
+            string[] file = { FourPages() };
+            Run(file, file, steps.ToArray());
+        }
+
+        [Fact]
+        public void TheSliderPlusMinusRibbonButtonsAndZoomBoxZoomTheView()
+        {
+            TrackBar slider = null;
+            ComboBox box = null;
+            Action<double> zoomed = zoom =>
+            {
+                Assert.Equal(zoom, View(Program.Form).ZoomLevel, 3);
+                Assert.Equal((int)(zoom * 100), slider.Value);
+                Assert.Equal(string.Format("{0:P0}", zoom), box.Text);
+            };
+            string[] file = { FourPages() };
+            Run(file, file,
+                window =>
+                {
+                    slider = Editor.Field<TrackBar>(window, "sliderZoom");
+                    box = Editor.Field<ComboBox>(window, "selZoom");
+                    if (PageBox(window) != "1 of 4")
+                        return false;
+                    slider.Value = 200;
+                    Editor.Raise(slider, "OnScroll", EventArgs.Empty);
+                    zoomed(2.0);
+                    Editor.Field<Button>(window, "btnZoomOut").PerformClick();
+                    zoomed(1.75);
+                    Editor.Field<RibbonButton>(window, "rbButtonZoomIn").PerformClick();
+                    zoomed(2.0);
+                    box.SelectedItem = "50 %";
+                    zoomed(0.5);
+                    box.Focus();
+                    box.Text = "300";
+                    Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    zoomed(3.0);
+                    return true;
+                },
+                // At 300 % the black first page covers the whole view.
+                window => Dark(window) > 0.9);
+        }
+
+        [Fact]
+        public void AViewModeThatFitsAPageWiderThanTheSmallestZoomLeavesTheSliderAtItsMinimum()
+        {
+            string[] file = { OnePage("0 0 6000 400") };
+            Run(file, file, window =>
+            {
+                if (PageBox(window) != "1 of 1")
+                    return false;
+                Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                Assert.True(View(window).ZoomLevel < 0.25);
+                Assert.Equal(25, Editor.Field<TrackBar>(window, "sliderZoom").Value);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void PreviousNextThePageBoxAndAThumbnailClickShowThatPage()
+        {
+            string[] file = { FourPages() };
+            Run(file, file,
+                window =>
+                {
+                    if (PageBox(window) != "1 of 4")
+                        return false;
+                    // The thumbnails are as high as the strip is wide, so the second one is
+                    // under y = 250.
+                    ThumbnalisViewer thumbnails = Editor.Field<ThumbnalisViewer>(window, "thumbnalisViewer");
+                    Editor.Raise(thumbnails, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 60, 250, 0));
+                    Assert.Equal("2 of 4", PageBox(window));
+                    Assert.Equal(1, View(window).GetHighlighedPage());
+                    return true;
+                },
+                window => Dark(window) < 0.05,
+                window =>
+                {
+                    TextBox box = Editor.Field<TextBox>(window, "txtPageNumber");
+                    box.Focus();
+                    box.Text = "4";
+                    Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    Assert.Equal("4 of 4", PageBox(window));
+                    Editor.Field<Button>(window, "btnPrevPage").PerformClick();
+                    Assert.Equal("3 of 4", PageBox(window));
+                    Assert.Equal(2, Editor.Field<ThumbnalisViewer>(window, "thumbnalisViewer").SelectItem);
+                    return true;
+                },
+                window => Dark(window) > 0.2,
+                window =>
+                {
+                    Editor.Field<Button>(window, "btnNextPage").PerformClick();
+                    Assert.Equal("4 of 4", PageBox(window));
+                    Assert.Equal(3, View(window).GetHighlighedPage());
+                    return true;
+                });
+        }
+
+        [Fact]
+        public void ClosingTheLeftPanelGivesItsWidthToTheDocumentAndOpeningItTakesItBack()
+        {
+            int width = 0;
+            string[] file = { FourPages() };
+            Run(file, file,
+                window =>
+                {
+                    if (PageBox(window) != "1 of 4")
+                        return false;
+                    width = View(window).AsControl.Width;
+                    Editor.Field<Button>(window, "btnClosePanel").PerformClick();
+                    Assert.False(Editor.Field<Panel>(window, "pnlLeft").Visible);
+                    Assert.True(Editor.Field<Button>(window, "btnOpenPanel").Visible);
+                    return true;
+                },
+                window => View(window).AsControl.Width == width + 180,
+                window =>
+                {
+                    Editor.Field<Button>(window, "btnOpenPanel").PerformClick();
+                    Assert.True(Editor.Field<Panel>(window, "pnlLeft").Visible);
+                    Assert.False(Editor.Field<Button>(window, "btnOpenPanel").Visible);
+                    return true;
+                },
+                window => View(window).AsControl.Width == width);
+        }
+    }
+}
