@@ -39,8 +39,7 @@ namespace PDFEditor.Tests
                         Form window = Program.Form;
                         Func<bool> poll = () =>
                         {
-                            foreach (FrmSetAsDefault prompt in Application.OpenForms.OfType<FrmSetAsDefault>().ToList())
-                                prompt.DialogResult = DialogResult.No;
+                            AnswerStartPrompt();
                             return steps[i](window);
                         };
                         if (window != null && window != before && window.Visible && (bool)window.Invoke(poll))
@@ -58,13 +57,19 @@ namespace PDFEditor.Tests
                     window.BeginInvoke((Action)window.Close);
                     for (int i = 0; i < 150 && !ui.Join(200); i++)
                     {
-                        try { window.BeginInvoke((Action)(() => AnswerMessageBox("No"))); }
+                        try { window.BeginInvoke((Action)(() => { AnswerStartPrompt(); AnswerMessageBox("No"); })); }
                         catch (InvalidOperationException) { }
                     }
                 }
                 Assert.False(ui.IsAlive, "The editor did not close.");
             }
             Assert.Null(failure);
+        }
+
+        static void AnswerStartPrompt()
+        {
+            foreach (FrmSetAsDefault prompt in Application.OpenForms.OfType<FrmSetAsDefault>().ToList())
+                prompt.DialogResult = DialogResult.No;
         }
 
         /// <summary>Runs the action after the step that calls it returns, so that a modal dialog it opens does not hold the step.</summary>
