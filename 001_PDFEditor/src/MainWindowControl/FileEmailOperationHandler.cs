@@ -65,7 +65,7 @@ namespace PDFEditor.MainWindowControl
       Process ext = new Process();
       ext.StartInfo = new ProcessStartInfo
       {
-        FileName = "PDFMailer.exe",
+        FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PDFMailer.exe"),
         Arguments = "\"" + fileName + "\"",
         UseShellExecute = false,
         RedirectStandardOutput = true,
