@@ -1,0 +1,213 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
+using Xunit;
+
+namespace PDFEditor.Tests
+{
+    /// <summary>The file jobs beside open and save: e-mail, properties, the two conversions and the About box.</summary>
+    public class FileJobsTests
+    {
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        /// <summary>A one-page PDF, 300 x 400 points, with "Quarterly report" on it, in a folder of its own.</summary>
+        static string ReportPdf()
+        {
+            Directory.CreateDirectory(Dir);
+            return TestPdf.Write(Path.Combine(Dir, "report.pdf"),
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                TestPdf.Stream("BT /F1 14 Tf 40 340 Td (Quarterly report) Tj ET"),
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
+        }
+
+        /// <summary>
+        /// Clicks the button once the document given at start is open (files open only when the start,
+        /// with its set-as-default prompt, is over). The click comes from a timer tick, as a mouse click
+        /// comes from an input event: under Mono a modal dialog shown inside a BeginInvoke callback
+        /// never ends its loop.
+        /// </summary>
+        static Func<Form, bool> ClickWhenOpen(string button)
+        {
+            return window => Tabs(window).TabCount == 1 && Editor.Later(() =>
+            {
+                Timer timer = new Timer { Interval = 1 };
+                timer.Tick += (sender, e) =>
+                {
+                    timer.Dispose();
+                    Editor.Field<RibbonButton>(window, button).PerformClick();
+                };
+                timer.Start();
+            });
+        }
+
+        static TabControl Tabs(Form window)
+        {
+            return Editor.Field<TabControl>(window, "tabControlPages");
+        }
+
+        static void Run(string pdf, params Func<Form, bool>[] steps)
+        {
+            try
+            {
+                Editor.Run(new[] { pdf }, steps);
+            }
+            finally
+            {
+                Directory.Delete(Dir, true);
+            }
+        }
+
+        /// <summary>
+        /// True once every dialog's own message loop has ended, so that the window is not closed from
+        /// inside one.
+        /// </summary>
+        static bool Idle(Form window)
+        {
+            return new StackTrace().GetFrames().Count(frame => frame.GetMethod().Name == "RunLoop") == 1;
+        }
+
+        static T Open<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().SingleOrDefault();
+        }
+
+        /// <summary>Runs the steps, then expects the mail client stand-in to have been handed the file mailed.</summary>
+        static void RunMailing(string pdf, string mailed, params Func<Form, bool>[] steps)
+        {
+            string outbox = Path.Combine(Dir, "outbox.txt");
+            Environment.SetEnvironmentVariable("MAPI32_OUTBOX", outbox);
+            try
+            {
+                Run(pdf, steps.Concat(new Func<Form, bool>[] { window =>
+                {
+                    if (!File.Exists(outbox))
+                        return false;
+                    Assert.Equal(new[] { "flags=9\tpath=" + mailed + "\tname=" + Path.GetFileName(mailed) }, File.ReadAllLines(outbox));
+                    return true;
+                } }).ToArray());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MAPI32_OUTBOX", null);
+            }
+        }
+
+        [Fact]
+        public void EmailStartsTheMailerWithTheOpenDocumentAttached()
+        {
+            string pdf = ReportPdf();
+            RunMailing(pdf, pdf, ClickWhenOpen("btnTopEmail"));
+        }
+
+        [Fact]
+        public void EmailOfAnEditedDocumentAsksToSaveItFirstAndMailsTheSavedFile()
+        {
+            string saved = Path.Combine(Dir, "report signed.pdf");
+            RunMailing(ReportPdf(), saved, ClickWhenOpen("btnTextOverlay"), ClickWhenOpen("btnEmail"),
+                window => Editor.AnswerMessageBox("OK"),
+                window => Editor.AnswerFileDialog(saved));
+        }
+
+        [Fact]
+        public void PropertiesShowNameSizePagesPageSizeAndAuthor()
+        {
+            string pdf = ReportPdf();
+            using (PdfSharp.Pdf.PdfDocument document = PdfSharp.Pdf.IO.PdfReader.Open(pdf))
+            {
+                document.Info.Author = "Ann Lee";
+                document.Save(pdf);
+            }
+            Run(pdf, ClickWhenOpen("rbButtonDocProps"), window =>
+            {
+                Form dialog = Open<FrmDocumentProperties>();
+                if (dialog == null)
+                    return false;
+                string[] values = Enumerable.Range(0, 5).Select(i => dialog.Controls["lblValue" + i].Text).ToArray();
+                Assert.Equal(new[] { "report.pdf", new FileInfo(pdf).Length.ToString("n0") + " bytes", "1", "300 x 400", "Ann Lee" }, values);
+                dialog.Close();
+                return true;
+            }, Idle);
+        }
+
+        [Fact]
+        public void PdfToWordWritesTheTextIntoADocx()
+        {
+            string docx = Path.Combine(Dir, "report.docx");
+            Run(ReportPdf(), ClickWhenOpen("btnPdfToWord"),
+                window => Editor.AnswerFileDialog(docx),
+                window => Editor.AnswerMessageBox("OK"),
+                Idle,
+                window =>
+                {
+                    using (WordprocessingDocument word = WordprocessingDocument.Open(docx, false))
+                        Assert.Equal("Quarterly report", word.MainDocumentPart.Document.Body.InnerText);
+                    return true;
+                });
+        }
+
+        [Fact]
+        public void PdfToWordRefusesTheOldDocFormatWithAMessage()
+        {
+            string doc = Path.Combine(Dir, "report.doc");
+            Run(ReportPdf(), ClickWhenOpen("btnPdfToWord"),
+                window => Editor.AnswerFileDialog(doc),
+                window =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().SingleOrDefault(form => form.GetType().Name == "MessageBoxForm");
+                    if (box == null)
+                        return false;
+                    Assert.Equal("Error", box.Text);
+                    Assert.Equal("There was an error converting!" + Environment.NewLine + "The Word 97-2003 format (.doc) cannot be written; save as .docx instead.", Editor.Field<string>(box, "msgbox_text"));
+                    Assert.Empty(Directory.GetFiles(Dir, "report.doc*"));
+                    return Editor.AnswerMessageBox("OK");
+                },
+                Idle);
+        }
+
+        [Fact]
+        public void WordToPdfOpensTheResultInANewTab()
+        {
+            string report = ReportPdf();
+            string docx = Path.Combine(Dir, "minutes.docx");
+            string pdf = Path.Combine(Dir, "minutes.pdf");
+            using (WordprocessingDocument word = WordprocessingDocument.Create(docx, WordprocessingDocumentType.Document))
+                word.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("Minutes of the meeting")))));
+            Run(report, ClickWhenOpen("btnWordToPdf"),
+                window => Editor.AnswerFileDialog(docx),
+                window => Application.OpenForms.Cast<Form>().Any(form => form.Text == "Select destination") && Editor.AnswerFileDialog(pdf),
+                window => Editor.AnswerMessageBox("OK"),
+                window =>
+                {
+                    if (Tabs(window).TabCount != 2)
+                        return false;
+                    Assert.Equal(pdf, Tabs(window).SelectedTab.Name);
+                    using (UglyToad.PdfPig.PdfDocument document = UglyToad.PdfPig.PdfDocument.Open(pdf))
+                        Assert.Equal("Minutes of the meeting", document.GetPage(1).Text);
+                    return true;
+                });
+        }
+
+        [Fact]
+        public void AboutShowsProductVersionAndCopyright()
+        {
+            Run(ReportPdf(), ClickWhenOpen("btnAbout"), window =>
+            {
+                FrmAboutUI about = Open<FrmAboutUI>();
+                if (about == null)
+                    return false;
+                Assert.Equal("Contoso PDF Editor", Editor.Field<Label>(about, "lblProductName").Text);
+                Assert.Equal("1.0", Editor.Field<Label>(about, "lblProductVersion").Text);
+                Assert.Equal("Copyright © 2014", Editor.Field<Label>(about, "lblCopyright").Text);
+                about.Close();
+                return true;
+            }, Idle);
+        }
+    }
+}
