@@ -145,5 +145,40 @@ namespace PDFEditor.Tests
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
         }
+
+        /// <summary>
+        /// Runs the action from a timer tick after the step returns, as a user's click comes from an input
+        /// event: under Mono a modal dialog shown inside a BeginInvoke callback never ends its loop.
+        /// </summary>
+        public static bool OnTick(Action action)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 1 };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Dispose();
+                action();
+            };
+            timer.Start();
+            return true;
+        }
+
+        /// <summary>Picks the printer and the pages in an open print dialog and clicks OK, as a user would; false while none is open.</summary>
+        public static bool AnswerPrintDialog(string printer, int from, int to)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToList())
+            {
+                object dialog = Private(form, "owner");
+                if (dialog is PrintDialog)
+                {
+                    ((ComboBox)Private(dialog, "printer_combo")).SelectedItem = printer;
+                    ((RadioButton)Private(dialog, "radio_pages")).Checked = true;
+                    ((TextBox)Private(dialog, "txtFrom")).Text = from.ToString();
+                    ((TextBox)Private(dialog, "txtTo")).Text = to.ToString();
+                    ((Button)Private(dialog, "accept_button")).PerformClick();
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 }

@@ -106,7 +106,7 @@ namespace PDFEditor.Tests
             return dark;
         }
 
-        static void Open(string path, Action<FileManager> use)
+        internal static void Open(string path, Action<FileManager> use)
         {
             using (var engine = new EngineV1())
             {
@@ -119,7 +119,7 @@ namespace PDFEditor.Tests
         }
 
         // As PDFiumWrapperRef.LoadPage, then DrawPage.
-        static Bitmap Render(FileManager file, int page, int dpi, bool fillForm)
+        internal static Bitmap Render(FileManager file, int page, int dpi, bool fillForm)
         {
             Assert.True(file.NavigateToPage(page));
             file.SetDPI(dpi);

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing.Printing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using PDFEditor.PDFViewer;
 using PDFEditor.PDFViewer.IO;
@@ -97,6 +98,17 @@ namespace PDFEditor.MainWindowControl
                 _printPreviewDialog.Width = 600;
                 _printPreviewDialog.Height = 600;
                 _printPreviewDialog.StartPosition = FormStartPosition.CenterScreen;
+                // Mono's preview only logs a click on its Print button (tagged 0), so the document is
+                // printed here then, on the printer's own controller.
+                foreach (ToolBar toolBar in _printPreviewDialog.Controls.OfType<ToolBar>())
+                    toolBar.ButtonClick += (sender, e) =>
+                    {
+                        if (0.Equals(e.Button.Tag))
+                        {
+                            _printDocument.PrintController = new StandardPrintController();
+                            _printDocument.Print();
+                        }
+                    };
 
                 _printDocument.DocumentName = Path.GetFileName(container.GetImageReader().FileName);
                 _printDocument.BeginPrint += new PrintEventHandler(PrintDocument_BeginPrint);
@@ -258,15 +270,18 @@ namespace PDFEditor.MainWindowControl
                 {
                     float scaleFactor;
 
-                    // The clip bounds are in hundredths of an inch, and this converts them to
-                    // image pixels. For example, 800 units is 8 inches, which is 2400 px at 300
-                    // dpi.
-                    int pageImageWidth = (int)((e.Graphics.VisibleClipBounds.Width / 100) * img.HorizontalResolution);
-                    int pageImageHeigth = (int)((e.Graphics.VisibleClipBounds.Height / 100) * img.VerticalResolution);
-                    float scaleFactorWidth = ((float)pageImageWidth * 1 / img.Width);
-                    float scaleFactorHeigth = ((float)pageImageHeigth * 1 / img.Height);
-                    // The smaller factor keeps the aspect ratio and fits both sides. An 8.5 inch
-                    // page image at 300 dpi is 2550 px wide, so the factor is 2400/2550 ≈ 0.94.
+                    // The clip bounds are in hundredths of an inch, and the factors turn image
+                    // pixels into them. For example, 800 units over a 2550 px wide page image is
+                    // about 0.31. Mono gives the printer's Graphics no clip, so there the whole
+                    // page counts.
+                    System.Drawing.RectangleF area = e.Graphics.VisibleClipBounds;
+                    if (area.IsEmpty)
+                    {
+                        area = e.PageBounds;
+                    }
+                    float scaleFactorWidth = area.Width / img.Width;
+                    float scaleFactorHeigth = area.Height / img.Height;
+                    // The smaller factor keeps the aspect ratio and fits both sides.
                     if (scaleFactorHeigth > scaleFactorWidth)
                     {
                         scaleFactor = scaleFactorWidth;
@@ -276,8 +291,7 @@ namespace PDFEditor.MainWindowControl
                         scaleFactor = scaleFactorHeigth;
                     }
 
-                    e.Graphics.ScaleTransform(scaleFactor, scaleFactor);
-                    e.Graphics.DrawImage(img, 0, 0);
+                    e.Graphics.DrawImage(img, 0, 0, img.Width * scaleFactor, img.Height * scaleFactor);
                     img.Dispose();
 
                     _indexOfPagePrinting++;
