@@ -68,6 +68,8 @@ namespace PDFEditor.Tests
 
         static void AnswerStartPrompt()
         {
+            if (StartPromptLeftToTest)
+                return;
             foreach (FrmSetAsDefault prompt in Application.OpenForms.OfType<FrmSetAsDefault>().ToList())
                 prompt.DialogResult = DialogResult.No;
         }
@@ -161,6 +163,9 @@ namespace PDFEditor.Tests
             timer.Start();
             return true;
         }
+
+        /// <summary>Set while a test answers the set-as-default prompt itself.</summary>
+        public static bool StartPromptLeftToTest;
 
         /// <summary>Picks the printer and the pages in an open print dialog and clicks OK, as a user would; false while none is open.</summary>
         public static bool AnswerPrintDialog(string printer, int from, int to)

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
+using PDFEditor.Properties;
 using Xunit;
 
 namespace PDFEditor.Tests
@@ -79,6 +81,51 @@ namespace PDFEditor.Tests
                 File.Delete(pdf);
                 if (printed != null)
                     File.Delete(printed);
+            }
+        }
+
+        [Fact]
+        public void TheStartAsksOnceToBeTheDefaultPdfApplicationAndYesRegistersIt()
+        {
+            string pdf = TestPdf.Write(Path.GetRandomFileName() + ".pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>");
+            // The file opens once the start, with its prompt, is over.
+            Func<Form, bool> openedWithNoPromptOrWarningLeft = window =>
+            {
+                if (Editor.Field<TabControl>(window, "tabControlPages").TabCount != 1)
+                    return false;
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form is FrmSetAsDefault || form.GetType().Name == "MessageBoxForm");
+                return true;
+            };
+            Settings.Default.CheckDefault = true;
+            Settings.Default.Save();
+            Editor.StartPromptLeftToTest = true;
+            try
+            {
+                Editor.Run(new[] { pdf }, window =>
+                {
+                    Form prompt = Application.OpenForms.OfType<FrmSetAsDefault>().SingleOrDefault();
+                    if (prompt == null)
+                        return false;
+                    Assert.StartsWith("Contoso PDF Editor  is not currently your pdf reader.", prompt.Controls["lblText"].Text);
+                    Assert.False(((CheckBox)prompt.Controls["chkSkipCheckAtStartup"]).Checked);
+                    ((Button)prompt.Controls["btnYes"]).PerformClick();
+                    return true;
+                }, openedWithNoPromptOrWarningLeft);
+                using (RegistryKey classes = Registry.CurrentUser.OpenSubKey(@"Software\Classes"))
+                {
+                    string progId = (string)classes.OpenSubKey(".pdf").GetValue("");
+                    Assert.Equal("\"" + typeof(FrmSetAsDefault).Assembly.Location + "\" \"%1\"", classes.OpenSubKey(progId + @"\shell\open\command").GetValue(""));
+                }
+                // The next start does not ask again.
+                Editor.Run(new[] { pdf }, openedWithNoPromptOrWarningLeft);
+            }
+            finally
+            {
+                Editor.StartPromptLeftToTest = false;
+                File.Delete(pdf);
             }
         }
     }

@@ -96,8 +96,10 @@ namespace PDFEditor.FileTypeAssoc
 
         private static bool IsCommandSetOk()
         {
-            RegistryKey classesRoot = Registry.ClassesRoot;
-            RegistryKey progKey = classesRoot.OpenSubKey(PROGID, false);
+            // The per-user classes, where SetDefaultApplication writes: Windows shows them in
+            // HKEY_CLASSES_ROOT as well, Mono's registry does not.
+            RegistryKey classesRoot = Registry.CurrentUser;
+            RegistryKey progKey = classesRoot.OpenSubKey(@"Software\Classes\" + PROGID, false);
             if (progKey == null)
             {
                 return false;
@@ -143,10 +145,10 @@ namespace PDFEditor.FileTypeAssoc
 
         private static bool IsIconSetOk()
         {
-            RegistryKey classesRoot = Registry.ClassesRoot;
+            RegistryKey classesRoot = Registry.CurrentUser;
             // The ProgID key is not checked for null here; IsAssociated calls IsCommandSetOk
             // first, and that method returns false when the key is absent.
-            RegistryKey progKey = classesRoot.OpenSubKey(PROGID, false);
+            RegistryKey progKey = classesRoot.OpenSubKey(@"Software\Classes\" + PROGID, false);
             progKey = progKey.OpenSubKey("DefaultIcon", false);
             if (progKey == null)
             {
@@ -630,8 +632,8 @@ namespace PDFEditor.FileTypeAssoc
         }
 
         /// <summary>
-        /// Opens the key for writing, or creates it with a full-control rule for the current user,
-        /// then sets a string value. The empty entry name sets the key's default value.
+        /// Opens the key for writing, or creates it, then sets a string value. The empty entry name
+        /// sets the key's default value.
         /// </summary>
         public static bool SetRegValue(RegistryKey hKey, string strRegPath, string strRegEntry, string strRegValue)
         {
@@ -639,11 +641,9 @@ namespace PDFEditor.FileTypeAssoc
             RegKey = hKey.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl); ;
             if (RegKey == null)
             {
-                string account = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
-                System.Security.AccessControl.RegistrySecurity rs = new System.Security.AccessControl.RegistrySecurity();
-                System.Security.AccessControl.RegistryAccessRule rule = new System.Security.AccessControl.RegistryAccessRule(account, System.Security.AccessControl.RegistryRights.FullControl, System.Security.AccessControl.AccessControlType.Allow);
-                rs.AddAccessRule(rule);
-                RegKey = hKey.CreateSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.None, rs);
+                // The key inherits the user's full control from HKEY_CURRENT_USER; Mono cannot map
+                // an account name for an explicit rule.
+                RegKey = hKey.CreateSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
 
                 if (RegKey == null)
                 {
