@@ -618,7 +618,9 @@ namespace PDFEditor.PDFViewer.MainView
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            Focus();
+            // As in PdfViewSet: an editor the click opened keeps the focus.
+            if (_fieldControl == null)
+                Focus();
         }
 
         protected override void OnMouseEnter(EventArgs e)

@@ -97,8 +97,11 @@ namespace PDFEditor.PDFViewer.MainView
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            // Hands focus back to the parent after a click on the view.
-            this.Parent.Focus();
+            // Hands focus back to the parent after a click on the view, unless the click opened an
+            // editor: Windows raises no Click then, the button being released over the editor, Mono
+            // does.
+            if (_fieldControl == null)
+                this.Parent.Focus();
         }
 
         protected override void Dispose(bool disposing)
