@@ -35,10 +35,10 @@ namespace PDFEditor.PDFViewer.FormFields
 
         protected override Widget ReadFieldWidget(O2S.Components.PDF4NET.Forms.PDFField field, O2S.Components.PDF4NET.Forms.PDFFieldWidget fieldWidget)
         {
-            // Hidden and NoPrint widgets yield no widget at all, so they are never drawn or
+            // Hidden and NoView widgets yield no widget at all, so they are never drawn or
             // edited.
             if (fieldWidget.VisibilityStatus == O2S.Components.PDF4NET.Forms.PDFFieldWidgetVisibilityStatus.Hidden ||
-                fieldWidget.VisibilityStatus == O2S.Components.PDF4NET.Forms.PDFFieldWidgetVisibilityStatus.NoPrint)
+                fieldWidget.VisibilityStatus == O2S.Components.PDF4NET.Forms.PDFFieldWidgetVisibilityStatus.NoView)
             {
                 return null;
             }
