@@ -20,7 +20,7 @@ namespace PDFEditor.MainWindowControl
 
     /// <summary>
     /// Always asks for a target name, even for a file that already has one; returns false when the
-    /// tab has no viewer or the dialog is cancelled.
+    /// tab has no viewer, the dialog is cancelled or the file could not be written.
     /// </summary>
     public bool SaveFile(TabPage tab)
     {
@@ -42,7 +42,10 @@ namespace PDFEditor.MainWindowControl
 
       // After writing, fill mode is switched off, undo history is cleared and pages and fields are
       // re-read from the saved file.
-      pdfView.GetImageReader().SaveToFile(saveFileDialog.FileName);
+      if (!pdfView.GetImageReader().SaveToFile(saveFileDialog.FileName))
+      {
+        return false;
+      }
       pdfView.FillMode = false;
       pdfView.ClearUndoRedoState();
       pdfView.ForceReReadPageAndFields();

@@ -320,15 +320,16 @@ namespace PDFEditor.PDFViewer.IO
         }
 
         /// <summary>
-        /// PageCount is read from the file as loaded, before the readers switch over. The switch to
-        /// fileName happens whatever the save returns.
+        /// PageCount is read from the file as loaded, before the readers switch over. They switch
+        /// to fileName only once it is written.
         /// </summary>
         public bool SaveToFile(
             string fileName)
         {
 
             bool result = FormsViewerInstance.SaveToFile(fileName, PageCount, _extraFieldsManager);
-            UpdateReadersAfterSave(fileName);
+            if (result)
+                UpdateReadersAfterSave(fileName);
 
             return result;
         }
