@@ -685,6 +685,8 @@ namespace PDFEditor.MainWindowControl
             IPdfViewContainer pdfView = this._pdfView;
             if (pdfView == null)
             {
+                btnFillForm.Enabled = false;
+                btnFillForm.Checked = false;
                 btnInsertImage.Enabled = false;
                 btnDeleteSignature.Enabled = false;
                 btnInsertWatermark.Enabled = false;
