@@ -43,7 +43,7 @@ namespace PDFEditor.Tests
                                 prompt.DialogResult = DialogResult.No;
                             return steps[i](window);
                         };
-                        if (window != null && window != before && window.Visible && (bool)window.Invoke(poll))
+                        if (window != null && window != before && window.IsHandleCreated && window.Visible && (bool)window.Invoke(poll))
                             break;
                         Assert.True(DateTime.Now < deadline, "The editor did not reach the state of step " + (i + 1) + ".");
                         Thread.Sleep(200);
@@ -108,7 +108,7 @@ namespace PDFEditor.Tests
             return (T)Private(window, name);
         }
 
-        static object Private(object owner, string name)
+        public static object Private(object owner, string name)
         {
             for (Type type = owner.GetType(); type != null; type = type.BaseType)
             {
