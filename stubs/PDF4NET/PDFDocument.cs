@@ -63,7 +63,8 @@ namespace O2S.Components.PDF4NET
 
         /// <summary>
         /// Writes the document with its field values and what was drawn on the pages; the file is written only once the
-        /// whole document is ready, so it may be the file the document was read from. PDFsharp saves a document once.
+        /// whole document is ready, so it may be the file the document was read from. PDFsharp saves a document once:
+        /// the file is opened first, so that one that cannot be written leaves the document to be saved elsewhere.
         /// </summary>
         public void Save(string fileName)
         {
@@ -71,10 +72,12 @@ namespace O2S.Components.PDF4NET
                 page.CloseCanvas();
             if (_appearancesChanged && AcroForm != null)
                 AcroForm.Elements.SetBoolean("/NeedAppearances", true);
+            using (var file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write))
             using (var memory = new MemoryStream())
             {
                 _document.Save(memory, false);
-                File.WriteAllBytes(fileName, memory.ToArray());
+                file.SetLength(0);
+                memory.WriteTo(file);
             }
         }
 
