@@ -90,14 +90,19 @@ namespace PDFEditor.Tests
         }
 
         /// <summary>
-        /// Once the document is open, turns on Fill Form, clicks each field and fills it: Bob, checked,
-        /// Blue, L, Pear; then clicks beside the fields, which closes the last editor.
+        /// Once the document is open, turns on Fill Form; once the page shows that, clicks each field
+        /// and fills it: Bob, checked, Blue, L, Pear; then clicks beside the fields, which closes the
+        /// last editor.
         /// </summary>
         static bool FillEveryField(Form window)
         {
-            if (!Editor.Field<RibbonItem>(window, "btnFillForm").Enabled)
+            RibbonItem fill = Editor.Field<RibbonItem>(window, "btnFillForm");
+            if (!fill.Checked)
+            {
+                if (fill.Enabled)
+                    Click(window, "btnFillForm");
                 return false;
-            Click(window, "btnFillForm");
+            }
             ClickPage(window, 100, 30);
             TextBox text = Editing<TextBox>(window);
             Assert.True(text.Focused);
@@ -115,6 +120,15 @@ namespace PDFEditor.Tests
             ClickPage(window, 290, 390);
             Assert.Empty(View(window).Controls);
             return true;
+        }
+
+        /// <summary>
+        /// Whether the step runs in the window's own message loop, not in a dialog's: the calls that
+        /// showed dialogs have returned.
+        /// </summary>
+        static bool DialogsReturned()
+        {
+            return !Environment.StackTrace.Contains(".ShowDialog");
         }
 
         static string SavedName(string saved)
@@ -201,8 +215,11 @@ namespace PDFEditor.Tests
                     window => Editor.AnswerMessageBox("Cancel"),
                     window =>
                     {
+                        if (!DialogsReturned())
+                            return false;
                         // The tab's close button: centred from top to bottom, as far from the right as from the top.
                         TabControl tabs = Editor.Field<TabControl>(window, "tabControlPages");
+                        Assert.Equal(1, tabs.TabCount);
                         Rectangle tab = tabs.GetTabRect(0);
                         return Editor.Later(() => Press(tabs, tab.Right - 1 - tab.Height / 2, tab.Top + tab.Height / 2));
                     },
@@ -234,7 +251,7 @@ namespace PDFEditor.Tests
                 Editor.Run(new[] { pdf },
                     window => FillEveryField(window) && Editor.Later(() => Click(window, "btnSaveAs")),
                     window => Editor.AnswerFileDialog("/proc/form.pdf"),
-                    window => !Application.OpenForms.Cast<Form>().Any(form => form.GetType().Name == "DialogForm") && Editor.Later(() => Click(window, "btnSaveAs")),
+                    window => DialogsReturned() && Editor.Later(() => Click(window, "btnSaveAs")),
                     window => Editor.AnswerFileDialog(saved),
                     window => File.Exists(saved));
                 Assert.Equal("Bob", SavedName(saved));
