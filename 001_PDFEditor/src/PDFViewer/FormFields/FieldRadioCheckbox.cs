@@ -23,6 +23,10 @@ namespace PDFEditor.PDFViewer.FormFields
 
         public override void SetCurrentState(object state)
         {
+            // As in FieldRadiobox: the open editor takes the state first, its handler setting Value
+            // and clearing the other widgets.
+            if (_realUserControl != null)
+                _radiobox.Checked = Widgets.IndexOf(_realUserControl) == (int)state;
             Value = state;
             // Checks exactly the widget at index state and clears all the others. state must be a
             // boxed int or the cast throws.

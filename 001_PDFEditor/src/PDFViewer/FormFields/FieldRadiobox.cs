@@ -35,6 +35,10 @@ namespace PDFEditor.PDFViewer.FormFields
         /// </summary>
         public override void SetCurrentState(object state)
         {
+            // The open editor takes the state first, as it is read back when it closes; its
+            // CheckedChanged handler sets Value, so Value is set after.
+            if (_realUserControl != null)
+                _radiobox.Checked = Widgets.IndexOf(_realUserControl) == (int)state;
             Value = state;
             for (int i = 0; i < Widgets.Count; i++)
             {
