@@ -199,6 +199,12 @@ namespace PDFEditor.Tests
                     Assert.Equal("Bob", Editing<TextBox>(window).Text);
                     ClickPage(window, 100, 220);
                     Assert.Equal("L", Editing<ComboBox>(window).Text);
+                    // Redo first drops a choice still open in an editor, here the radio button Red.
+                    Click(window, "btnUndo");
+                    ClickPage(window, 40, 160);
+                    Click(window, "btnRedo");
+                    ClickPage(window, 100, 300);
+                    Assert.Equal(1, Editing<ListBox>(window).SelectedIndex);
                     return true;
                 });
             });
