@@ -134,5 +134,25 @@ namespace PDFEditor.Tests
                 return dark;
             }
         }
+
+        /// <summary>
+        /// Types keys (SendKeys syntax) into the window's focused control through Mono's keyboard
+        /// driver, one key after the other as a user's keys arrive. SendKeys itself sends to the
+        /// active window, and Xvfb without a window manager has none.
+        /// </summary>
+        public static void Type(Form window, string keys)
+        {
+            BindingFlags hidden = BindingFlags.Static | BindingFlags.NonPublic;
+            MethodInfo parse = typeof(SendKeys).GetMethod("Parse", hidden);
+            System.Collections.Queue queue = (System.Collections.Queue)typeof(SendKeys).GetField("keys", hidden).GetValue(null);
+            MethodInfo send = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("SendInput", hidden);
+            foreach (System.Text.RegularExpressions.Match key in System.Text.RegularExpressions.Regex.Matches(keys, @"[+^%]*(\{[^}]+\}|.)"))
+            {
+                parse.Invoke(null, new object[] { key.Value });
+                send.Invoke(null, new object[] { window.Handle, queue });
+                queue.Clear();
+                Application.DoEvents();
+            }
+        }
     }
 }
