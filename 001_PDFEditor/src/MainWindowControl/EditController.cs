@@ -416,7 +416,7 @@ namespace PDFEditor.MainWindowControl
 
             OpenFileDialog selectImage = new OpenFileDialog();
             selectImage.Filter = FILE_DIALOG_OPENIMAGE_FILTER;
-            selectImage.Title = string.Format(FILE_DIALOG_IMAGE_WATERMARK_TITLE, "DL PDF Editor");
+            selectImage.Title = string.Format(FILE_DIALOG_IMAGE_WATERMARK_TITLE, MainWindow.APPLICATION_NAME);
             selectImage.Multiselect = false;
 
             DialogResult result = selectImage.ShowDialog(mainWindow);
@@ -476,7 +476,7 @@ namespace PDFEditor.MainWindowControl
 
             OpenFileDialog selectImage = new OpenFileDialog();
             selectImage.Filter = FILE_DIALOG_OPENIMAGE_FILTER;
-            selectImage.Title = string.Format(FILE_DIALOG_IMAGE_SIGNATURE_TITLE, "DL PDF Editor");
+            selectImage.Title = string.Format(FILE_DIALOG_IMAGE_SIGNATURE_TITLE, MainWindow.APPLICATION_NAME);
             selectImage.Multiselect = false;
 
             DialogResult result = selectImage.ShowDialog(mainWindow);
