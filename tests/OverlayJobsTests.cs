@@ -294,8 +294,9 @@ namespace PDFEditor.Tests
         }
 
         /// <summary>
-        /// A text overlay refits itself inside Application.DoEvents. A close that Mono handles in
-        /// there loses its quit message and the editor never ends, so the test ends outside it.
+        /// A text overlay pumps messages (Application.DoEvents) each time it refits. The harness's
+        /// close, when Mono handles it in there, loses its quit message and the editor never ends,
+        /// so the last step waits until none runs.
         /// </summary>
         static bool OverlayRefitting()
         {
