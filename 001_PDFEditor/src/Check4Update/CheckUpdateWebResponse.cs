@@ -22,5 +22,14 @@ namespace PDFEditor.Check4Update
         }
         private int _reminderDays = 3;
 
+        /// <summary>
+        /// The serializer runs no field initialisers, so a reply without reminder_days gets the 3 here.
+        /// </summary>
+        [OnDeserializing]
+        private void SetDefaults(StreamingContext context)
+        {
+            _reminderDays = 3;
+        }
+
     }
 }

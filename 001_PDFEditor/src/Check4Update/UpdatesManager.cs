@@ -41,7 +41,9 @@ namespace PDFEditor.Check4Update
                 var response = WebUpdatesChecker.Check(currentInstalledVersion, !manual, 
                     installDateUnixTS, firstInstallDateUnixTS,parameterKT);
 
-                if (!IsServerVersionNewer(currentInstalledVersion, response.LastVersion))
+                // Against the installed version in full (1.0.0.0): the server may name a release
+                // with more parts than the two sent to it, and 1.0.0 is no newer than 1.0.
+                if (!IsServerVersionNewer(typeof(UpdatesManager).Assembly.GetName().Version.ToString(), response.LastVersion))
                 {
                     model.LastCheckForUpdates = now;
                     model.UpdateFound = false;

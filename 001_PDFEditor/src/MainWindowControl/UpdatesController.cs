@@ -72,7 +72,9 @@ namespace PDFEditor.MainWindowControl
             string downloadProgress = string.Empty;
             downloadProgress = string.Format("Update downloaded {0}% ...", e.ProgressPercentage);
             lblDownloadProgress.Text = downloadProgress;
-            Application.DoEvents();
+            // Update only paints the label: a DoEvents here would run the completion inside it, and
+            // Mono's DoEvents drops the quit message that its Application.Exit posts.
+            lblDownloadProgress.Update();
         }
 
         void _fileDownloader_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
