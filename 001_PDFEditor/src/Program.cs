@@ -12,15 +12,41 @@ namespace PDFEditor
         public static MainWindow Form { get; private set; }
 
         /// <summary>
-        /// Arguments starting with "/u:" (such as /u:manual-check) are commands, the others files to
-        /// open. Both are queued in TimerStarter, which hands them to the window once it is shown.
+        /// A launch with files or a command hands them to the editor already running, if any, and
+        /// ends; otherwise it opens the window and takes those of later launches.
         /// </summary>
         [STAThread]
         public static void Main(string[] args)
         {
+            if (args.Length > 0 && SingleInstance.TransferParameters(args) == EParametersTransferStatus.Transferred)
+                return;
+
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
+            QueueArguments(args);
+
+            Form = new MainWindow();
+            SingleInstance instance = new SingleInstance();
+            instance.ArgumentsReceived += (sender, e) =>
+            {
+                QueueArguments(e.Args);
+                TimerStarter.Enable();
+            };
+            instance.Listen();
+            // Also when the window is gone but the process is not (Mono loses Application.Exit
+            // inside a DoEvents loop), later launches must not be handed to it.
+            Form.Disposed += (sender, e) => instance.Dispose();
+            Form.Shown += (sender, e) => TimerStarter.Enable();
+            Application.Run(Form);
+        }
+
+        /// <summary>
+        /// Arguments starting with "/u:" (such as /u:manual-check) are commands, the others files to
+        /// open. Both are queued in TimerStarter, which hands them to the window once it is shown.
+        /// </summary>
+        private static void QueueArguments(string[] args)
+        {
             foreach (string arg in args)
             {
                 if (arg.StartsWith("/u:", StringComparison.OrdinalIgnoreCase))
@@ -28,10 +54,6 @@ namespace PDFEditor
                 else
                     TimerStarter.AddFileToOpen(arg);
             }
-
-            Form = new MainWindow();
-            Form.Shown += (sender, e) => TimerStarter.Enable();
-            Application.Run(Form);
         }
     }
 }
