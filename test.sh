@@ -16,5 +16,9 @@ fi
 
 dotnet build PDFEditor.sln
 runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-# The editor keeps its settings and error log under $HOME: each run starts from none.
-HOME="$(mktemp -d)" xvfb-run -a mono "$runner" tests/bin/PDFEditor.Tests.dll -parallel none "$@"
+# The editor keeps its settings and error log under $HOME: each run starts from none, with a temp
+# folder of its own too, where the editor's hand-over pipe lies, so that the editors of two runs
+# never hand files to each other. Its update check goes through http_proxy to a closed local port,
+# so that no test calls out.
+home="$(mktemp -d)"
+HOME="$home" TMPDIR="$home" http_proxy=http://127.0.0.1:9 xvfb-run -a mono "$runner" tests/bin/PDFEditor.Tests.dll -parallel none "$@"

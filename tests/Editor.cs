@@ -32,6 +32,11 @@ namespace PDFEditor.Tests
             {
                 for (int i = 0; i < steps.Length; i++)
                 {
+                    if (steps[i] == Quits)
+                    {
+                        Assert.True(ui.Join(60000), "The editor did not quit.");
+                        break;
+                    }
                     DateTime deadline = DateTime.Now.AddSeconds(60);
                     while (true)
                     {
@@ -144,6 +149,21 @@ namespace PDFEditor.Tests
         public static void Raise(Control control, string method, EventArgs e)
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>The last step of a run in which the editor quits by itself: it holds once Program.Main has returned.</summary>
+        public static readonly Func<Form, bool> Quits = window => false;
+
+        /// <summary>
+        /// Mono's WindowsFormsSynchronizationContext posts through one control made on the first UI
+        /// thread of the process, so in a later run an async completion (such as a download's) would
+        /// go to a thread that has ended. Called on the UI thread, it makes that control there anew.
+        /// </summary>
+        public static void PostToThisThread()
+        {
+            Control control = new Control();
+            control.CreateControl();
+            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, control);
         }
     }
 }

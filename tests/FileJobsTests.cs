@@ -33,7 +33,7 @@ namespace PDFEditor.Tests
         /// comes from an input event: under Mono a modal dialog shown inside a BeginInvoke callback
         /// never ends its loop.
         /// </summary>
-        static Func<Form, bool> ClickWhenOpen(string button)
+        internal static Func<Form, bool> ClickWhenOpen(string button)
         {
             return window => Tabs(window).TabCount == 1 && Editor.Later(() =>
             {

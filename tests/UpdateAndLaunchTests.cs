@@ -1,0 +1,183 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.CSharp;
+using PDFEditor.Check4Update;
+using Xunit;
+
+namespace PDFEditor.Tests
+{
+    /// <summary>The check for updates with its download and launch, and a second launch handing its file to the running editor.</summary>
+    public class UpdateAndLaunchTests
+    {
+        const string NewVersion = "{\"last_version\":\"9.1\",\"download_url\":\"http://updates.example/dl/setup.exe\",\"release_notes\":\"Faster pages\",\"reminder_days\":3}";
+
+        static string OnePagePdf()
+        {
+            return TestPdf.Write(Path.GetRandomFileName() + ".pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>");
+        }
+
+        /// <summary>
+        /// The update server, on this machine: the editor reaches it as its web proxy, so the check
+        /// keeps its own address. It answers the check with the reply and any other address with the
+        /// download.
+        /// </summary>
+        sealed class UpdateServer : IDisposable
+        {
+            readonly HttpListener _listener = new HttpListener();
+            readonly IWebProxy _proxy = WebRequest.DefaultWebProxy;
+            public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+
+            public UpdateServer(string reply, byte[] download = null)
+            {
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                int port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                _listener.Prefixes.Add("http://*:" + port + "/");
+                _listener.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            HttpListenerContext context = _listener.GetContext();
+                            Requests.Enqueue(context.Request.RawUrl);
+                            byte[] body = context.Request.Url.AbsolutePath == "/app/update.html" ? Encoding.UTF8.GetBytes(reply) : download;
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                            context.Response.Close();
+                        }
+                    }
+                    catch (Exception) { } // closed
+                }) { IsBackground = true }.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
+            }
+
+            public void Dispose()
+            {
+                WebRequest.DefaultWebProxy = _proxy;
+                _listener.Close();
+            }
+        }
+
+        [Fact]
+        public void CheckForUpdatesDownloadsTheNewVersionRunsItAndQuits()
+        {
+            string pdf = OnePagePdf();
+            string installed = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string setup = installed + ".exe";
+            // The new version's installer notes that it ran.
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = setup },
+                "class Setup { static void Main() { System.IO.File.WriteAllText(@\"" + installed + "\", \"9.1\"); } }");
+            Assert.Empty(compiled.Errors);
+            Func<Form, bool> click = FileJobsTests.ClickWhenOpen("btnCheckForUpdates");
+            UpdateServer server = null;
+            try
+            {
+                Editor.Run(new[] { pdf },
+                    window =>
+                    {
+                        if (!click(window))
+                            return false;
+                        Editor.PostToThisThread();
+                        // Up only now, before the click comes: the check at start went unanswered.
+                        server = new UpdateServer(NewVersion, File.ReadAllBytes(setup));
+                        return true;
+                    },
+                    window =>
+                    {
+                        FrmNewVersionFound2 dialog = Application.OpenForms.OfType<FrmNewVersionFound2>().SingleOrDefault();
+                        if (dialog == null)
+                            return false;
+                        Assert.Equal("Faster pages", Editor.Field<TextBox>(dialog, "txtNotes").Text);
+                        Editor.Field<Button>(dialog, "btnOk").PerformClick();
+                        return true;
+                    },
+                    Editor.Quits);
+                Assert.StartsWith("http://updates.example/app/update.html?ver=1.0&check=manual&", server.Requests.First());
+                Assert.Equal("http://updates.example/dl/setup.exe", server.Requests.Last());
+                for (int i = 0; i < 100 && !File.Exists(installed); i++)
+                    Thread.Sleep(100);
+                Assert.Equal("9.1", File.ReadAllText(installed));
+            }
+            finally
+            {
+                if (server != null)
+                    server.Dispose();
+                File.Delete(pdf);
+                File.Delete(setup);
+                File.Delete(installed);
+            }
+        }
+
+        /// <summary>
+        /// The editor is 1.0 (1.0.0.0): a server that names that release with more parts offers
+        /// nothing, and an offer without reminder days is postponed for 3 days.
+        /// </summary>
+        [Theory]
+        [InlineData("{\"last_version\":\"1.0.0\"}", true, 0)]
+        [InlineData("{\"last_version\":\"9.1\",\"download_url\":\"http://updates.example/dl/setup.exe\"}", false, 3)]
+        public void ACheckOffersOnlyANewerReleaseWithThreeReminderDaysUnlessTheServerSaysOtherwise(string reply, bool upToDate, int reminderDaysOffered)
+        {
+            int offered = 0;
+            using (new UpdateServer(reply))
+            {
+                Assert.Equal(upToDate, new UpdatesManager().CheckForUpdates((string url, string version, string notes, int days, out int reminderDays) =>
+                {
+                    offered = reminderDays = days;
+                    return false;
+                }, true));
+            }
+            Assert.Equal(reminderDaysOffered, offered);
+        }
+
+        [Fact]
+        public void ASecondLaunchWithAFileHandsItToTheRunningEditorAndEnds()
+        {
+            string pdf = OnePagePdf();
+            Process second = null;
+            try
+            {
+                Editor.Run(new string[0],
+                    window =>
+                    {
+                        // As a user types it in a shell in the file's folder.
+                        second = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin.Dir, "PDFEditor.exe") + "\" " + Path.GetFileName(pdf))
+                        {
+                            UseShellExecute = false,
+                            WorkingDirectory = Path.GetDirectoryName(pdf),
+                        });
+                        return true;
+                    },
+                    window =>
+                    {
+                        TabControl tabs = Editor.Field<TabControl>(window, "tabControlPages");
+                        if (tabs.TabCount != 1 || !second.HasExited)
+                            return false;
+                        Assert.Equal(pdf, tabs.SelectedTab.Name);
+                        Assert.Equal(0, second.ExitCode);
+                        return true;
+                    });
+            }
+            finally
+            {
+                if (second != null && !second.HasExited)
+                    second.Kill();
+                File.Delete(pdf);
+            }
+        }
+    }
+}
