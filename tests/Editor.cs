@@ -59,6 +59,8 @@ namespace PDFEditor.Tests
                 Form window = Program.Form;
                 if (window != before && ui.IsAlive)
                 {
+                    for (int i = 0; i < 50 && !(window.IsHandleCreated && (bool)window.Invoke((Func<bool>)Idle)); i++)
+                        Thread.Sleep(200);
                     window.BeginInvoke((Action)window.Close);
                     for (int i = 0; i < 150 && !ui.Join(200); i++)
                     {
@@ -79,11 +81,31 @@ namespace PDFEditor.Tests
                 prompt.DialogResult = DialogResult.No;
         }
 
-        /// <summary>Runs the action after the step that calls it returns, so that a modal dialog it opens does not hold the step.</summary>
+        /// <summary>
+        /// Runs the action from a timer tick after the step that calls it returns, as a user's click
+        /// comes from an input event, so that a modal dialog it opens does not hold the step: under
+        /// Mono a modal dialog shown inside a BeginInvoke callback never ends its loop.
+        /// </summary>
         public static bool Later(Action action)
         {
-            Program.Form.BeginInvoke(action);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 1 };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Dispose();
+                action();
+            };
+            timer.Start();
             return true;
+        }
+
+        /// <summary>
+        /// Whether the UI thread runs in the window's own message loop, with no dialog's loop and no
+        /// DoEvents under it: under Mono a close handled in there loses its quit message.
+        /// </summary>
+        public static bool Idle()
+        {
+            string stack = Environment.StackTrace;
+            return !stack.Contains(".ShowDialog") && !stack.Contains("Application.DoEvents");
         }
 
         /// <summary>Clicks the button of an open message box, as a user would; false while none is open.</summary>
@@ -151,22 +173,6 @@ namespace PDFEditor.Tests
         public static void Raise(Control control, string method, EventArgs e)
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
-        }
-
-        /// <summary>
-        /// Runs the action from a timer tick after the step returns, as a user's click comes from an input
-        /// event: under Mono a modal dialog shown inside a BeginInvoke callback never ends its loop.
-        /// </summary>
-        public static bool OnTick(Action action)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 1 };
-            timer.Tick += (sender, e) =>
-            {
-                timer.Dispose();
-                action();
-            };
-            timer.Start();
-            return true;
         }
 
         /// <summary>Set while a test answers the set-as-default prompt itself.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -29,22 +28,11 @@ namespace PDFEditor.Tests
 
         /// <summary>
         /// Clicks the button once the document given at start is open (files open only when the start,
-        /// with its set-as-default prompt, is over). The click comes from a timer tick, as a mouse click
-        /// comes from an input event: under Mono a modal dialog shown inside a BeginInvoke callback
-        /// never ends its loop.
+        /// with its set-as-default prompt, is over).
         /// </summary>
         internal static Func<Form, bool> ClickWhenOpen(string button)
         {
-            return window => Tabs(window).TabCount == 1 && Editor.Later(() =>
-            {
-                Timer timer = new Timer { Interval = 1 };
-                timer.Tick += (sender, e) =>
-                {
-                    timer.Dispose();
-                    Editor.Field<RibbonButton>(window, button).PerformClick();
-                };
-                timer.Start();
-            });
+            return window => Tabs(window).TabCount == 1 && Editor.Later(() => Editor.Field<RibbonButton>(window, button).PerformClick());
         }
 
         static TabControl Tabs(Form window)
@@ -62,15 +50,6 @@ namespace PDFEditor.Tests
             {
                 Directory.Delete(Dir, true);
             }
-        }
-
-        /// <summary>
-        /// True once every dialog's own message loop has ended, so that the window is not closed from
-        /// inside one.
-        /// </summary>
-        static bool Idle(Form window)
-        {
-            return new StackTrace().GetFrames().Count(frame => frame.GetMethod().Name == "RunLoop") == 1;
         }
 
         static T Open<T>() where T : Form
@@ -133,7 +112,7 @@ namespace PDFEditor.Tests
                 Assert.Equal(new[] { "report.pdf", new FileInfo(pdf).Length.ToString("n0") + " bytes", "1", "300 x 400", "Ann Lee" }, values);
                 dialog.Close();
                 return true;
-            }, Idle);
+            });
         }
 
         [Fact]
@@ -143,7 +122,7 @@ namespace PDFEditor.Tests
             Run(ReportPdf(), ClickWhenOpen("btnPdfToWord"),
                 window => Editor.AnswerFileDialog(docx),
                 window => Editor.AnswerMessageBox("OK"),
-                Idle,
+                window => Editor.Idle(),
                 window =>
                 {
                     using (WordprocessingDocument word = WordprocessingDocument.Open(docx, false))
@@ -167,8 +146,7 @@ namespace PDFEditor.Tests
                     Assert.Equal("There was an error converting!" + Environment.NewLine + "The Word 97-2003 format (.doc) cannot be written; save as .docx instead.", Editor.Field<string>(box, "msgbox_text"));
                     Assert.Empty(Directory.GetFiles(Dir, "report.doc*"));
                     return Editor.AnswerMessageBox("OK");
-                },
-                Idle);
+                });
         }
 
         [Fact]
@@ -207,7 +185,7 @@ namespace PDFEditor.Tests
                 Assert.Equal("Copyright © 2014", Editor.Field<Label>(about, "lblCopyright").Text);
                 about.Close();
                 return true;
-            }, Idle);
+            });
         }
     }
 }

@@ -122,15 +122,6 @@ namespace PDFEditor.Tests
             return true;
         }
 
-        /// <summary>
-        /// Whether the step runs in the window's own message loop, not in a dialog's: the calls that
-        /// showed dialogs have returned.
-        /// </summary>
-        static bool DialogsReturned()
-        {
-            return !Environment.StackTrace.Contains(".ShowDialog");
-        }
-
         static string SavedName(string saved)
         {
             using (PdfDocument document = PdfReader.Open(saved, PdfDocumentOpenMode.Import))
@@ -221,7 +212,7 @@ namespace PDFEditor.Tests
                     window => Editor.AnswerMessageBox("Cancel"),
                     window =>
                     {
-                        if (!DialogsReturned())
+                        if (!Editor.Idle())
                             return false;
                         // The tab's close button: centred from top to bottom, as far from the right as from the top.
                         TabControl tabs = Editor.Field<TabControl>(window, "tabControlPages");
@@ -257,7 +248,7 @@ namespace PDFEditor.Tests
                 Editor.Run(new[] { pdf },
                     window => FillEveryField(window) && Editor.Later(() => Click(window, "btnSaveAs")),
                     window => Editor.AnswerFileDialog("/proc/form.pdf"),
-                    window => DialogsReturned() && Editor.Later(() => Click(window, "btnSaveAs")),
+                    window => Editor.Idle() && Editor.Later(() => Click(window, "btnSaveAs")),
                     window => Editor.AnswerFileDialog(saved),
                     window => File.Exists(saved));
                 Assert.Equal("Bob", SavedName(saved));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -183,7 +182,7 @@ namespace PDFEditor.Tests
                 window => Editor.AnswerFileDialog(path),
                 window =>
                 {
-                    if (!File.Exists(path) || OverlayRefitting())
+                    if (!File.Exists(path) || !Editor.Idle())
                         return false;
                     using (PigDocument document = PigDocument.Open(path))
                         check(document);
@@ -291,16 +290,6 @@ namespace PDFEditor.Tests
             ContextMenuStrip list = (ContextMenuStrip)typeof(RibbonItem).GetField("_dropDown", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
             list.Items.OfType<ToolStripMenuItem>().First(entry => entry.Text == text).PerformClick();
             list.Close();
-        }
-
-        /// <summary>
-        /// A text overlay pumps messages (Application.DoEvents) each time it refits. The harness's
-        /// close, when Mono handles it in there, loses its quit message and the editor never ends,
-        /// so the last step waits until none runs.
-        /// </summary>
-        static bool OverlayRefitting()
-        {
-            return new StackTrace().ToString().Contains("Application.DoEvents");
         }
     }
 }

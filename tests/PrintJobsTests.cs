@@ -39,7 +39,7 @@ namespace PDFEditor.Tests
             {
                 Editor.Run(new[] { pdf },
                     window => Editor.Field<TabControl>(window, "tabControlPages").TabCount == 1
-                        && Editor.OnTick(() => Editor.Raise(window, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.P))),
+                        && Editor.Later(() => Editor.Raise(window, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.P))),
                     window =>
                     {
                         preview = Application.OpenForms.OfType<PrintPreviewDialog>().SingleOrDefault();
@@ -51,7 +51,7 @@ namespace PDFEditor.Tests
                         pages.Refresh();
                         Assert.InRange(Editor.DarkPixels(pages) / (double)(pages.Width * pages.Height), 0.05, 0.1);
                         ToolBar toolBar = preview.Controls.OfType<ToolBar>().Single();
-                        return Editor.OnTick(() => Editor.Raise(toolBar, "OnButtonClick", new ToolBarButtonClickEventArgs(toolBar.Buttons[0])));
+                        return Editor.Later(() => Editor.Raise(toolBar, "OnButtonClick", new ToolBarButtonClickEventArgs(toolBar.Buttons[0])));
                     },
                     window => Editor.AnswerPrintDialog("PDF", 2, 3),
                     window =>
