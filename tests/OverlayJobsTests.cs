@@ -168,7 +168,7 @@ namespace PDFEditor.Tests
             {
                 window => Editor.Field<TabControl>(window, "tabControlPages").TabCount == 1 && Editor.Later(Editor.Field<RibbonButton>(window, button).PerformClick),
                 window => Editor.AnswerFileDialog(png),
-                window => Application.OpenForms.Count == 1 && ((IPdfViewContainer)View(window)).GetImageReader().GetPageFields(0).Fields.Count == 1
+                window => Editor.Idle() && ((IPdfViewContainer)View(window)).GetImageReader().GetPageFields(0).Fields.Count == 1
                     && Editor.DarkPixels(View(window)) > 0
             }.Concat(then).ToArray();
         }
