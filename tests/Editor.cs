@@ -172,7 +172,13 @@ namespace PDFEditor.Tests
         /// <summary>Raises a control's protected On... method, as the toolkit does for a user's key, click, scroll or drop.</summary>
         public static void Raise(Control control, string method, EventArgs e)
         {
-            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>The document view of the selected tab.</summary>
+        public static Control View(Form window)
+        {
+            return Field<TabControl>(window, "tabControlPages").SelectedTab.Controls["scrollablePdfView"];
         }
 
         /// <summary>Set while a test answers the set-as-default prompt itself.</summary>

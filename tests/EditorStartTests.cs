@@ -26,7 +26,7 @@ namespace PDFEditor.Tests
                     Assert.Equal(Path.GetFileName(pdf), tabs.TabPages[0].Text.Trim());
                     // The first page is black all over and the second white, so a view that shows
                     // black has drawn the first page.
-                    Control view = tabs.TabPages[0].Controls["scrollablePdfView"];
+                    Control view = Editor.View(window);
                     return Editor.DarkPixels(view) > view.Width * view.Height / 10;
                 });
             }

@@ -55,10 +55,10 @@ namespace PDFEditor.Tests
             }
         }
 
+        /// <summary>The page view inside the selected tab's document view.</summary>
         static Control View(Form window)
         {
-            TabControl tabs = Editor.Field<TabControl>(window, "tabControlPages");
-            return (Control)Editor.Private(tabs.SelectedTab.Controls["scrollablePdfView"], "_pdfview");
+            return (Control)Editor.Private(Editor.View(window), "_pdfview");
         }
 
         /// <summary>Clicks the control at the point: it gets the button's press and release as from the mouse.</summary>

@@ -44,7 +44,7 @@ namespace PDFEditor.Tests
             }, window =>
             {
                 // The new box shows its text on the page; a click on it opens it.
-                if (Editor.DarkPixels(View(window)) == 0)
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
                     return false;
                 overlay = (TextOverlay)Click(window, 0);
                 Assert.True(overlay.Focused);
@@ -61,7 +61,7 @@ namespace PDFEditor.Tests
                     return false;
                 Control red = colours.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.Cast<Control>())
                     .First(swatch => swatch.BackColor.ToArgb() == Color.Red.ToArgb());
-                Call(red, "OnClick", EventArgs.Empty);
+                Editor.Raise(red, "OnClick", EventArgs.Empty);
                 colours.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
                 return true;
             }, window =>
@@ -153,8 +153,8 @@ namespace PDFEditor.Tests
                 return true;
             }, window =>
             {
-                Assert.Empty(((IPdfViewContainer)View(window)).GetImageReader().GetPageFields(0).Fields);
-                return Editor.DarkPixels(View(window)) == 0;
+                Assert.Empty(((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(0).Fields);
+                return Editor.DarkPixels(Editor.View(window)) == 0;
             }));
         }
 
@@ -168,8 +168,8 @@ namespace PDFEditor.Tests
             {
                 window => Editor.Field<TabControl>(window, "tabControlPages").TabCount == 1 && Editor.Later(Editor.Field<RibbonButton>(window, button).PerformClick),
                 window => Editor.AnswerFileDialog(png),
-                window => Editor.Idle() && ((IPdfViewContainer)View(window)).GetImageReader().GetPageFields(0).Fields.Count == 1
-                    && Editor.DarkPixels(View(window)) > 0
+                window => Editor.Idle() && ((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(0).Fields.Count == 1
+                    && Editor.DarkPixels(Editor.View(window)) > 0
             }.Concat(then).ToArray();
         }
 
@@ -224,17 +224,12 @@ namespace PDFEditor.Tests
             return path;
         }
 
-        static Control View(Form window)
-        {
-            return Editor.Field<TabControl>(window, "tabControlPages").TabPages[0].Controls["scrollablePdfView"];
-        }
-
         /// <summary>Clicks the first added item of the page in the view and returns the editor it opens.</summary>
         static Control Click(Form window, int page)
         {
-            IPdfViewContainer view = (IPdfViewContainer)View(window);
+            IPdfViewContainer view = (IPdfViewContainer)Editor.View(window);
             FormFieldExtraValue item = (FormFieldExtraValue)view.GetImageReader().GetPageFields(page).Fields[0].Value;
-            Mouse(View(window).Controls.OfType<PdfViewBase>().Single(), "OnMouseDown", MouseButtons.Left, new Point(item.Location.X + 30, item.Location.Y + 25));
+            Mouse(Editor.View(window).Controls.OfType<PdfViewBase>().Single(), "OnMouseDown", MouseButtons.Left, new Point(item.Location.X + 30, item.Location.Y + 25));
             Widget widget;
             Control editor;
             view.GetActiveControl(out widget, out editor);
@@ -245,7 +240,7 @@ namespace PDFEditor.Tests
         static void Mouse(Control control, string handler, MouseButtons button, Point point)
         {
             Cursor.Position = control.PointToScreen(point);
-            Call(control, handler, new MouseEventArgs(button, 1, point.X, point.Y, 0));
+            Editor.Raise(control, handler, new MouseEventArgs(button, 1, point.X, point.Y, 0));
         }
 
         /// <summary>Presses the left button at a point, moves it by the given distance in a few steps and lets go.</summary>
@@ -276,11 +271,6 @@ namespace PDFEditor.Tests
         static Point Centre(Rectangle r)
         {
             return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-        }
-
-        static void Call(Control control, string handler, EventArgs e)
-        {
-            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
         }
 
         /// <summary>Opens a ribbon item's list and picks the entry with the given text.</summary>

@@ -33,7 +33,7 @@ namespace PDFEditor.Tests
 
         static IPdfViewContainer View(Form window)
         {
-            return (IPdfViewContainer)Editor.Field<TabControl>(window, "tabControlPages").SelectedTab.Controls["scrollablePdfView"];
+            return (IPdfViewContainer)Editor.View(window);
         }
 
         static string PageBox(Form window)
