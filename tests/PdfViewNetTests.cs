@@ -62,6 +62,18 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void RendersThePageAgainAtANewResolutionWithoutNavigating()
+        {
+            Open(TwoPages, file =>
+            {
+                Render(file, 1, 100, false).Dispose();
+                file.SetDPI(200);
+                using (Bitmap page = file.RenderPage())
+                    Assert.Equal(new Size(600, 400), page.Size);
+            });
+        }
+
+        [Fact]
         public void DrawsFormFieldValuesOnlyWithFillForm()
         {
             Open(Form, file =>

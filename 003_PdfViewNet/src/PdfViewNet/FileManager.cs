@@ -78,9 +78,9 @@ namespace PdfViewNet
             if (_fileManager->IsInitialized == false)
                 return null;
 
-            // A loaded page is reloaded by navigating to the last page again; a negative page
-            // number or a failed move returns null.
-            if (_fileManager->IsLoaded)
+            // The render below ends with UnloadPage, so a page no longer loaded is loaded again by
+            // navigating to the last page; a negative page number or a failed move returns null.
+            if (!_fileManager->IsLoaded)
             {
                 var res = _lastAccessedPage;
                 if (res < 0) return null;
