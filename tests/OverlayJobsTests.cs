@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using PDFEditor.PDFViewer;
 using PDFEditor.PDFViewer.FormFieldExtra;
 using PDFEditor.PDFViewer.FormFields;
 using PDFEditor.PDFViewer.ImageOverlay;
@@ -122,6 +123,63 @@ namespace PDFEditor.Tests
                 Assert.Equal(60, bounds.TopLeft.X - bounds.BottomLeft.X, 1.0);
                 Assert.Equal(shownCentre.X, bounds.Centroid.X, 1.5);
                 Assert.Equal(shownCentre.Y, 400 - bounds.Centroid.Y, 1.5);
+            })).ToArray());
+        }
+
+        [Fact]
+        public void APageOfItsOwnSizeIsShownAtItAndAnImageOnItIsSavedWhereItIsShown()
+        {
+            // Page 2, US Letter landscape, between two A4 portrait pages.
+            string pdf = TestPdf.Write(Path.GetRandomFileName() + ".pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R 4 0 R 3 0 R] /Count 3 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 792 612] >>");
+            _files.Add(pdf);
+            string png = SignaturePng(), saved = Temp(".pdf");
+            Func<Size, bool> landscape = size => Math.Abs(size.Width / (double)size.Height - 792.0 / 612) < 0.02;
+            ImageOverlay image = null;
+            PointF shownCentre = PointF.Empty;
+            Editor.Run(new[] { pdf }, new Func<Form, bool>[]
+            {
+                window =>
+                {
+                    if (Editor.Field<TextBox>(window, "txtPageNumber").Text != "1 of 3")
+                        return false;
+                    Editor.Field<Button>(window, "btnNextPage").PerformClick();
+                    return true;
+                },
+                window =>
+                {
+                    object tile = ((System.Collections.IList)Editor.Private(Editor.Field<ThumbnalisViewer>(window, "thumbnalisViewer"), "_tiles"))[1];
+                    GraphicItem thumbnail = (GraphicItem)Editor.Private(tile, "_item");
+                    if (thumbnail == null)
+                        return false;
+                    Assert.True(landscape(thumbnail.FullSize));
+                    return Editor.Later(Editor.Field<RibbonButton>(window, "btnInsertImage").PerformClick);
+                },
+                window => Editor.AnswerFileDialog(png),
+                window => Editor.Idle() && ((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(1).Fields.Count == 1
+                    && Editor.DarkPixels(Editor.View(window)) > 0,
+                window =>
+                {
+                    image = (ImageOverlay)Click(window, 1);
+                    return true;
+                },
+                window =>
+                {
+                    ImageOverlayValue value = (ImageOverlayValue)image.Value;
+                    if (value.ContainerPage == null)
+                        return false;
+                    Assert.True(landscape(value.ContainerPage.GetDrawingRectangle(value.ZoomLevel).Size));
+                    shownCentre = ShownCentre(image);
+                    return true;
+                }
+            }.Concat(SavedAs(saved, document =>
+            {
+                UglyToad.PdfPig.Core.PdfRectangle bounds = document.GetPage(2).GetImages().Single().Bounds;
+                Assert.Equal(shownCentre.X, bounds.Centroid.X, 1.5);
+                Assert.Equal(shownCentre.Y, 612 - bounds.Centroid.Y, 1.5);
             })).ToArray());
         }
 

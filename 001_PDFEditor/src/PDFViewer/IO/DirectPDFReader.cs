@@ -338,9 +338,9 @@ namespace PDFEditor.PDFViewer.IO
             int pageNumber,
             ImageOverlay.ImageOverlayValue signature)
         {
-            // Signatures and watermarks are placed using the document PageSize; text overlays are
-            // not.
-            _extraFieldsManager.AddSignature(pageNumber, signature, PageSize);
+            // A signature is fitted into its own page, a watermark into the document PageSize;
+            // text overlays are not fitted.
+            _extraFieldsManager.AddSignature(pageNumber, signature, GetPageSizes()[pageNumber].FullSize);
             _isDirty = true;
         }
 

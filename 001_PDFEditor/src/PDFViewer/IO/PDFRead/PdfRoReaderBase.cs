@@ -100,8 +100,7 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
         {
             _pageCount = _pdfDocViewer.PageCount;
             _author = _pdfDocViewer.Author;
-            // Only page 1 is measured. GetPageSizes reports this size for every page, swapping it
-            // only for rotation.
+            // Page 1's size is the document's PageSize; GetPage and GetPageSizes measure each page.
             _pageSize = _pdfDocViewer.GetPageSize(1);
         }
 
@@ -185,6 +184,7 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
             {
                 IPDFWrapperProxy docViewer = DocViewerInstance;
                 Size docSize;
+                Size pageSize = docViewer.GetPageSize(pageNumber + 1);
                 // pageNumber is 0-based and the viewer is 1-based. A pageNumber equal to PageCount
                 // is already out of range and returns null.
                 if ((pageNumber + 1) > PageCount)
@@ -214,9 +214,8 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                             case ERenderTarget.DC:
                                 _pdfDocViewer.RenderPage(IntPtr.Zero);
                                 // In DC mode the stored page size is replaced by the rendered
-                                // page's size. PageSize and GetPageSizes then reflect the
-                                // last page rendered.
-                                _pageSize = new Size(_pdfDocViewer.PageWidth,
+                                // page's size. PageSize then reflects the last page rendered.
+                                _pageSize = pageSize = new Size(_pdfDocViewer.PageWidth,
                                     _pdfDocViewer.PageHeight);
                                 break;
                         }
@@ -229,14 +228,14 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                         {
                             docSize = new Size(docViewer.PageHeight,
                                 docViewer.PageWidth);
-                            item.FullSize = new Size(_pageSize.Height,
-                                _pageSize.Width);
+                            item.FullSize = new Size(pageSize.Height,
+                                pageSize.Width);
                         }
                         else
                         {
                             docSize = new Size(docViewer.PageWidth,
                                 docViewer.PageHeight);
-                            item.FullSize = _pageSize;
+                            item.FullSize = pageSize;
                         }
                         item.ItemIndex = pageNumber + 1;
 
@@ -302,20 +301,21 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
             int count = PageCount;
             List<GraphicItem> output = new List<GraphicItem>();
             IPDFWrapperProxy docViewer = DocViewerInstance;
-            // Every page gets the same base size. Only the per-page rotation, queried with a
-            // 1-based index, changes its orientation.
+            // Each page gets its own size, queried with a 1-based index, as does its rotation,
+            // which swaps width and height.
             for (int i = 0; i < count; i++)
             {
                 GraphicItem item = new GraphicItem();
+                Size pageSize = docViewer.GetPageSize(i + 1);
                 int rot = docViewer.GetPageRotation(i + 1);
                 if (rot == 90 || rot == 270)
                 {
-                    item.FullSize = new Size(_pageSize.Height,
-                        _pageSize.Width);
+                    item.FullSize = new Size(pageSize.Height,
+                        pageSize.Width);
                 }
                 else
                 {
-                    item.FullSize = _pageSize;
+                    item.FullSize = pageSize;
                 }
                 item.ItemIndex = i + 1;
                 output.Add(item);
