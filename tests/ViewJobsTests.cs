@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using PDFEditor.PDFViewer.MainView;
@@ -111,6 +112,26 @@ namespace PDFEditor.Tests
                     Assert.Equal("3 of 4", PageBox(window));
                     Assert.Equal(files[0], thumbnails.GetState().Reader.FileName);
                     Assert.Equal(2, thumbnails.SelectItem);
+                    return true;
+                },
+                window => Dark(window) > 0.2);
+        }
+
+        [Fact]
+        public void ClosingTheMiddleTabShowsThePageOfTheTabThatTakesItsPlace()
+        {
+            string[] files = { OnePage("0 0 300 400"), OnePage("0 0 300 400"), FourPages() };
+            Run(files, files,
+                window =>
+                {
+                    TabControl tabs = Editor.Field<TabControl>(window, "tabControlPages");
+                    if (tabs.TabCount != 3)
+                        return false;
+                    // The tab's close button: centred from top to bottom, as far from the right as from the top.
+                    Rectangle tab = tabs.GetTabRect(1);
+                    Editor.Raise(tabs, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, tab.Right - 1 - tab.Height / 2, tab.Top + tab.Height / 2, 0));
+                    Assert.Equal(2, tabs.TabCount);
+                    Assert.Equal(files[2], View(window).GetImageReader().FileName);
                     return true;
                 },
                 window => Dark(window) > 0.2);

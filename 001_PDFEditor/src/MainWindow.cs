@@ -151,12 +151,19 @@ namespace PDFEditor
 
         /// <summary>
         /// Raised before the tab and its reader are disposed: the thumbnails let go of the reader
-        /// now, and the controllers get the next view once the tab is gone.
+        /// now, and the controllers get the next view once the tab is gone. The tab that takes the
+        /// closed one's place is shown then too: Mono's tab control leaves it hidden when the
+        /// selected index stays the same.
         /// </summary>
         private void filesController_FileClosed(object sender, FileOperationEventArgs e)
         {
             thumbnalisViewer.Clear();
-            BeginInvoke((Action)SetActiveView);
+            BeginInvoke((Action)(() =>
+            {
+                if (tabControlPages.SelectedTab != null)
+                    tabControlPages.SelectedTab.Show();
+                SetActiveView();
+            }));
         }
 
         private void filesController_FileSaved(object sender, FileOperationEventArgs e)
