@@ -89,12 +89,8 @@ namespace PDFEditor.Tests
             ((RibbonButton)Editor.Field<RibbonItem>(window, button)).PerformClick();
         }
 
-        /// <summary>
-        /// Once the document is open, turns on Fill Form; once the page shows that, clicks each field
-        /// and fills it: Bob, checked, Blue, L, Pear; then clicks beside the fields, which closes the
-        /// last editor.
-        /// </summary>
-        static bool FillEveryField(Form window)
+        /// <summary>Once the document is open, turns on Fill Form; true once the page shows that.</summary>
+        static bool FillForm(Form window)
         {
             RibbonItem fill = Editor.Field<RibbonItem>(window, "btnFillForm");
             if (!fill.Checked)
@@ -103,6 +99,18 @@ namespace PDFEditor.Tests
                     Click(window, "btnFillForm");
                 return false;
             }
+            return true;
+        }
+
+        /// <summary>
+        /// Once the document is open, turns on Fill Form; once the page shows that, clicks each field
+        /// and fills it: Bob, checked, Blue, L, Pear; then clicks beside the fields, which closes the
+        /// last editor.
+        /// </summary>
+        static bool FillEveryField(Form window)
+        {
+            if (!FillForm(window))
+                return false;
             ClickPage(window, 100, 30);
             TextBox text = Editing<TextBox>(window);
             Assert.True(text.Focused);
@@ -237,6 +245,31 @@ namespace PDFEditor.Tests
                     window => Editor.AnswerFileDialog(saved),
                     window => Editor.Field<TabControl>(window, "tabControlPages").TabCount == 0);
                 Assert.Equal("Bob", SavedName(saved));
+            });
+        }
+
+        [Fact]
+        public void PdfToWordAsksToSaveAValueStillBeingTyped()
+        {
+            WithForm((pdf, saved) =>
+            {
+                Editor.Run(new[] { pdf },
+                    window =>
+                    {
+                        if (!FillForm(window))
+                            return false;
+                        ClickPage(window, 100, 30);
+                        Editing<TextBox>(window).Text = "Bob";
+                        return Editor.Later(() => Click(window, "btnPdfToWord"));
+                    },
+                    window =>
+                    {
+                        Form box = Application.OpenForms.Cast<Form>().SingleOrDefault(form => form.GetType().Name == "MessageBoxForm");
+                        if (box == null)
+                            return false;
+                        Assert.EndsWith("Please save your document before converting it!", Editor.Field<string>(box, "msgbox_text"));
+                        return Editor.AnswerMessageBox("Cancel");
+                    });
             });
         }
 

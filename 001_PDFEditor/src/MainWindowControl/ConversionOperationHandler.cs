@@ -82,6 +82,7 @@ namespace PDFEditor.MainWindowControl
             // file on disk, not the in-memory edits.
             if (pdfView != null && _saveBeforeConversion)
             {
+                pdfView.CloseWidget();
                 IFileReader fileReader = pdfView.GetImageReader();
                 if (fileReader.IsDirty)
                 {
