@@ -14,15 +14,15 @@ namespace PDFEditor.Tests
     {
         static readonly string Dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-        /// <summary>A one-page PDF, 300 x 400 points, with "Quarterly report" on it, in a folder of its own.</summary>
-        static string ReportPdf()
+        /// <summary>A one-page PDF, 300 x 400 points, with "Quarterly report" or the given text on it, in a folder of its own.</summary>
+        static string ReportPdf(string text = "BT /F1 14 Tf 40 340 Td (Quarterly report) Tj ET")
         {
             Directory.CreateDirectory(Dir);
             return TestPdf.Write(Path.Combine(Dir, "report.pdf"),
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
-                TestPdf.Stream("BT /F1 14 Tf 40 340 Td (Quarterly report) Tj ET"),
+                TestPdf.Stream(text),
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
         }
 
@@ -115,20 +115,34 @@ namespace PDFEditor.Tests
             });
         }
 
-        [Fact]
-        public void PdfToWordWritesTheTextIntoADocx()
+        /// <summary>Converts the PDF to Word, then expects the paragraphs of the .docx written to hold these texts.</summary>
+        static void ConvertToWord(string pdf, params string[] paragraphs)
         {
             string docx = Path.Combine(Dir, "report.docx");
-            Run(ReportPdf(), ClickWhenOpen("btnPdfToWord"),
+            Run(pdf, ClickWhenOpen("btnPdfToWord"),
                 window => Editor.AnswerFileDialog(docx),
                 window => Editor.AnswerMessageBox("OK"),
                 window => Editor.Idle(),
                 window =>
                 {
                     using (WordprocessingDocument word = WordprocessingDocument.Open(docx, false))
-                        Assert.Equal("Quarterly report", word.MainDocumentPart.Document.Body.InnerText);
+                        Assert.Equal(paragraphs, word.MainDocumentPart.Document.Body.Elements<Paragraph>().Select(paragraph => paragraph.InnerText));
                     return true;
                 });
+        }
+
+        [Fact]
+        public void PdfToWordWritesTheTextIntoADocx()
+        {
+            ConvertToWord(ReportPdf(), "Quarterly report");
+        }
+
+        [Fact]
+        public void PdfToWordStartsAParagraphAfterAGapWiderThanTheLineSpacing()
+        {
+            // 10 pt lines 12 pt apart, with 12 pt more between the paragraphs.
+            ConvertToWord(ReportPdf("BT /F1 10 Tf 12 TL 40 340 Td (Dear Ann,) Tj T* T* (the minutes are attached;) Tj T* (please read them by Friday.) Tj T* T* (Kind regards, Bob) Tj ET"),
+                "Dear Ann,", "the minutes are attached; please read them by Friday.", "Kind regards, Bob");
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Aspose.Pdf
         }
 
         /// <summary>
-        /// Writes the text as flowing paragraphs, one per text block in reading order, each source page
+        /// Writes the text as flowing paragraphs, text block by text block in reading order, each source page
         /// starting a new page; bold, italic and size are kept per run.
         /// </summary>
         public void Save(string outputFileName, DocSaveOptions options)
@@ -112,22 +112,26 @@ namespace Aspose.Pdf
 
         /// <summary>
         /// The block's words, one list a paragraph: a line whose last word's style differs from the line before's
-        /// (a heading above its text), or, when bullets are recognized, that starts with a bullet, starts a new one.
+        /// (a heading above its text), that lies more than one and a half times the block's closest line spacing
+        /// below the line before, or, when bullets are recognized, that starts with a bullet, starts a new one.
         /// </summary>
         private static IEnumerable<List<PdfWord>> SplitParagraphs(TextBlock block, bool recognizeBullets)
         {
             List<PdfWord> words = new List<PdfWord>();
             (bool Bold, bool Italic, string HalfPoints) lastStyle = default;
+            double lineSpacing = block.TextLines.Zip(block.TextLines.Skip(1), (above, below) => above.BoundingBox.Bottom - below.BoundingBox.Bottom).DefaultIfEmpty().Min();
+            double lastBottom = 0;
             foreach (TextLine line in block.TextLines)
             {
                 (bool Bold, bool Italic, string HalfPoints) style = GetStyle(line.Words[line.Words.Count - 1]);
-                if (words.Count > 0 && (!style.Equals(lastStyle) || recognizeBullets && BULLETS.Contains(line.Words[0].Text)))
+                if (words.Count > 0 && (!style.Equals(lastStyle) || lastBottom - line.BoundingBox.Bottom > 1.5 * lineSpacing || recognizeBullets && BULLETS.Contains(line.Words[0].Text)))
                 {
                     yield return words;
                     words = new List<PdfWord>();
                 }
                 words.AddRange(line.Words);
                 lastStyle = style;
+                lastBottom = line.BoundingBox.Bottom;
             }
             yield return words;
         }
