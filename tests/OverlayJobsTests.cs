@@ -139,6 +139,39 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void TextOverlaysOnTwoPagesInTwoStylesAreSavedEachInItsOwnFontUnderAWatermark()
+        {
+            string pdf = Pdf(2), png = SignaturePng(), saved = Temp(".pdf");
+            Editor.Run(new[] { pdf }, new Func<Form, bool>[] { FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                Click(window, 0);
+                Editor.Type(window, "^{END}+{HOME}Hello world");
+                Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
+                Editor.Field<Button>(window, "btnNextPage").PerformClick();
+                return true;
+            }, window =>
+            {
+                if (((IPdfViewContainer)Editor.View(window)).CurrentPage != 1)
+                    return false;
+                Editor.Field<RibbonButton>(window, "btnTextOverlay").PerformClick();
+                return Editor.Later(Editor.Field<RibbonButton>(window, "btnInsertWatermark").PerformClick);
+            }, window => Editor.AnswerFileDialog(png), window =>
+            {
+                // Page 2 has its text and the watermark.
+                return Editor.Idle() && ((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(1).Fields.Count == 2;
+            } }.Concat(SavedAs(saved, document =>
+            {
+                Page first = document.GetPage(1), second = document.GetPage(2);
+                Assert.Equal("Hello world", first.Text);
+                Assert.All(first.Letters, letter => Assert.Contains("Bold", letter.FontName));
+                Assert.Equal("my overlay", second.Text);
+                Assert.All(second.Letters, letter => Assert.DoesNotContain("Bold", letter.FontName));
+            })).ToArray());
+        }
+
+        [Fact]
         public void DeleteTakesTheSelectedImageOffThePage()
         {
             string pdf = Pdf(1), png = SignaturePng();
@@ -198,14 +231,15 @@ namespace PDFEditor.Tests
             return path;
         }
 
-        /// <summary>A PDF of blank 300 x 400 pages.</summary>
+        /// <summary>A PDF of blank 300 x 400 pages that share one font resource dictionary, as some writers make them.</summary>
         string Pdf(int pages)
         {
-            string[] objects = new string[2 + pages];
+            string[] objects = new string[3 + pages];
             objects[0] = "<< /Type /Catalog /Pages 2 0 R >>";
-            objects[1] = "<< /Type /Pages /Kids [" + string.Join(" ", Enumerable.Range(3, pages).Select(i => i + " 0 R")) + "] /Count " + pages + " >>";
+            objects[1] = "<< /Type /Pages /Kids [" + string.Join(" ", Enumerable.Range(4, pages).Select(i => i + " 0 R")) + "] /Count " + pages + " >>";
+            objects[2] = "<< /F1 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica >> >>";
             for (int i = 0; i < pages; i++)
-                objects[2 + i] = "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>";
+                objects[3 + i] = "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Resources << /Font 3 0 R >> >>";
             string path = TestPdf.Write(Path.GetRandomFileName() + ".pdf", objects);
             _files.Add(path);
             return path;

@@ -1,6 +1,7 @@
 // Stands in for the commercial O2S.Components.PDF4NET library: drawing images, text and filled rectangles onto a page
 // through PDFsharp's XGraphics. Only the members the editor calls.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -74,18 +75,12 @@ namespace O2S.Components.PDF4NET.Graphics
 
     /// <summary>
     /// A page's canvas, in the page's shown space (see PDFPage): points from its top-left corner, y going down, angles in
-    /// degrees counterclockwise as seen.
+    /// degrees counterclockwise as seen. What is drawn on it is kept until the page takes it.
     /// </summary>
     public class PDFGraphics
     {
-        private readonly XGraphics _graphics;
+        private readonly List<Action<XGraphics>> _drawing = new List<Action<XGraphics>>();
         private double _opacity = 1;
-
-        internal PDFGraphics(XGraphics graphics, XMatrix shownToPage)
-        {
-            _graphics = graphics;
-            _graphics.MultiplyTransform(shownToPage);
-        }
 
         /// <summary>0 is opaque, 100 invisible; applies to the fills that follow.</summary>
         public void SetTransparency(double percent)
@@ -95,7 +90,8 @@ namespace O2S.Components.PDF4NET.Graphics
 
         public void DrawRectangle(PDFBrush brush, RectangleF rectangle)
         {
-            _graphics.DrawRectangle(new XSolidBrush(brush.Color.WithOpacity(_opacity)), rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
+            XBrush fill = new XSolidBrush(brush.Color.WithOpacity(_opacity));
+            _drawing.Add(graphics => graphics.DrawRectangle(fill, rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height));
         }
 
         /// <summary>One line of text whose top-left corner is at (x, y).</summary>
@@ -103,7 +99,9 @@ namespace O2S.Components.PDF4NET.Graphics
         {
             if (string.IsNullOrEmpty(text))
                 return;
-            _graphics.DrawString(text, font.ToXFont(), new XSolidBrush(brush.Color.WithOpacity(_opacity)), x, y, XStringFormats.TopLeft);
+            XFont xFont = font.ToXFont();
+            XBrush fill = new XSolidBrush(brush.Color.WithOpacity(_opacity));
+            _drawing.Add(graphics => graphics.DrawString(text, xFont, fill, x, y, XStringFormats.TopLeft));
         }
 
         /// <summary>
@@ -112,15 +110,20 @@ namespace O2S.Components.PDF4NET.Graphics
         /// </summary>
         public void DrawImage(PDFImage image, double x, double y, double width, double height, double angle, PDFKeepAspectRatio keepAspectRatio)
         {
-            XGraphicsState state = _graphics.Save();
-            _graphics.RotateAtTransform(-angle, new XPoint(x, y));
-            _graphics.DrawImage(image.Image, x, y, width, height);
-            _graphics.Restore(state);
+            _drawing.Add(graphics =>
+            {
+                XGraphicsState state = graphics.Save();
+                graphics.RotateAtTransform(-angle, new XPoint(x, y));
+                graphics.DrawImage(image.Image, x, y, width, height);
+                graphics.Restore(state);
+            });
         }
 
-        internal void Close()
+        /// <summary>Draws what was drawn on the canvas with the page's graphics, set to the shown space.</summary>
+        internal void DrawOn(XGraphics graphics)
         {
-            _graphics.Dispose();
+            foreach (Action<XGraphics> draw in _drawing)
+                draw(graphics);
         }
     }
 }

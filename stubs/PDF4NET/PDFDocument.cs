@@ -83,8 +83,6 @@ namespace O2S.Components.PDF4NET
 
         public void Dispose()
         {
-            foreach (PDFPage page in _pages)
-                page.CloseCanvas();
             _document.Dispose();
         }
     }
@@ -145,18 +143,17 @@ namespace O2S.Components.PDF4NET
             get { return PDFFieldCollection.OfPage(this); }
         }
 
-        /// <summary>Draws onto the page, over its content; the same object until the document is saved.</summary>
+        /// <summary>
+        /// Draws onto the page, over its content; the same object until the document is saved. The save puts what was
+        /// drawn on the pages one page after the other: pages may share a resource dictionary (such as /Font), and
+        /// PDFsharp picks the names a page adds from those present when the page first adds one.
+        /// </summary>
         public PDFGraphics Canvas
         {
             get
             {
                 if (_canvas == null)
-                {
-                    // PDFsharp's page space: x from the left of the user space origin, y down from the media box height.
-                    XMatrix toPage = _displayToPdf;
-                    toPage.Append(new XMatrix(1, 0, 0, -1, 0, _page.Height.Point));
-                    _canvas = new PDFGraphics(XGraphics.FromPdfPage(_page, XGraphicsPdfPageOptions.Append), toPage);
-                }
+                    _canvas = new PDFGraphics();
                 return _canvas;
             }
         }
@@ -179,7 +176,16 @@ namespace O2S.Components.PDF4NET
         internal void CloseCanvas()
         {
             if (_canvas != null)
-                _canvas.Close();
+            {
+                // PDFsharp's page space: x from the left of the user space origin, y down from the media box height.
+                XMatrix toPage = _displayToPdf;
+                toPage.Append(new XMatrix(1, 0, 0, -1, 0, _page.Height.Point));
+                using (XGraphics graphics = XGraphics.FromPdfPage(_page, XGraphicsPdfPageOptions.Append))
+                {
+                    graphics.MultiplyTransform(toPage);
+                    _canvas.DrawOn(graphics);
+                }
+            }
             _canvas = null;
         }
     }
