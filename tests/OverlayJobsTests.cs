@@ -172,6 +172,19 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void ASaveThatCannotBeWrittenLeavesATextOverlayToBeSavedOnce()
+        {
+            string pdf = Pdf(1), saved = Temp(".pdf");
+            Editor.Run(new[] { pdf }, new Func<Form, bool>[]
+            {
+                FileJobsTests.ClickWhenOpen("btnTextOverlay"),
+                window => Editor.DarkPixels(Editor.View(window)) > 0 && Editor.Later(Editor.Field<RibbonButton>(window, "btnSaveAs").PerformClick),
+                window => Editor.AnswerFileDialog(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "overlay.pdf")),
+                window => Editor.Idle()
+            }.Concat(SavedAs(saved, document => Assert.Equal("my overlay", document.GetPage(1).Text))).ToArray());
+        }
+
+        [Fact]
         public void DeleteTakesTheSelectedImageOffThePage()
         {
             string pdf = Pdf(1), png = SignaturePng();

@@ -64,15 +64,24 @@ namespace O2S.Components.PDF4NET
         /// <summary>
         /// Writes the document with its field values and what was drawn on the pages; the file is written only once the
         /// whole document is ready, so it may be the file the document was read from. PDFsharp saves a document once:
-        /// the file is opened first, so that one that cannot be written leaves the document to be saved elsewhere.
+        /// the file is opened first, so that one that cannot be written leaves the document as it was, without what was
+        /// drawn for this save, to be saved elsewhere.
         /// </summary>
         public void Save(string fileName)
         {
-            foreach (PDFPage page in _pages)
-                page.CloseCanvas();
+            FileStream file = null;
+            try
+            {
+                file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+            }
+            finally
+            {
+                foreach (PDFPage page in _pages)
+                    page.CloseCanvas(file != null);
+            }
             if (_appearancesChanged && AcroForm != null)
                 AcroForm.Elements.SetBoolean("/NeedAppearances", true);
-            using (var file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write))
+            using (file)
             using (var memory = new MemoryStream())
             {
                 _document.Save(memory, false);
@@ -173,9 +182,10 @@ namespace O2S.Components.PDF4NET
             return annotations != null && Enumerable.Range(0, annotations.Elements.Count).Any(i => annotations.Elements.GetDictionary(i) == annotation);
         }
 
-        internal void CloseCanvas()
+        /// <summary>Puts what was drawn on the canvas onto the page, or drops it, and ends the canvas.</summary>
+        internal void CloseCanvas(bool draw)
         {
-            if (_canvas != null)
+            if (_canvas != null && draw)
             {
                 // PDFsharp's page space: x from the left of the user space origin, y down from the media box height.
                 XMatrix toPage = _displayToPdf;

@@ -204,9 +204,9 @@ namespace PDFEditor.PDFViewer.IO
 
         /// <summary>
         /// Watermarks go on every page first, then signatures and text overlays per page, so
-        /// watermarks lie beneath everything drawn later. Drawing changes the loaded document in
-        /// memory; calling this twice draws every overlay twice. Only an exception from Save gives
-        /// false; errors while drawing propagate.
+        /// watermarks lie beneath everything drawn later. What is drawn goes into the loaded
+        /// document only with a file that Save can write; a failed save leaves the document as it
+        /// was. Only an exception from Save gives false; errors while drawing propagate.
         /// </summary>
         public bool SaveToFile(string fileName, int pageCount, ExtraFieldsManager extraFieldsManager)
         {
