@@ -64,15 +64,24 @@ namespace O2S.Components.PDF4NET
         /// <summary>
         /// Writes the document with its field values and what was drawn on the pages; the file is written only once the
         /// whole document is ready, so it may be the file the document was read from. PDFsharp saves a document once:
-        /// the file is opened first, so that one that cannot be written leaves the document to be saved elsewhere.
+        /// the file is opened first, so that one that cannot be written leaves the document as it was, without what was
+        /// drawn for this save, to be saved elsewhere.
         /// </summary>
         public void Save(string fileName)
         {
-            foreach (PDFPage page in _pages)
-                page.CloseCanvas();
+            FileStream file = null;
+            try
+            {
+                file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+            }
+            finally
+            {
+                foreach (PDFPage page in _pages)
+                    page.CloseCanvas(file != null);
+            }
             if (_appearancesChanged && AcroForm != null)
                 AcroForm.Elements.SetBoolean("/NeedAppearances", true);
-            using (var file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write))
+            using (file)
             using (var memory = new MemoryStream())
             {
                 _document.Save(memory, false);
@@ -83,8 +92,6 @@ namespace O2S.Components.PDF4NET
 
         public void Dispose()
         {
-            foreach (PDFPage page in _pages)
-                page.CloseCanvas();
             _document.Dispose();
         }
     }
@@ -145,18 +152,17 @@ namespace O2S.Components.PDF4NET
             get { return PDFFieldCollection.OfPage(this); }
         }
 
-        /// <summary>Draws onto the page, over its content; the same object until the document is saved.</summary>
+        /// <summary>
+        /// Draws onto the page, over its content; the same object until the document is saved. The save puts what was
+        /// drawn on the pages one page after the other: pages may share a resource dictionary (such as /Font), and
+        /// PDFsharp picks the names a page adds from those present when the page first adds one.
+        /// </summary>
         public PDFGraphics Canvas
         {
             get
             {
                 if (_canvas == null)
-                {
-                    // PDFsharp's page space: x from the left of the user space origin, y down from the media box height.
-                    XMatrix toPage = _displayToPdf;
-                    toPage.Append(new XMatrix(1, 0, 0, -1, 0, _page.Height.Point));
-                    _canvas = new PDFGraphics(XGraphics.FromPdfPage(_page, XGraphicsPdfPageOptions.Append), toPage);
-                }
+                    _canvas = new PDFGraphics();
                 return _canvas;
             }
         }
@@ -176,10 +182,20 @@ namespace O2S.Components.PDF4NET
             return annotations != null && Enumerable.Range(0, annotations.Elements.Count).Any(i => annotations.Elements.GetDictionary(i) == annotation);
         }
 
-        internal void CloseCanvas()
+        /// <summary>Puts what was drawn on the canvas onto the page, or drops it, and ends the canvas.</summary>
+        internal void CloseCanvas(bool draw)
         {
-            if (_canvas != null)
-                _canvas.Close();
+            if (_canvas != null && draw)
+            {
+                // PDFsharp's page space: x from the left of the user space origin, y down from the media box height.
+                XMatrix toPage = _displayToPdf;
+                toPage.Append(new XMatrix(1, 0, 0, -1, 0, _page.Height.Point));
+                using (XGraphics graphics = XGraphics.FromPdfPage(_page, XGraphicsPdfPageOptions.Append))
+                {
+                    graphics.MultiplyTransform(toPage);
+                    _canvas.DrawOn(graphics);
+                }
+            }
             _canvas = null;
         }
     }
