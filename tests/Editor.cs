@@ -121,7 +121,7 @@ namespace PDFEditor.Tests
             return false;
         }
 
-        /// <summary>Types the path into an open file dialog and clicks Open or Save, as a user would; false while none is open.</summary>
+        /// <summary>Types the path into an open file dialog and clicks Open or Save, or Cancel for no path, as a user would; false while none is open.</summary>
         public static bool AnswerFileDialog(string path)
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToList())
@@ -130,7 +130,7 @@ namespace PDFEditor.Tests
                 if (dialog is FileDialog)
                 {
                     ((ComboBox)Private(dialog, "fileNameComboBox")).Text = path;
-                    ((Button)Private(dialog, "openSaveButton")).PerformClick();
+                    ((Button)Private(dialog, path == null ? "cancelButton" : "openSaveButton")).PerformClick();
                     return true;
                 }
             }

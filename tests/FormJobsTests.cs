@@ -170,6 +170,26 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void AfterACancelledSaveDialogOneClickOnATextFieldTakesTheTypedKeys()
+        {
+            WithForm((pdf, saved) =>
+            {
+                Editor.Run(new[] { pdf },
+                    window => FillEveryField(window) && Editor.Later(() => Click(window, "btnSaveAs")),
+                    window => Editor.AnswerFileDialog(null),
+                    window =>
+                    {
+                        if (!Editor.Idle())
+                            return false;
+                        ClickPage(window, 100, 30);
+                        Editor.Type(window, "Ann");
+                        Assert.Equal("Ann", Editing<TextBox>(window).Text);
+                        return true;
+                    });
+            });
+        }
+
+        [Fact]
         public void UndoPutsBackTheValuesBeforeTheEditsAndRedoTheEdits()
         {
             WithForm((pdf, saved) =>

@@ -35,7 +35,10 @@ namespace PDFEditor.MainWindowControl
       saveFileDialog.Filter = FILE_DIALOG_SAVEPDF_FILTER;
       saveFileDialog.Title = string.Format(FILE_DIALOG_SAVEPDF_TITLE, "Contoso PDF Editor");
       saveFileDialog.FileName = Path.GetFileName(pdfView.GetImageReader().FileName);
-      if (saveFileDialog.ShowDialog() != DialogResult.OK)
+      DialogResult result = saveFileDialog.ShowDialog();
+      // The focus goes back to the tab, as after Open, so that the next field clicked takes the keys.
+      tab.Focus();
+      if (result != DialogResult.OK)
       {
         return false;
       }
