@@ -86,6 +86,24 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void ASizeTypedIntoTheRibbonIsAppliedToTheOpenTextOverlay()
+        {
+            Editor.Run(new[] { Pdf(1) }, window => Editor.Field<TabControl>(window, "tabControlPages").TabCount == 1
+                && Editor.Later(Editor.Field<RibbonButton>(window, "btnTextOverlay").PerformClick), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                TextOverlay overlay = (TextOverlay)Click(window, 0);
+                // A click on the text part of the box, then the keys.
+                RibbonItem box = Editor.Field<RibbonItem>(window, "btnFontSize");
+                Editor.Raise(box.Owner, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, box.Bounds.X + 10, box.Bounds.Y + box.Bounds.Height / 2, 0));
+                Editor.Type(window, "20{ENTER}");
+                Assert.Equal(20, overlay.StyleSettings.FontSize);
+                return true;
+            });
+        }
+
+        [Fact]
         public void AnImageMovedResizedAndRotatedIsSavedOnItsPageWhereItIsShown()
         {
             string pdf = Pdf(2), png = SignaturePng(), saved = Temp(".pdf");

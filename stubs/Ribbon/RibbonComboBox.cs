@@ -9,7 +9,8 @@ namespace System.Windows.Forms
     /// A text box with a drop-down list in a ribbon panel. A click on the arrow lists DropDownItems
     /// and raises DropDownItemClicked with the picked item; a click on the text opens a TextBox over
     /// it, and Enter or leaving it copies its text to TextBoxText and raises TextBoxValidating, then
-    /// TextBoxValidated. Enter gives the focus back to the control that had it before.
+    /// TextBoxValidated. Enter gives the focus back to the control that had it before. On leaving,
+    /// this waits until the click that took the focus has been handled.
     /// </summary>
     public class RibbonComboBox : RibbonItem
     {
@@ -95,7 +96,7 @@ namespace System.Windows.Forms
                 _editor = new TextBox();
                 _editor.BorderStyle = BorderStyle.None;
                 _editor.KeyDown += Editor_KeyDown;
-                _editor.Leave += delegate { EndEdit(false); };
+                _editor.Leave += delegate { Owner.BeginInvoke((MethodInvoker)delegate { EndEdit(false); }); };
                 Owner.Controls.Add(_editor);
             }
             Rectangle box = BoxBounds();

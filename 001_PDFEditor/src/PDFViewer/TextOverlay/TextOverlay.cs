@@ -146,15 +146,10 @@ namespace PDFEditor.PDFViewer.TextOverlay
             base.OnGotFocus(e);
         }
 
-        /// <summary>
-        /// Select runs after the base handler, so the control asks for focus again as soon as it
-        /// loses it.
-        /// </summary>
         protected override void OnLostFocus(EventArgs e)
         {
             _textOverlayHelper.OnLostFocus();
             base.OnLostFocus(e);
-            Select();
         }
 
         /// <summary>
