@@ -86,7 +86,7 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
-        public void ASizeTypedIntoTheRibbonIsAppliedToTheOpenTextOverlay()
+        public void ASizeOrFamilyTypedIntoTheRibbonIsAppliedToTheOpenTextOverlay()
         {
             Editor.Run(new[] { Pdf(1) }, window => Editor.Field<TabControl>(window, "tabControlPages").TabCount == 1
                 && Editor.Later(Editor.Field<RibbonButton>(window, "btnTextOverlay").PerformClick), window =>
@@ -95,10 +95,14 @@ namespace PDFEditor.Tests
                     return false;
                 TextOverlay overlay = (TextOverlay)Click(window, 0);
                 // A click on the text part of the box, then the keys.
-                RibbonItem box = Editor.Field<RibbonItem>(window, "btnFontSize");
-                Editor.Raise(box.Owner, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, box.Bounds.X + 10, box.Bounds.Y + box.Bounds.Height / 2, 0));
-                Editor.Type(window, "20{ENTER}");
+                foreach (string[] typed in new[] { new[] { "btnFontSize", "20{ENTER}" }, new[] { "btnFontFamily", "dejavu serif{ENTER}" } })
+                {
+                    RibbonItem box = Editor.Field<RibbonItem>(window, typed[0]);
+                    Editor.Raise(box.Owner, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, box.Bounds.X + 10, box.Bounds.Y + box.Bounds.Height / 2, 0));
+                    Editor.Type(window, typed[1]);
+                }
                 Assert.Equal(20, overlay.StyleSettings.FontSize);
+                Assert.Equal("DejaVu Serif", overlay.StyleSettings.FontFamily);
                 return true;
             });
         }

@@ -319,8 +319,14 @@ namespace PDFEditor.MainWindowControl
 
         private void btnFontFamily_TextBoxValidating(object sender, EventArgs e)
         {
-            // Free typing is never taken as a family. The box always goes back to the last family
-            // picked from the list.
+            // A typed family is taken when the list holds it, as if picked there. Any other text
+            // puts the box back to the last family taken.
+            RibbonItem typed = btnFontFamily.DropDownItems.Find(item => string.Equals(item.Text, btnFontFamily.TextBoxText, StringComparison.OrdinalIgnoreCase));
+            if (typed != null)
+            {
+                btnFontFamily_DropDownItemClicked(sender, new RibbonItemEventArgs(typed));
+                return;
+            }
             btnFontFamily.TextBoxText = btnFontFamily.Value;
         }
         #endregion
