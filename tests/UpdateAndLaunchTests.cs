@@ -72,17 +72,55 @@ namespace PDFEditor.Tests
             }
         }
 
+        /// <summary>The new version's installer, which notes in the file given that it ran.</summary>
+        static string Setup(string installed)
+        {
+            string setup = installed + ".exe";
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = setup },
+                "class Setup { static void Main() { System.IO.File.WriteAllText(@\"" + installed + "\", \"9.1\"); } }");
+            Assert.Empty(compiled.Errors);
+            return setup;
+        }
+
+        static void AssertInstalled(string installed)
+        {
+            for (int i = 0; i < 100 && !File.Exists(installed); i++)
+                Thread.Sleep(100);
+            Assert.Equal("9.1", File.ReadAllText(installed));
+        }
+
+        /// <summary>
+        /// Starts the editor with /u:manual-check against a server that offers the new version with
+        /// the download given, clicks Update now, then runs the steps. A check at an earlier start
+        /// was postponed, so that the check at this start asks nothing.
+        /// </summary>
+        static void RunManualCheck(byte[] download, params Func<Form, bool>[] steps)
+        {
+            using (new UpdateServer(NewVersion))
+                new UpdatesManager().CheckForUpdates((string url, string version, string notes, int days, out int reminderDays) =>
+                {
+                    reminderDays = days;
+                    return false;
+                }, true);
+            using (new UpdateServer(NewVersion, download))
+                Editor.Run(new[] { "/u:manual-check" }, new Func<Form, bool>[] { window =>
+                {
+                    FrmNewVersionFound2 dialog = Application.OpenForms.OfType<FrmNewVersionFound2>().SingleOrDefault();
+                    if (dialog == null)
+                        return false;
+                    Editor.PostToThisThread();
+                    Editor.Field<Button>(dialog, "btnOk").PerformClick();
+                    return true;
+                } }.Concat(steps).ToArray());
+        }
+
         [Fact]
         public void CheckForUpdatesDownloadsTheNewVersionRunsItAndQuits()
         {
             string pdf = OnePagePdf();
             string installed = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            string setup = installed + ".exe";
-            // The new version's installer notes that it ran.
-            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
-                new CompilerParameters { GenerateExecutable = true, OutputAssembly = setup },
-                "class Setup { static void Main() { System.IO.File.WriteAllText(@\"" + installed + "\", \"9.1\"); } }");
-            Assert.Empty(compiled.Errors);
+            string setup = Setup(installed);
             Func<Form, bool> click = FileJobsTests.ClickWhenOpen("btnCheckForUpdates");
             UpdateServer server = null;
             try
@@ -109,15 +147,30 @@ namespace PDFEditor.Tests
                     Editor.Quits);
                 Assert.StartsWith("http://updates.example/app/update.html?ver=1.0&check=manual&", server.Requests.First());
                 Assert.Equal("http://updates.example/dl/setup.exe", server.Requests.Last());
-                for (int i = 0; i < 100 && !File.Exists(installed); i++)
-                    Thread.Sleep(100);
-                Assert.Equal("9.1", File.ReadAllText(installed));
+                AssertInstalled(installed);
             }
             finally
             {
                 if (server != null)
                     server.Dispose();
                 File.Delete(pdf);
+                File.Delete(setup);
+                File.Delete(installed);
+            }
+        }
+
+        [Fact]
+        public void TheManualCheckCommandDownloadsTheNewVersionRunsItAndQuits()
+        {
+            string installed = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string setup = Setup(installed);
+            try
+            {
+                RunManualCheck(File.ReadAllBytes(setup), Editor.Quits);
+                AssertInstalled(installed);
+            }
+            finally
+            {
                 File.Delete(setup);
                 File.Delete(installed);
             }

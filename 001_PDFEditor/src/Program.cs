@@ -34,8 +34,8 @@ namespace PDFEditor
                 TimerStarter.Enable();
             };
             instance.Listen();
-            // Also when the window is gone but the process is not (Mono loses Application.Exit
-            // inside a DoEvents loop), later launches must not be handed to it.
+            // Also when the window is gone but the process is not yet, later launches must not be
+            // handed to it.
             Form.Disposed += (sender, e) => instance.Dispose();
             Form.Shown += (sender, e) => TimerStarter.Enable();
             Application.Run(Form);

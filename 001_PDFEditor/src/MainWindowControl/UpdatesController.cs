@@ -127,12 +127,30 @@ namespace PDFEditor.MainWindowControl
             try
             {
                 System.Diagnostics.Process.Start(_downloadedFile);
-                Application.Exit();
+                // Under Mono an Application.Exit inside a dialog's loop (such as the set-as-default
+                // prompt's at a first start) loses its quit: the dialogs close, and the exit waits
+                // for the window's own loop.
+                foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                    if (form.Modal)
+                        form.Close();
+                Application.Idle += ExitWhenNoDialog;
             }
             catch (Exception exception)
             {
                 ErrorLogger.Instance.LogException(exception);
             }
+        }
+
+        /// <summary>
+        /// Exits from the window's own loop: a dialog stays modal until its loop has ended.
+        /// </summary>
+        private void ExitWhenNoDialog(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms)
+                if (form.Modal)
+                    return;
+            Application.Idle -= ExitWhenNoDialog;
+            Application.Exit();
         }
 
         void btnCheckForUpdates_Click(object sender, EventArgs e)
@@ -176,14 +194,6 @@ namespace PDFEditor.MainWindowControl
                 {
                     // If there is no newer version available, show the window displaying that we have the newesr version
                     MessageBox.Show(mainWindow, "You have the latest version!", "Check for Updates", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                }
-                else
-                {
-                    while (_downloadingUpdate)
-                    {
-                        Application.DoEvents();
-                        Thread.Sleep(100);
-                    }
                 }
             }
             catch (Exception exc)
