@@ -31,7 +31,7 @@ namespace PDFEditor.Tests
         /// <summary>
         /// The update server, on this machine: the editor reaches it as its web proxy, so the check
         /// keeps its own address. It answers the check with the reply and any other address with the
-        /// download.
+        /// download, or 404 without one.
         /// </summary>
         sealed class UpdateServer : IDisposable
         {
@@ -56,7 +56,10 @@ namespace PDFEditor.Tests
                             HttpListenerContext context = _listener.GetContext();
                             Requests.Enqueue(context.Request.RawUrl);
                             byte[] body = context.Request.Url.AbsolutePath == "/app/update.html" ? Encoding.UTF8.GetBytes(reply) : download;
-                            context.Response.OutputStream.Write(body, 0, body.Length);
+                            if (body == null)
+                                context.Response.StatusCode = 404;
+                            else
+                                context.Response.OutputStream.Write(body, 0, body.Length);
                             context.Response.Close();
                         }
                     }
@@ -174,6 +177,18 @@ namespace PDFEditor.Tests
                 File.Delete(setup);
                 File.Delete(installed);
             }
+        }
+
+        [Fact]
+        public void AFailedDownloadStartsNothing()
+        {
+            string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDFEditor", "errors.log");
+            File.Delete(log);
+            RunManualCheck(null,
+                window => Editor.Field<Label>(window, "lblDownloadProgress").Text.StartsWith("Update download FAILED!"),
+                window => Editor.Idle());
+            // A start of the empty download fails, and the editor logs it.
+            Assert.False(File.Exists(log) && File.ReadAllText(log).Contains("Process.Start"));
         }
 
         /// <summary>

@@ -122,6 +122,9 @@ namespace PDFEditor.MainWindowControl
                 }
              )) {Name = "Clear download complete notification" }.Start();
 
+            if (e.Error != null || e.Cancelled)
+                return;
+
             // Launch downloaded file
             Application.DoEvents();
             try
