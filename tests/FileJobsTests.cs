@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -186,6 +187,41 @@ namespace PDFEditor.Tests
                 about.Close();
                 return true;
             });
+        }
+
+        [Fact]
+        public void AboutLinksHandTheirAddressesToTheDesktopsOpener()
+        {
+            string pdf = ReportPdf();
+            string opened = Path.Combine(Dir, "opened.txt");
+            // The desktop's opener, first on the path, notes each address handed to it.
+            File.WriteAllText(Path.Combine(Dir, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(Dir, "xdg-open") + "\"").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Dir + ":" + path);
+            try
+            {
+                Run(pdf, ClickWhenOpen("btnAbout"), window =>
+                {
+                    FrmAboutUI about = Open<FrmAboutUI>();
+                    if (about == null)
+                        return false;
+                    foreach (LinkLabel link in new[] { Editor.Field<LinkLabel>(about, "lnkContact"), Editor.Field<LinkLabel>(about, "lnkSite") })
+                        Editor.Raise(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
+                    return true;
+                }, window =>
+                {
+                    if (!File.Exists(opened) || File.ReadAllLines(opened).Length < 2)
+                        return false;
+                    Assert.Equal(new[] { "http://www.docsuite.example", "mailto:info@docsuite.example" }, File.ReadAllLines(opened).OrderBy(line => line));
+                    Open<FrmAboutUI>().Close();
+                    return true;
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
         }
     }
 }

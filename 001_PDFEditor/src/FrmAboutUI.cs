@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using System.Diagnostics;
 
@@ -36,13 +37,24 @@ namespace PDFEditor
         /// <param name="e">event</param>
         private void lnkContact_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start(CONTACT_EMAIL_COMMAND);
+            Open(CONTACT_EMAIL_COMMAND);
         }
 
 
         private void lnkSite_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start(CONTACT_WWW_COMMAND);
+            Open(CONTACT_WWW_COMMAND);
+        }
+
+        /// <summary>
+        /// Off Windows the address goes to the desktop's opener, xdg-open: Mono opens none itself.
+        /// </summary>
+        private static void Open(string address)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Process.Start(address);
+            else
+                Process.Start("xdg-open", address);
         }
 
     }
