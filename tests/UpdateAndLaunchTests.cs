@@ -31,7 +31,7 @@ namespace PDFEditor.Tests
         /// <summary>
         /// The update server, on this machine: the editor reaches it as its web proxy, so the check
         /// keeps its own address. It answers the check with the reply and any other address with the
-        /// download.
+        /// download, or 404 without one.
         /// </summary>
         sealed class UpdateServer : IDisposable
         {
@@ -56,7 +56,10 @@ namespace PDFEditor.Tests
                             HttpListenerContext context = _listener.GetContext();
                             Requests.Enqueue(context.Request.RawUrl);
                             byte[] body = context.Request.Url.AbsolutePath == "/app/update.html" ? Encoding.UTF8.GetBytes(reply) : download;
-                            context.Response.OutputStream.Write(body, 0, body.Length);
+                            if (body == null)
+                                context.Response.StatusCode = 404;
+                            else
+                                context.Response.OutputStream.Write(body, 0, body.Length);
                             context.Response.Close();
                         }
                     }
@@ -72,17 +75,55 @@ namespace PDFEditor.Tests
             }
         }
 
+        /// <summary>The new version's installer, which notes in the file given that it ran.</summary>
+        static string Setup(string installed)
+        {
+            string setup = installed + ".exe";
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = setup },
+                "class Setup { static void Main() { System.IO.File.WriteAllText(@\"" + installed + "\", \"9.1\"); } }");
+            Assert.Empty(compiled.Errors);
+            return setup;
+        }
+
+        static void AssertInstalled(string installed)
+        {
+            for (int i = 0; i < 100 && !File.Exists(installed); i++)
+                Thread.Sleep(100);
+            Assert.Equal("9.1", File.ReadAllText(installed));
+        }
+
+        /// <summary>
+        /// Starts the editor with /u:manual-check against a server that offers the new version with
+        /// the download given, clicks Update now, then runs the steps. A check at an earlier start
+        /// was postponed, so that the check at this start asks nothing.
+        /// </summary>
+        static void RunManualCheck(byte[] download, params Func<Form, bool>[] steps)
+        {
+            using (new UpdateServer(NewVersion))
+                new UpdatesManager().CheckForUpdates((string url, string version, string notes, int days, out int reminderDays) =>
+                {
+                    reminderDays = days;
+                    return false;
+                }, true);
+            using (new UpdateServer(NewVersion, download))
+                Editor.Run(new[] { "/u:manual-check" }, new Func<Form, bool>[] { window =>
+                {
+                    FrmNewVersionFound2 dialog = Application.OpenForms.OfType<FrmNewVersionFound2>().SingleOrDefault();
+                    if (dialog == null)
+                        return false;
+                    Editor.PostToThisThread();
+                    Editor.Field<Button>(dialog, "btnOk").PerformClick();
+                    return true;
+                } }.Concat(steps).ToArray());
+        }
+
         [Fact]
         public void CheckForUpdatesDownloadsTheNewVersionRunsItAndQuits()
         {
             string pdf = OnePagePdf();
             string installed = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            string setup = installed + ".exe";
-            // The new version's installer notes that it ran.
-            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
-                new CompilerParameters { GenerateExecutable = true, OutputAssembly = setup },
-                "class Setup { static void Main() { System.IO.File.WriteAllText(@\"" + installed + "\", \"9.1\"); } }");
-            Assert.Empty(compiled.Errors);
+            string setup = Setup(installed);
             Func<Form, bool> click = FileJobsTests.ClickWhenOpen("btnCheckForUpdates");
             UpdateServer server = null;
             try
@@ -109,9 +150,7 @@ namespace PDFEditor.Tests
                     Editor.Quits);
                 Assert.StartsWith("http://updates.example/app/update.html?ver=1.0&check=manual&", server.Requests.First());
                 Assert.Equal("http://updates.example/dl/setup.exe", server.Requests.Last());
-                for (int i = 0; i < 100 && !File.Exists(installed); i++)
-                    Thread.Sleep(100);
-                Assert.Equal("9.1", File.ReadAllText(installed));
+                AssertInstalled(installed);
             }
             finally
             {
@@ -121,6 +160,35 @@ namespace PDFEditor.Tests
                 File.Delete(setup);
                 File.Delete(installed);
             }
+        }
+
+        [Fact]
+        public void TheManualCheckCommandDownloadsTheNewVersionRunsItAndQuits()
+        {
+            string installed = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string setup = Setup(installed);
+            try
+            {
+                RunManualCheck(File.ReadAllBytes(setup), Editor.Quits);
+                AssertInstalled(installed);
+            }
+            finally
+            {
+                File.Delete(setup);
+                File.Delete(installed);
+            }
+        }
+
+        [Fact]
+        public void AFailedDownloadStartsNothing()
+        {
+            string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDFEditor", "errors.log");
+            File.Delete(log);
+            RunManualCheck(null,
+                window => Editor.Field<Label>(window, "lblDownloadProgress").Text.StartsWith("Update download FAILED!"),
+                window => Editor.Idle());
+            // A start of the empty download fails, and the editor logs it.
+            Assert.False(File.Exists(log) && File.ReadAllText(log).Contains("Process.Start"));
         }
 
         /// <summary>
