@@ -230,6 +230,44 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void ThePageBoxFollowsAnUndoThatGoesBackToAnotherPage()
+        {
+            // Two 300 x 400 pages with a text field at the top of each.
+            string pdf = TestPdf.Write(Path.GetRandomFileName() + " two pages.pdf",
+                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [5 0 R 6 0 R] /DA (/Helv 12 Tf 0 g) /DR << /Font << /Helv 7 0 R >> >> >> >>",
+                "<< /Type /Pages /Kids [3 0 R 4 0 R] /Count 2 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Annots [5 0 R] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Annots [6 0 R] >>",
+                "<< /Type /Annot /Subtype /Widget /F 4 /P 3 0 R /FT /Tx /T (first) /V (Ann) /Rect [20 340 280 380] >>",
+                "<< /Type /Annot /Subtype /Widget /F 4 /P 4 0 R /FT /Tx /T (second) /V (Lee) /Rect [20 340 280 380] >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
+            try
+            {
+                Editor.Run(new[] { pdf }, window =>
+                {
+                    if (!FillForm(window))
+                        return false;
+                    ClickPage(window, 100, 30);
+                    Editing<TextBox>(window).Text = "Bob";
+                    Editor.Field<Button>(window, "btnNextPage").PerformClick();
+                    ClickPage(window, 100, 30);
+                    Editing<TextBox>(window).Text = "Kim";
+                    ClickPage(window, 290, 390);
+                    Assert.Equal("2 of 2", Editor.Field<TextBox>(window, "txtPageNumber").Text);
+                    Click(window, "btnUndo");
+                    Click(window, "btnUndo");
+                    Assert.Equal(0, ((IPdfViewContainer)Editor.View(window)).GetHighlighedPage());
+                    Assert.Equal("1 of 2", Editor.Field<TextBox>(window, "txtPageNumber").Text);
+                    return true;
+                });
+            }
+            finally
+            {
+                File.Delete(pdf);
+            }
+        }
+
+        [Fact]
         public void ClosingAnEditedDocumentAsksToSaveItWhereCancelKeepsItOpenAndNoDiscardsTheEdits()
         {
             WithForm((pdf, saved) =>

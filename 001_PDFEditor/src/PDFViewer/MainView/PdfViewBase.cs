@@ -70,6 +70,7 @@ namespace PDFEditor.PDFViewer.MainView
             {
                 case EUserOperationType.ControlChanged:
                     HelperUndoRedoDocument.UpdateFieldWithStsate(this, sti, sti.OldState);
+                    OnActivePageIndexChanged();
                     break;
                 case EUserOperationType.ControlCreated:
                     HelperUndoRedoDocument.UndoControlCreated(this, sti);
@@ -81,6 +82,16 @@ namespace PDFEditor.PDFViewer.MainView
                     return;
 
             }
+        }
+
+        /// <summary>
+        /// Tells the page's followers (the page box, the thumbnails) that an undo or redo moved the
+        /// view to the page of the field it put back.
+        /// </summary>
+        private void OnActivePageIndexChanged()
+        {
+            if (ActivePageIndexChanged != null)
+                ActivePageIndexChanged(this, new ActivePageIndexEventArgs(HighlightedPageInSet));
         }
 
         public void Redo()
@@ -102,6 +113,7 @@ namespace PDFEditor.PDFViewer.MainView
                 case EUserOperationType.ControlChanged:
                     // Redo applies NewState, where Undo applies OldState.
                     HelperUndoRedoDocument.UpdateFieldWithStsate(this, sti, sti.NewState);
+                    OnActivePageIndexChanged();
                     break;
                 case EUserOperationType.ControlCreated:
                     HelperUndoRedoDocument.RedoControlCreated(this, sti);
