@@ -184,13 +184,13 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
             {
                 IPDFWrapperProxy docViewer = DocViewerInstance;
                 Size docSize;
-                Size pageSize = docViewer.GetPageSize(pageNumber + 1);
                 // pageNumber is 0-based and the viewer is 1-based. A pageNumber equal to PageCount
                 // is already out of range and returns null.
                 if ((pageNumber + 1) > PageCount)
                 {
                     return (null);
                 }
+                Size pageSize = docViewer.GetPageSize(pageNumber + 1);
                 // item is disposed when this block exits, whether by return or by exception. Only
                 // its Clone leaves the method.
                 using (GraphicItem item = new GraphicItem())
