@@ -85,8 +85,9 @@ namespace PDFEditor.PDFViewer.MainView
         }
 
         /// <summary>
-        /// Tells the page's followers (the page box, the thumbnails) that an undo or redo moved the
-        /// view to the page of the field it put back.
+        /// Tells the page's followers (the page box, the thumbnails) that the highlighted page
+        /// changed: by a click, or by an undo or redo that moved the view to the page of the field
+        /// it put back.
         /// </summary>
         private void OnActivePageIndexChanged()
         {
@@ -584,11 +585,7 @@ namespace PDFEditor.PDFViewer.MainView
                 _updateUI = false;
                 UpdateUI();
 
-                if (this.ActivePageIndexChanged != null)
-                {
-                    ActivePageIndexEventArgs ea = new ActivePageIndexEventArgs(newIndex);
-                    ActivePageIndexChanged(this, ea);
-                }
+                OnActivePageIndexChanged();
             }
         }
 
