@@ -286,5 +286,40 @@ namespace PDFEditor.Tests
                 },
                 window => View(window).AsControl.Width == width);
         }
+
+        [Fact]
+        public void TheLeftPanelButtonAfterAColumnLayoutAndBackKeepsTheDocumentBehindAnotherAsItWas()
+        {
+            string[] files = { FourPages(), OnePage("0 0 300 400") };
+            TabControl tabs = null;
+            int width = 0;
+            Run(files, new[] { files[0] },
+                window =>
+                {
+                    tabs = Editor.Field<TabControl>(window, "tabControlPages");
+                    if (PageBox(window) != "1 of 4")
+                        return false;
+                    Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                    Editor.Field<Button>(window, "btnShowOnly1Page").PerformClick();
+                    Editor.Raise(window, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { files[1] }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None));
+                    Assert.Equal(2, tabs.TabCount);
+                    return true;
+                },
+                window =>
+                {
+                    width = View(window).AsControl.Width;
+                    Editor.Field<Button>(window, "btnClosePanel").PerformClick();
+                    return true;
+                },
+                window => View(window).AsControl.Width == width + 180,
+                window =>
+                {
+                    tabs.SelectedIndex = 0;
+                    Assert.Equal(EDisplayMode.SingleSet, View(window).DisplayMode);
+                    Assert.Equal("1 of 4", PageBox(window));
+                    return true;
+                },
+                window => Dark(window) > 0.2);
+        }
     }
 }

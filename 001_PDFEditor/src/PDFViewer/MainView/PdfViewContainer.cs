@@ -497,6 +497,9 @@ namespace PDFEditor.PDFViewer.MainView
                 // size and paint events do not re-run the layout against a half-built view.
                 _ignoreSizeChange = true;
                 Controls.Remove(oldview.AsControl);
+                // Releases the horizontal scrollbar a flow layout forced on (HScroll only changes
+                // while AutoScroll is off), so the set view scrolls as it did before.
+                HScroll = false;
                 this.AutoScroll = true;
 
                 _pdfview.AsControl.Top = top;
