@@ -147,6 +147,27 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void PdfToWordAfterSavingUnderANewNameConvertsTheFileJustSaved()
+        {
+            string saved = Path.Combine(Dir, "report noted.pdf"), docx = Path.Combine(Dir, "report.docx");
+            Run(ReportPdf(), ClickWhenOpen("btnTextOverlay"),
+                window => ((PDFEditor.PDFViewer.MainView.IPdfViewContainer)Editor.View(window)).GetImageReader().IsDirty
+                    && Editor.Later(() => Editor.Field<RibbonButton>(window, "btnPdfToWord").PerformClick()),
+                window => Editor.AnswerMessageBox("OK"),
+                window => Editor.AnswerFileDialog(saved),
+                // The file is written between the save dialog and the destination's.
+                window => File.Exists(saved) && Editor.AnswerFileDialog(docx),
+                window => Editor.AnswerMessageBox("OK"),
+                window => Editor.Idle(),
+                window =>
+                {
+                    using (WordprocessingDocument word = WordprocessingDocument.Open(docx, false))
+                        Assert.Contains("my overlay", word.MainDocumentPart.Document.Body.InnerText);
+                    return true;
+                });
+        }
+
+        [Fact]
         public void PdfToWordRefusesTheOldDocFormatWithAMessage()
         {
             string doc = Path.Combine(Dir, "report.doc");

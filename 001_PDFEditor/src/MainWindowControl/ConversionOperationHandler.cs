@@ -98,6 +98,8 @@ namespace PDFEditor.MainWindowControl
                     {
                         return string.Empty;
                     }
+                    // The save may have gone under a new name: the file just saved is converted.
+                    source = pdfView.GetImageReader().FileName;
                 }
             }
 
