@@ -3,7 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 
-packages=(mono-complete xvfb xauth gcc fontconfig fonts-dejavu-core cups printer-driver-cups-pdf xdg-utils)
+packages=(mono-complete xvfb xauth gcc fontconfig fonts-dejavu-core fonts-liberation cups printer-driver-cups-pdf xdg-utils)
 missing=()
 for p in "${packages[@]}"; do
   dpkg -s "$p" >/dev/null 2>&1 || missing+=("$p")

@@ -252,6 +252,21 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void ATextOverlayInArialIsSavedInTheFaceItIsShownIn()
+        {
+            string pdf = Pdf(1), saved = Temp(".pdf"), shown = null;
+            Editor.Run(new[] { pdf }, new Func<Form, bool>[] { FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                StyleSettings style = ((TextOverlay)Click(window, 0)).StyleSettings;
+                Assert.Equal("Arial", style.FontFamily);
+                shown = style.Font.FontFamily.Name;
+                return true;
+            } }.Concat(SavedAs(saved, document => Assert.All(document.GetPage(1).Letters, letter => Assert.Contains(shown, letter.FontName)))).ToArray());
+        }
+
+        [Fact]
         public void ASaveThatCannotBeWrittenLeavesATextOverlayToBeSavedOnce()
         {
             string pdf = Pdf(1), saved = Temp(".pdf");
