@@ -99,7 +99,7 @@ namespace PDFEditor.MainWindowControl
                         return string.Empty;
                     }
                     // The save may have gone under a new name: the file just saved is converted.
-                    source = pdfView.GetImageReader().FileName;
+                    source = fileReader.FileName;
                 }
             }
 
