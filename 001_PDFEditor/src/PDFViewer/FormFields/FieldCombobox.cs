@@ -104,9 +104,9 @@ namespace PDFEditor.PDFViewer.FormFields
 			widget.ReadFontStyle(fieldWidget.Font);
 			widget.ReadFontFamily(fieldWidget.Font);
 
+			widget.OriginalRectangle = CalculateOriginalRectangle(fieldWidget);
 			widget.VisibleLines = (float)(1.0 * widget.OriginalRectangle.Height / widget.GetFontSize());
 
-			widget.OriginalRectangle = CalculateOriginalRectangle(fieldWidget);
 			widget.CurrentRectangle = CalculateCurrentRectangle(widget, 1.0, 0, 0);
 
 			PDFDropDownListWidget cboWidget = (PDFDropDownListWidget)fieldWidget;

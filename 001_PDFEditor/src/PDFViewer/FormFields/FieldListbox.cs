@@ -155,10 +155,8 @@ namespace PDFEditor.PDFViewer.FormFields
             widgetListbox.ReadFontSize(fieldWidget.Font);
             widgetListbox.ReadFontStyle(fieldWidget.Font);
             widgetListbox.ReadFontFamily(fieldWidget.Font);
-            // This runs before OriginalRectangle is assigned on the next line, so it uses whatever
-            // height the new widget already holds rather than the field's rectangle.
-            widgetListbox.VisibleLines = 1F * widgetListbox.OriginalRectangle.Height / widgetListbox.GetFontSize();
             widgetListbox.OriginalRectangle = CalculateOriginalRectangle(fieldWidget);
+            widgetListbox.VisibleLines = 1F * widgetListbox.OriginalRectangle.Height / widgetListbox.GetFontSize();
             widgetListbox.CurrentRectangle = CalculateCurrentRectangle(widgetListbox, 1, 0, 0);
             widgetListbox.TopIndex = GetInitialTopIndex((PDFListBoxField)field, widgetListbox);
 

@@ -67,10 +67,9 @@ namespace PDFEditor.PDFViewer.FormFields
             widget.ReadFontSize(fieldWidget.Font);
             widget.ReadFontStyle(fieldWidget.Font);
             widget.ReadFontFamily(fieldWidget.Font);
-            // This ratio is taken before OriginalRectangle is assigned on the next line.
+            widget.OriginalRectangle = CalculateOriginalRectangle(fieldWidget);            
             widget.VisibleLines = 1f * widget.OriginalRectangle.Height / widget.GetFontSize();
 
-            widget.OriginalRectangle = CalculateOriginalRectangle(fieldWidget);            
             widget.CurrentRectangle = CalculateCurrentRectangle(widget, 1.0, 0, 0);
 
             PDFTextBoxWidget txtboxWidget = (PDFTextBoxWidget)fieldWidget;
