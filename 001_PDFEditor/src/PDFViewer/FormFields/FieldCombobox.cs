@@ -263,8 +263,10 @@ namespace PDFEditor.PDFViewer.FormFields
 				}
 				// The loop exits on the first size that no longer fits, so one step is undone to
 				// return the last fitting size. Example: 10 fits, 11 does not, so 11 × 0.9 = 9.9
-				// is returned.
-				return new Font(font.Name, (float)(font.Size * (1 - step)), font.Style);
+				// is returned, and the loop's last instance is disposed.
+				Font fitting = new Font(font.Name, (float)(font.Size * (1 - step)), font.Style);
+				font.Dispose();
+				return fitting;
 			}
 			else
 			{
@@ -274,10 +276,9 @@ namespace PDFEditor.PDFViewer.FormFields
 					font = new Font(f.Name, (float)(f.Size * (1 - step)), f.Style);
 					f.Dispose();
 				}
-				// The shrink loop stops at the first size that fits, so that size is returned as a
-				// new Font and the loop's own instance is left to the caller's original reference
-				// chain.
-				return new Font(font.Name, (float)font.Size, font.Style);
+				// The shrink loop stops at the first size that fits, so the loop's own instance,
+				// made after the caller's font was disposed, is returned.
+				return font;
 			}
 
 		}

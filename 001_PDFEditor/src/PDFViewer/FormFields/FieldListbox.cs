@@ -228,10 +228,10 @@ namespace PDFEditor.PDFViewer.FormFields
             _listbox.Location = new Point(widget.CurrentRectangle.X, widget.CurrentRectangle.Y);
             _listbox.ClientSize = new Size(widget.CurrentRectangle.Width, widget.CurrentRectangle.Height);
             using (Font font = widget.GetFont())
-            using (Font zoomedFont = ZoomFont(font, _zoomLevel))
             {
                 string displayString = GetMultilineDisplayString(widget, val);
-                _listbox.Font = zoomedFont;
+                // The control keeps drawing with the zoomed font, so it is not disposed here.
+                _listbox.Font = ZoomFont(font, _zoomLevel);
             }
         }
 

@@ -182,8 +182,10 @@ namespace PDFEditor.PDFViewer.FormFields
                 }
                 
                 // 1 - 0.1 does not undo a 1.1 growth exactly, so the result is about 1% under the
-                // last size that fit.
-                return new Font(font.Name, font.Size * (1 - increment), font.Style);
+                // last size that fit. The loop's last instance is disposed.
+                Font fitting = new Font(font.Name, font.Size * (1 - increment), font.Style);
+                font.Dispose();
+                return fitting;
             }
             else
             {
@@ -195,7 +197,7 @@ namespace PDFEditor.PDFViewer.FormFields
                     oldFont = null;
                 } while (!this.FontFits(g, s, font, proposedSize));
 
-                return new Font(font.Name, font.Size, font.Style);
+                return font;
             }
         }
 
