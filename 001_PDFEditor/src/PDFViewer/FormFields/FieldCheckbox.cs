@@ -105,7 +105,10 @@ namespace PDFEditor.PDFViewer.FormFields
                 // We disregarding the zoom here ...
                 using (var gr = Graphics.FromImage(bmp))
                 {
-                    gr.FillRectangle(new SolidBrush(COLOR_BACKGROUND), new Rectangle(0, 0, bmp.Width, bmp.Height));
+                    using (Brush brushBackground = new SolidBrush(COLOR_BACKGROUND))
+                    {
+                        gr.FillRectangle(brushBackground, new Rectangle(0, 0, bmp.Width, bmp.Height));
+                    }
 
                     using (var img = GetCkecboxImage(isChecked, widget.CurrentRectangle, g))
                     {

@@ -321,15 +321,19 @@ namespace PDFEditor.PDFViewer.FormFields
 					{
 						using (Graphics gPlus = Graphics.FromImage(bmp))
 						{
-							gPlus.FillRectangle(new SolidBrush(COLOR_BACKGROUND), new Rectangle(0, 0, bmp.Width, bmp.Height));
+							using (Brush brushBackground = new SolidBrush(COLOR_BACKGROUND))
+							{
+								gPlus.FillRectangle(brushBackground, new Rectangle(0, 0, bmp.Width, bmp.Height));
+							}
 							String displayString = GetMultilineDisplayString(widget, strValue);
 							using (Font newFont = FindBestFitFont(g, displayString, font, widget.CurrentRectangle.Size))
+							using (Brush brushFore = new SolidBrush(COLOR_FORE))
 							{
 
 								// The highlight bitmap is stretched to the zoomed rectangle, then
 								// the text is drawn over it with the best-fit font.
 								g.DrawImage(bmp, widget.CurrentRectangle);
-								g.DrawString(displayString, newFont, new SolidBrush(COLOR_FORE), new RectangleF(widget.CurrentRectangle.Left, widget.CurrentRectangle.Top, widget.CurrentRectangle.Width, widget.CurrentRectangle.Height), format);
+								g.DrawString(displayString, newFont, brushFore, new RectangleF(widget.CurrentRectangle.Left, widget.CurrentRectangle.Top, widget.CurrentRectangle.Width, widget.CurrentRectangle.Height), format);
 							}
 						}
 					}

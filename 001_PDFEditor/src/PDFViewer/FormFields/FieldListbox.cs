@@ -331,8 +331,10 @@ namespace PDFEditor.PDFViewer.FormFields
                     // below the bitmap's bottom edge are clipped.
                     using (Bitmap bitmap = new Bitmap(widget.OriginalRectangle.Width, widget.OriginalRectangle.Height))
                     using (Graphics textGraphics = Graphics.FromImage(bitmap))
+                    using (Brush brushBackground = new SolidBrush(COLOR_BACKGROUND))
+                    using (Brush brushFore = new SolidBrush(COLOR_FORE))
                     {
-                        textGraphics.FillRectangle(new SolidBrush(COLOR_BACKGROUND), new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                        textGraphics.FillRectangle(brushBackground, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
 
                         // Drawing starts at the widget's TopIndex, so the painted view matches
                         // where the editable list was scrolled.
@@ -348,14 +350,14 @@ namespace PDFEditor.PDFViewer.FormFields
                             currentTop += font.Height;
                             if (isHighLight)
                             {
-                                textGraphics.FillRectangle(new SolidBrush(SystemColors.Highlight),
+                                textGraphics.FillRectangle(SystemBrushes.Highlight,
                                     new Rectangle(0, currentTop, widget.OriginalRectangle.Width, font.Height));
-                                textGraphics.DrawString(text, font, new SolidBrush(SystemColors.HighlightText),
+                                textGraphics.DrawString(text, font, SystemBrushes.HighlightText,
                                     new PointF(0, currentTop));
                             }
                             else
                             {
-                                textGraphics.DrawString(text, font, new SolidBrush(COLOR_FORE),
+                                textGraphics.DrawString(text, font, brushFore,
                                     new PointF(0, currentTop));
                             }
                         }

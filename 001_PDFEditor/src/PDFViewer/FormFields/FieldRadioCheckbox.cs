@@ -199,8 +199,9 @@ namespace PDFEditor.PDFViewer.FormFields
             // state image is then drawn over the same rectangle.
             using (Bitmap bitmap = new Bitmap(widget.OriginalRectangle.Width, widget.OriginalRectangle.Height))
             using (Graphics textGraphics = Graphics.FromImage(bitmap))
+            using (Brush brushBackground = new SolidBrush(COLOR_BACKGROUND))
             {
-                textGraphics.FillRectangle(new SolidBrush(COLOR_BACKGROUND), new Rectangle(0, 0, bitmap.Width,
+                textGraphics.FillRectangle(brushBackground, new Rectangle(0, 0, bitmap.Width,
                     bitmap.Height));
 
                 using (Bitmap ckecbox = GetCkecboxImage(isChecked, widget.CurrentRectangle, g))

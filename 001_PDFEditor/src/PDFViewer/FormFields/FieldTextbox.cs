@@ -239,9 +239,10 @@ namespace PDFEditor.PDFViewer.FormFields
                             // The fitted font is measured on the page Graphics against the zoomed
                             // rectangle, so text scales with zoom.
                             using (var zoomedFont = this.FindBestFitFont(g, displayText, font, widget.CurrentRectangle.Size))
+                            using (Brush brushFore = new SolidBrush(COLOR_FORE))
                             {
                                 g.DrawImage(bm, widget.CurrentRectangle);
-                                g.DrawString(displayText, zoomedFont, new SolidBrush(COLOR_FORE), new RectangleF(widget.CurrentRectangle.Left, widget.CurrentRectangle.Top, widget.CurrentRectangle.Width, widget.CurrentRectangle.Height), stringFormat);
+                                g.DrawString(displayText, zoomedFont, brushFore, new RectangleF(widget.CurrentRectangle.Left, widget.CurrentRectangle.Top, widget.CurrentRectangle.Width, widget.CurrentRectangle.Height), stringFormat);
                             }
                         }
                     }
