@@ -53,7 +53,7 @@ namespace PDFEditor.PDFViewer.FormFields
             switch (_TextAlign)
             {
                 case StringAlignment.Center:
-                    return PDFFieldTextAlign.Centered;
+                    return PDFFieldTextAlign.Center;
                 case StringAlignment.Near:
                     return PDFFieldTextAlign.Left;
                 case StringAlignment.Far:
@@ -73,7 +73,7 @@ namespace PDFEditor.PDFViewer.FormFields
 
             switch (fieldValue)
             {
-                case PDFFieldTextAlign.Centered:
+                case PDFFieldTextAlign.Center:
                     _TextAlign = StringAlignment.Center;
                     break;
                 case PDFFieldTextAlign.Left:
