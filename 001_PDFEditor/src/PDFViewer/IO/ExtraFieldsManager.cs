@@ -76,9 +76,9 @@ namespace PDFEditor.PDFViewer.IO
         {
             StrinkToFitInPage(watermark, pageSize);
             _watermarks.Add(watermark);
-            // Page 0 is passed, so page 0's signatures and text overlays are shifted along with
-            // the watermarks.
-            ShiftZIndexes(0, watermark);
+            // A watermark is on every page, so no page is passed and only the watermarks are
+            // shifted.
+            ShiftZIndexes(-1, watermark);
         }
 
         public void DeleteWatermark(ImageOverlayValue watermark)
