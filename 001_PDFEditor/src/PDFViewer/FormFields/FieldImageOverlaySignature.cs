@@ -389,7 +389,12 @@ namespace PDFEditor.PDFViewer.FormFields
 
         protected virtual void Dispose(bool disposing)
         {
-
+            // As in FieldTextOverlay: only an explicit Dispose releases the control; a second one
+            // finds _uc null.
+            if (disposing)
+            {
+                DisposeRealControl();
+            }
         }
         #endregion
 
