@@ -247,6 +247,12 @@ namespace PDFEditor.PDFViewer.FormFields
             // on.
             _value.ContainerPage = null;
 
+            // The replaced control is released unless it is the one still open on the page, which
+            // the view removes when it closes it.
+            if (_uc.Parent == null)
+            {
+                _uc.Dispose();
+            }
             _uc = new ImageOverlay.ImageOverlay();
             _uc.Value = _value;
             ExtraFieldWidget widget = new ExtraFieldWidget();
@@ -419,6 +425,8 @@ namespace PDFEditor.PDFViewer.FormFields
                 temp.ZoomLevel = oldzoom;
             }
             temp.ContainerPage = null;
+            // Live editing ends here, so the next GetWinFormsControl adds the handler only once.
+            mycontrol.Modified -= new EventHandler(imageOverlay_Modified);
             _sharedValue.Import(temp);
             control.Parent.Invalidate();
             return _value;
