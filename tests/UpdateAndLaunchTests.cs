@@ -5,7 +5,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -31,47 +33,110 @@ namespace PDFEditor.Tests
         /// <summary>
         /// The update server, on this machine: the editor reaches it as its web proxy, so the check
         /// keeps its own address. It answers the check with the reply and any other address with the
-        /// download, or 404 without one.
+        /// download, or 404 without one. An https address comes through a CONNECT tunnel and is
+        /// answered over TLS with a certificate for updates.example that this run's user trusts.
         /// </summary>
         sealed class UpdateServer : IDisposable
         {
-            readonly HttpListener _listener = new HttpListener();
+            static readonly X509Certificate2 Certificate = TrustedCertificate();
+            readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             readonly IWebProxy _proxy = WebRequest.DefaultWebProxy;
             public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
 
             public UpdateServer(string reply, byte[] download = null)
             {
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
-                _listener.Prefixes.Add("http://*:" + port + "/");
                 _listener.Start();
                 new Thread(() =>
                 {
                     try
                     {
                         while (true)
-                        {
-                            HttpListenerContext context = _listener.GetContext();
-                            Requests.Enqueue(context.Request.RawUrl);
-                            byte[] body = context.Request.Url.AbsolutePath == "/app/update.html" ? Encoding.UTF8.GetBytes(reply) : download;
-                            if (body == null)
-                                context.Response.StatusCode = 404;
-                            else
-                                context.Response.OutputStream.Write(body, 0, body.Length);
-                            context.Response.Close();
-                        }
+                            using (TcpClient client = _listener.AcceptTcpClient())
+                            {
+                                try { Answer(client.GetStream(), reply, download); }
+                                catch (Exception) { } // the client gave up
+                            }
                     }
                     catch (Exception) { } // closed
                 }) { IsBackground = true }.Start();
-                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)_listener.LocalEndpoint).Port);
+            }
+
+            void Answer(Stream stream, string reply, byte[] download)
+            {
+                string[] request = Head(stream).Split(' ');
+                string address = request[1];
+                if (request[0] == "CONNECT")
+                {
+                    Write(stream, "HTTP/1.1 200 Connection established\r\n\r\n");
+                    SslStream tls = new SslStream(stream);
+                    tls.AuthenticateAsServer(Certificate);
+                    stream = tls;
+                    address = "https://" + address.Replace(":443", "") + Head(stream).Split(' ')[1];
+                }
+                Requests.Enqueue(address);
+                byte[] body = new Uri(address).AbsolutePath == "/app/update.html" ? Encoding.UTF8.GetBytes(reply) : download;
+                Write(stream, (body == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") + "\r\nContent-Length: " + (body == null ? 0 : body.Length) + "\r\nConnection: close\r\n\r\n");
+                if (body != null)
+                    stream.Write(body, 0, body.Length);
+                stream.Close();
+            }
+
+            static string Head(Stream stream)
+            {
+                var head = new StringBuilder();
+                while (!head.ToString().EndsWith("\r\n\r\n"))
+                {
+                    int b = stream.ReadByte();
+                    if (b < 0)
+                        throw new EndOfStreamException();
+                    head.Append((char)b);
+                }
+                return head.ToString();
+            }
+
+            static void Write(Stream stream, string text)
+            {
+                byte[] bytes = Encoding.ASCII.GetBytes(text);
+                stream.Write(bytes, 0, bytes.Length);
+            }
+
+            /// <summary>
+            /// A new certificate for updates.example and for nothing else, made with openssl and added
+            /// to the Mono trust store of this run's user, whose HOME test.sh makes for the run alone.
+            /// </summary>
+            static X509Certificate2 TrustedCertificate()
+            {
+                string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                Directory.CreateDirectory(dir);
+                try
+                {
+                    Run(dir, "openssl", "req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=updates.example -addext subjectAltName=DNS:updates.example -addext basicConstraints=critical,CA:FALSE -keyout key.pem -out cert.pem");
+                    Run(dir, "openssl", "pkcs12 -export -passout pass: -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -in cert.pem -inkey key.pem -out cert.pfx");
+                    Run(dir, "cert-sync", "--user cert.pem");
+                    return new X509Certificate2(Path.Combine(dir, "cert.pfx"), "");
+                }
+                finally
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
+
+            static void Run(string dir, string command, string arguments)
+            {
+                var info = new ProcessStartInfo(command, arguments) { UseShellExecute = false, WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true };
+                using (Process process = Process.Start(info))
+                {
+                    process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                    Assert.True(process.ExitCode == 0, command + ": " + process.StandardError.ReadToEnd());
+                }
             }
 
             public void Dispose()
             {
                 WebRequest.DefaultWebProxy = _proxy;
-                _listener.Close();
+                _listener.Stop();
             }
         }
 
@@ -148,7 +213,7 @@ namespace PDFEditor.Tests
                         return true;
                     },
                     Editor.Quits);
-                Assert.StartsWith("http://updates.example/app/update.html?ver=1.0&check=manual&", server.Requests.First());
+                Assert.StartsWith("https://updates.example/app/update.html?ver=1.0&check=manual&", server.Requests.First());
                 Assert.Equal("http://updates.example/dl/setup.exe", server.Requests.Last());
                 AssertInstalled(installed);
             }

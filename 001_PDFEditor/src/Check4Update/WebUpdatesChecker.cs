@@ -7,7 +7,7 @@ namespace PDFEditor.Check4Update
 {
     public class WebUpdatesChecker
     {
-        private const string URL_CHECK_4_UPDATES = "http://updates.example/app/update.html?" + 
+        private const string URL_CHECK_4_UPDATES = "https://updates.example/app/update.html?" + 
             "ver={0}&check={1}&InstallDate={2}&kt={3}&FirstInstallDate={4}";
 
         public static CheckUpdateWebResponse Check(
