@@ -278,6 +278,17 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void ACheckThatReachesNoServerFailsWithTheNetworkError()
+        {
+            // No update server: the check goes to the closed port of the test runs.
+            Assert.Throws<WebException>(() => new UpdatesManager().CheckForUpdates((string url, string version, string notes, int days, out int reminderDays) =>
+            {
+                reminderDays = days;
+                return false;
+            }, true));
+        }
+
+        [Fact]
         public void ASecondLaunchWithAFileHandsItToTheRunningEditorAndEnds()
         {
             string pdf = OnePagePdf();

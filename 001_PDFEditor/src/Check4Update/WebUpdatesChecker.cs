@@ -63,7 +63,7 @@ namespace PDFEditor.Check4Update
             catch (Exception e)
             {
                 ErrorLogger.Instance.LogException(e);
-                return null;
+                throw;
             }
         }
 
