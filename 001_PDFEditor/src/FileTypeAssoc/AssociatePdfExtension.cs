@@ -321,14 +321,19 @@ namespace PDFEditor.FileTypeAssoc
         }
 
         /// <summary>
-        /// Returns false when the OpenWithList MRU is empty. A single MRU entry needs no hash only
-        /// if that entry is this executable; more than one entry always requires a hash.
+        /// Returns false when the OpenWithList key is missing or its MRU is empty. A single MRU
+        /// entry needs no hash only if that entry is this executable; more than one entry always
+        /// requires a hash.
         /// </summary>
         private static bool MustHaveHash(string exeName)
         {
             RegistryKey currentUser = Registry.CurrentUser;
             string openWithList = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\.pdf\OpenWithList";
             RegistryKey openWithListKey = currentUser.OpenSubKey(openWithList, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl); ;
+            if (openWithListKey == null)
+            {
+                return false;
+            }
             string[] valueNames = openWithListKey.GetValueNames();
 
             string mruList = string.Empty;
