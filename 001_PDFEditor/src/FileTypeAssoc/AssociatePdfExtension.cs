@@ -353,10 +353,10 @@ namespace PDFEditor.FileTypeAssoc
             {
                 if (!string.IsNullOrEmpty(valueName))
                 {
-                    if (valueName.ToLowerInvariant() != "MRUList".ToLowerInvariant())
+                    if (valueName.ToLowerInvariant() == mruList.ToLowerInvariant())
                     {
                         string itemKey = openWithListKey.GetValue(valueName) as string;
-                        // Only the first non-MRUList value is looked at; the method returns on it.
+                        // Only the entry that MRUList names is looked at; the method returns on it.
                         return itemKey.ToLowerInvariant() != exeName.ToLowerInvariant();
                     }
                 }
