@@ -84,7 +84,7 @@ namespace PDFEditor.MainWindowControl
             {
                 pdfView.CloseWidget();
                 IFileReader fileReader = pdfView.GetImageReader();
-                if (fileReader.IsDirty)
+                if (fileReader != null && fileReader.IsDirty)
                 {
                     string message = string.Format(FILE_DIALOG_SAVEPDF_MESSAGE, source, Environment.NewLine);
                     DialogResult result = MessageBox.Show(this.mainWindow, message, string.Format(FILE_DIALOG_SAVEPDF_TITLE, MainWindow.APPLICATION_NAME), MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
