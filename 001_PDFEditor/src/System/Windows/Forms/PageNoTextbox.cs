@@ -9,12 +9,14 @@ namespace System.Windows.Forms
     {
         protected override void OnEnter(System.EventArgs e)
         {
+            base.OnEnter(e);
             SelectAll();
             Focus();
         }
 
         protected override void OnClick(System.EventArgs e)
         {
+            base.OnClick(e);
             SelectAll();
             Focus();
         }
