@@ -50,8 +50,9 @@ namespace PDFEditor
                 {
                     // The brush runs from y 0 to the button height, giving a top-to-bottom
                     // gradient.
-                    graphics.FillRectangle(new LinearGradientBrush(PointF.Empty, new PointF(0, button.Height),
-                        gradientStart, gradientStop), new RectangleF(PointF.Empty, button.Size));
+                    using (Brush brush = new LinearGradientBrush(PointF.Empty, new PointF(0, button.Height),
+                        gradientStart, gradientStop))
+                        graphics.FillRectangle(brush, new RectangleF(PointF.Empty, button.Size));
                     // The drawn bitmap is disposed when the using block ends, so the button keeps
                     // a clone of it.
                     button.BackgroundImage = (Image)backgroundImage.Clone();
@@ -116,10 +117,10 @@ namespace PDFEditor
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint (e);
-            Pen myPen = new Pen(Color.Silver);
             // The line sits at y 267, between the bottom of the notes (66 + 189 = 255) and the
             // buttons at y 280.
-            e.Graphics.DrawLine(myPen, 2, 267, 422, 267);
+            using (Pen myPen = new Pen(Color.Silver))
+                e.Graphics.DrawLine(myPen, 2, 267, 422, 267);
         }
 
         protected override void Dispose(bool disposing)
