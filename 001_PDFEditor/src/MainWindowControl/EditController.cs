@@ -429,7 +429,7 @@ namespace PDFEditor.MainWindowControl
             if (result != DialogResult.OK) return;
 
             // This image only builds the default overlay value. The value's Image is then loaded
-            // again from the same file.
+            // again from the same file, and this one disposed.
             Image img = System.Drawing.Image.FromFile(selectImage.FileName);
             ImageOverlayValue extraVal = PDFEditor.PDFViewer.ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(img);
 
@@ -451,6 +451,7 @@ namespace PDFEditor.MainWindowControl
             extraVal.CreationParameters = creationParameters;
             // Set extra values
             extraVal.Image = System.Drawing.Image.FromFile(creationParameters.FileName);
+            img.Dispose();
             extraVal.Angle = creationParameters.Angle;
             extraVal.ZoomLevel = creationParameters.ZoomLevel;
             extraVal.Location = creationParameters.Location;
@@ -510,6 +511,7 @@ namespace PDFEditor.MainWindowControl
             extraVal.CreationParameters = creationParameters;
             // Set extra values
             extraVal.Image = System.Drawing.Image.FromFile(creationParameters.FileName);
+            img.Dispose();
             extraVal.Angle = creationParameters.Angle;
             extraVal.ZoomLevel = creationParameters.ZoomLevel;
             extraVal.Location = creationParameters.Location;
