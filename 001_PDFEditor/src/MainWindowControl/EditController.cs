@@ -426,7 +426,11 @@ namespace PDFEditor.MainWindowControl
             selectImage.Multiselect = false;
 
             DialogResult result = selectImage.ShowDialog(mainWindow);
-            if (result != DialogResult.OK) return;
+            if (result != DialogResult.OK)
+            {
+                selectImage.Dispose();
+                return;
+            }
 
             // This image only builds the default overlay value. The value's Image is then loaded
             // again from the same file, and this one disposed.
@@ -439,6 +443,7 @@ namespace PDFEditor.MainWindowControl
             bool rotate;
             creationParameters.Angle = 0;
             creationParameters.FileName = selectImage.FileName;
+            selectImage.Dispose();
             creationParameters.ImageHeightStretchFactor = 1.0;
             creationParameters.ImageWidthStretchFactor = 1.0;
             // A watermark is placed with a fixed 150 by 50 box, whatever the image size.
@@ -487,7 +492,11 @@ namespace PDFEditor.MainWindowControl
             selectImage.Multiselect = false;
 
             DialogResult result = selectImage.ShowDialog(mainWindow);
-            if (result != DialogResult.OK) return;
+            if (result != DialogResult.OK)
+            {
+                selectImage.Dispose();
+                return;
+            }
 
             Image img = System.Drawing.Image.FromFile(selectImage.FileName);
             ImageOverlayValue extraVal = PDFEditor.PDFViewer.ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(img);
@@ -498,6 +507,7 @@ namespace PDFEditor.MainWindowControl
             bool rotate;
             creationParameters.Angle = 0;
             creationParameters.FileName = selectImage.FileName;
+            selectImage.Dispose();
             creationParameters.ImageHeightStretchFactor = 1.0;
             creationParameters.ImageWidthStretchFactor = 1.0;
             // An image is placed at its own pixel size. A 300 by 100 image needs a 300 by 100 free
