@@ -444,8 +444,8 @@ namespace PDFEditor.MainWindowControl
 				// The cast to int overflows for files of 2 GB or more.
 				props.Size = (int)fileInfo.Length;
 
-				FrmDocumentProperties dlg = new FrmDocumentProperties(props);
-				dlg.ShowDialog(mainWindow);
+				using (FrmDocumentProperties dlg = new FrmDocumentProperties(props))
+					dlg.ShowDialog(mainWindow);
 			}
 		}
 	}
