@@ -37,6 +37,7 @@ namespace PDFEditor.FileTypeAssoc
 
                 //settings/preferences
                 Settings.Default.CheckDefault = !lStartForm.SkipCheckAtStartup;
+                lStartForm.Dispose();
                 Settings.Default.Save();
             }
         }
