@@ -74,6 +74,7 @@ namespace PDFEditor.MainWindowControl
       ext.Start();
       // Blocks the UI thread until the mailer exits.
       ext.WaitForExit();
+      ext.Dispose();
 
     }
 
