@@ -140,12 +140,13 @@ namespace System.Windows.Forms
                 {
                     string newText = Text;
                     // Existing ampersands are removed, then the first case-insensitive match of
-                    // AltKey gets one prefix; with AltKey "o" and Text "Open", "&Open" is drawn.
-                    // The final replace folds a doubled ampersand back to one.
+                    // AltKey gets one prefix and keeps its case; with AltKey "o" and Text "Open
+                    // document", "&Open document" is drawn. The final replace folds a doubled
+                    // ampersand back to one.
                     if (!string.IsNullOrEmpty(AltKey) && Text.Contains(AltKey))
                     {
                         System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(AltKey), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                        newText = regex.Replace(Text.Replace("&", ""), "&" + AltKey, 1).Replace("&&", "&");
+                        newText = regex.Replace(Text.Replace("&", ""), "&$0", 1).Replace("&&", "&");
                     }
 
                     if (!Enabled)

@@ -154,7 +154,7 @@ namespace System.Windows.Forms
                             // Strips existing ampersands and marks the first AltKey match ignoring
                             // case. For example, Text "Font Color" with AltKey "C" becomes "Font
                             // &Color".
-                            newText = r.Replace(Text.Replace("&", ""), "&" + AltKey, 1).Replace("&&", "&");
+                            newText = r.Replace(Text.Replace("&", ""), "&$0", 1).Replace("&&", "&");
                         }
 
                         if (!Enabled)
