@@ -321,14 +321,19 @@ namespace PDFEditor.FileTypeAssoc
         }
 
         /// <summary>
-        /// Returns false when the OpenWithList MRU is empty. A single MRU entry needs no hash only
-        /// if that entry is this executable; more than one entry always requires a hash.
+        /// Returns false when the OpenWithList key is missing or its MRU is empty. A single MRU
+        /// entry needs no hash only if that entry is this executable; more than one entry always
+        /// requires a hash.
         /// </summary>
         private static bool MustHaveHash(string exeName)
         {
             RegistryKey currentUser = Registry.CurrentUser;
             string openWithList = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\.pdf\OpenWithList";
             RegistryKey openWithListKey = currentUser.OpenSubKey(openWithList, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl); ;
+            if (openWithListKey == null)
+            {
+                return false;
+            }
             string[] valueNames = openWithListKey.GetValueNames();
 
             string mruList = string.Empty;
@@ -348,10 +353,10 @@ namespace PDFEditor.FileTypeAssoc
             {
                 if (!string.IsNullOrEmpty(valueName))
                 {
-                    if (valueName.ToLowerInvariant() != "MRUList".ToLowerInvariant())
+                    if (valueName.ToLowerInvariant() == mruList.ToLowerInvariant())
                     {
                         string itemKey = openWithListKey.GetValue(valueName) as string;
-                        // Only the first non-MRUList value is looked at; the method returns on it.
+                        // Only the entry that MRUList names is looked at; the method returns on it.
                         return itemKey.ToLowerInvariant() != exeName.ToLowerInvariant();
                     }
                 }
