@@ -757,8 +757,8 @@ internal partial class Module1
     internal static unsafe Bitmap GetPageBitmap(PDFiumV1* s)
     {
         Bitmap _Result;
-        // A zero width gives null instead of an empty bitmap. A height of 0 is let through.
-        if (s->_bitmapScaledWidth > 0 && s->_bitmapScaledHeight >= 0)
+        // A zero width or height gives null instead of an empty bitmap.
+        if (s->_bitmapScaledWidth > 0 && s->_bitmapScaledHeight > 0)
         {
             int _StrideTemp6 = FPDFBitmap_GetStride(s->_bgraBuffer);
             int _Height = s->_bitmapScaledHeight;
