@@ -41,6 +41,10 @@ internal partial class Module1
     private static readonly unsafe UnsupportedProc UnsupportedCallback = (pThis, nType) => { };
     private static readonly unsafe AppAlertProc AppAlertCallback = AppAlert;
 
+    // PDFium keeps the unsupported-feature handler's info for good, so it lives in memory that is
+    // never freed, not in an engine's block, which goes with the engine.
+    private static readonly unsafe _UNSUPPORT_INFO* UnsupportInfo = (_UNSUPPORT_INFO*)malloc((nuint)sizeof(_UNSUPPORT_INFO));
+
     /// <summary>
     /// The block comes from malloc: every member starts at zero, the file name at +40 as an empty
     /// string, and the zoom at 100 %.
@@ -60,9 +64,9 @@ internal partial class Module1
         {
             FPDF_InitLibrary();
         }
-        s->_unsupportInfo.version = 1;
-        s->_unsupportInfo.FSDK_UnSupport_Handler = Marshal.GetFunctionPointerForDelegate(UnsupportedCallback);
-        FSDK_SetUnSpObjProcessHandler(&s->_unsupportInfo);
+        UnsupportInfo->version = 1;
+        UnsupportInfo->FSDK_UnSupport_Handler = Marshal.GetFunctionPointerForDelegate(UnsupportedCallback);
+        FSDK_SetUnSpObjProcessHandler(UnsupportInfo);
     }
 
     /// <summary>

@@ -38,12 +38,14 @@ namespace PdfViewNet
 
         private unsafe void ReleaseEngine()
         {
-            // ShutdownLibrary runs only after InitEngine and before CloseEngine; the pointer is
-            // cleared either way.
+            // ShutdownLibrary runs only after InitEngine and before CloseEngine; the block is
+            // deleted and the pointer cleared either way.
             if (_engineInitialized)
             {
                 Module1.ShutdownLibrary(_generalManager);
             }
+            if (this._generalManager != null)
+                Module1.DeletePdfium(_generalManager, 1u);
             this._generalManager = null;
         }
 

@@ -29,6 +29,7 @@ namespace PdfViewNet
             if (!_initialized)
             {
                 Module1.CloseDocument(_fileManager);
+                Module1.DeletePdfium(_fileManager, 1u);
                 throw new IOException("Cannot open the PDF file " + filename);
             }
         }
@@ -135,6 +136,8 @@ namespace PdfViewNet
             if (_initialized)
                 Module1.CloseDocument(_fileManager);
 
+            if (_fileManager != null)
+                Module1.DeletePdfium(_fileManager, 1u);
             _fileManager = null;
         }
 

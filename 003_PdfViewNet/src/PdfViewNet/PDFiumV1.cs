@@ -28,13 +28,12 @@ namespace PdfViewNet
         [FieldOffset(112)] internal int _viewer_page;
         [FieldOffset(116)] internal int _bufferWrited;
         [FieldOffset(120)] internal byte formsSupport;
-        // What PDFium reads the open file through, and the library's unsupported-feature handler: PDFium
-        // keeps pointers to them, so they live here, in unmanaged memory.
+        // What PDFium reads the open file through: PDFium keeps pointers to it, so it lives here, in
+        // unmanaged memory.
         [FieldOffset(128)] internal BlockLoader _loader;
         [FieldOffset(144)] internal FPDF_FILEACCESS _fileAccess;
         [FieldOffset(168)] internal _FX_FILEAVAIL _fileAvail;
         [FieldOffset(184)] internal _FX_DOWNLOADHINTS _hints;
-        [FieldOffset(200)] internal _UNSUPPORT_INFO _unsupportInfo;
 
         internal int PageCount => _count;
 
