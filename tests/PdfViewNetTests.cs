@@ -1,12 +1,14 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using PDFEditor.PDFViewer.IO.PDFRead;
 using PdfViewNet;
 using Xunit;
 
 namespace PDFEditor.Tests
 {
-    /// <summary>003 driven the way 001's PDFiumWrapperRef drives it: an engine per file, navigate, DPI, form filling, render.</summary>
+    /// <summary>003 driven the way 001's PDFiumWrapperRef drives it: an engine per file, navigate, DPI, form filling, render; and 001's readers letting it go.</summary>
     public class PdfViewNetTests
     {
         // Page 1 is Letter and empty; page 2 is 300 x 200 pt with a blue box from (50, 50) to (150, 100).
@@ -103,6 +105,29 @@ namespace PDFEditor.Tests
                 Assert.Throws<IOException>(() => engine.OpenFile(Path.Combine(Path.GetTempPath(), "no-such-file.pdf")));
                 engine.CloseEngine();
             }
+        }
+
+        [Fact]
+        public void ADisposedReaderClosesItsDocumentAndEngine()
+        {
+            int open = OpenInPdfiumSettled();
+            using (var wrapper = new PDFiumWrapperRef())
+                wrapper.LoadPDF(TwoPages);
+            Assert.Equal(open, OpenInPdfium());
+        }
+
+        /// <summary>The engines and documents that PDFium holds open.</summary>
+        static int OpenInPdfium()
+        {
+            return (int)typeof(EngineV1).Assembly.GetType("Module1").GetField("_libraryUsers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
+        /// <summary>The same, once readers that earlier tests let go are finalized.</summary>
+        static int OpenInPdfiumSettled()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            return OpenInPdfium();
         }
 
         static int DarkPixelsInField(FileManager file, bool fillForm)

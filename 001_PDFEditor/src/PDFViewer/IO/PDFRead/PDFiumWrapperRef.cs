@@ -76,7 +76,14 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
 
         protected virtual void Dispose(bool disposing)
         {
-
+            // The document and the engine go as LoadPDF lets the warm-up ones go; after a failed
+            // LoadPDF there is an engine but no file.
+            if (this._file != null)
+                this._file.Dispose();
+            if (this._engine != null)
+                this._engine.Dispose();
+            this._file = null;
+            this._engine = null;
         }
 
         #region IPDFWrapperProxy Members
@@ -225,6 +232,8 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                 // releases the warm-up instance from the constructor.
                 this._file.CloseFile();
                 this._engine.CloseEngine();
+                this._file.Dispose();
+                this._engine.Dispose();
 
                 this._file = null;
                 this._engine = null;

@@ -440,12 +440,16 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
         {
             if (disposing)
             {
-                if (_pdfDocViewer != null)
+                // The viewer closes its document, so a page read on another thread ends first.
+                lock (_lock)
                 {
-                    _pdfDocViewer.Dispose();
-                    // Clearing the field makes repeated Dispose calls do nothing. A later access
-                    // through DocViewerInstance would create a viewer and load the file again.
-                    _pdfDocViewer = null;
+                    if (_pdfDocViewer != null)
+                    {
+                        _pdfDocViewer.Dispose();
+                        // Clearing the field makes repeated Dispose calls do nothing. A later access
+                        // through DocViewerInstance would create a viewer and load the file again.
+                        _pdfDocViewer = null;
+                    }
                 }
             }
         }
