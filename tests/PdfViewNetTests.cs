@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using PDFEditor.PDFViewer.IO;
 using PDFEditor.PDFViewer.IO.PDFRead;
 using PdfViewNet;
 using Xunit;
@@ -114,6 +115,20 @@ namespace PDFEditor.Tests
             using (var wrapper = new PDFiumWrapperRef())
                 wrapper.LoadPDF(TwoPages);
             Assert.Equal(open, OpenInPdfium());
+        }
+
+        [Fact]
+        public void ASaveClosesTheDocumentsReadBeforeIt()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
+            int open = OpenInPdfiumSettled();
+            using (var reader = new DirectPDFReader(TwoPages))
+            {
+                reader.GetPage(1, false).Dispose();
+                Assert.True(reader.SaveToFile(saved));
+                Assert.Equal(open, OpenInPdfium());
+            }
+            File.Delete(saved);
         }
 
         /// <summary>The engines and documents that PDFium holds open.</summary>

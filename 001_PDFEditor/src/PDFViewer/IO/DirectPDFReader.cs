@@ -108,14 +108,17 @@ namespace PDFEditor.PDFViewer.IO
         }
 
         /// <summary>
-        /// All readers are dropped so the next access reopens the saved file by its new name. The
-        /// overlay edits were handed to the save, so they are cleared together with the dirty flag.
+        /// All readers are released and dropped so the next access reopens the saved file by its new
+        /// name. The overlay edits were handed to the save, so they are cleared together with the
+        /// dirty flag.
         /// </summary>
         private void UpdateReadersAfterSave(string fileName)
         {
             _isDirty = false;
 
             _fileName = fileName;
+
+            Dispose(true);
 
             _pdfFWriter = null;
             _pdfViewer4Thumbs = null;
