@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using PDFEditor.PDFViewer;
 using PDFEditor.PDFViewer.IO;
 using PDFEditor.PDFViewer.IO.PDFRead;
 using PdfViewNet;
@@ -129,6 +130,20 @@ namespace PDFEditor.Tests
                 Assert.Equal(open, OpenInPdfium());
             }
             File.Delete(saved);
+        }
+
+        [Fact]
+        public void APageCacheOverItsSizeDisposesThePageItDrops()
+        {
+            using (var cache = new GraphicItemsCache(1))
+            {
+                cache.TryAddItem(0, new GraphicItem { ItemIndex = 1, Image = new Bitmap(2, 2) });
+                object entry = ((System.Collections.IDictionary)Editor.Private(cache, "_cache"))[0];
+                var cached = (GraphicItem)entry.GetType().GetProperty("Item").GetValue(entry);
+                System.Threading.Thread.Sleep(1);
+                cache.TryAddItem(1, new GraphicItem { ItemIndex = 2, Image = new Bitmap(2, 2) });
+                Assert.Null(cached.Image);
+            }
         }
 
         /// <summary>The engines and documents that PDFium holds open.</summary>

@@ -76,7 +76,10 @@ namespace PDFEditor.PDFViewer.IO
             var allCachedItems = _cache.Values.ToList();
             var newCache = allCachedItems.OrderByDescending(f => f.TicksLastNeeded).ToList();
             // The list is sorted newest first, so everything from index maxSize on is least
-            // recently used: maxSize 3 with 4 items removes 1. Removed items are not disposed.
+            // recently used: maxSize 3 with 4 items removes 1. The removed clones are the cache's
+            // own, so they are disposed.
+            foreach (var c in newCache.Skip(_maxSize))
+                c.Item.Dispose();
             newCache.RemoveRange(_maxSize, newCache.Count - _maxSize); //remove the les used items
             var newLocalCache = new ConcurrentDictionary<int, CachedItem>();
             foreach (var c in newCache)
