@@ -151,9 +151,11 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                 throw new Exception("Reusing pdf wrappers not allowed!");
 
             // Each document gets a fresh wrapper, so its engine, current page and sizes start from
-            // the constructor's state.
-            this._pdfViewerWrapper = new PDFiumWrapperRef();
-            this._pdfViewerWrapper.LoadPDF(fileName);              
+            // the constructor's state. It is kept only once its file is loaded, so a failed load
+            // can be tried again.
+            PDFiumWrapperRef wrapper = new PDFiumWrapperRef();
+            wrapper.LoadPDF(fileName);
+            this._pdfViewerWrapper = wrapper;
         }
 
         public bool RenderPage(IntPtr handler)
