@@ -109,11 +109,6 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
         /// </summary>
         protected void SetReaderDpi()
         {
-            // In optimum mode the DPI is scaled by this height divided by the viewer's PageHeight.
-            // For example, a height of 792 against a PageHeight of 1056 gives 0.75, so a RenderDPI
-            // of 96 becomes 72.
-            Double ry = (_pdfDocViewer.GetPageSize(
-                _pdfDocViewer.CurrentPage).Height);
             if (_optimumDpi)
             {
                 // The viewer needs a valid 1-based page. In Bitmap mode that page is rendered once
@@ -126,6 +121,11 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                         _pdfDocViewer.RenderPage(IntPtr.Zero);
                     }
                 }
+                // The DPI is scaled by this page's height divided by the viewer's PageHeight. For
+                // example, a height of 792 against a PageHeight of 1056 gives 0.75, so a RenderDPI
+                // of 96 becomes 72.
+                Double ry = (_pdfDocViewer.GetPageSize(
+                    _pdfDocViewer.CurrentPage).Height);
                 double zoomPercent = Convert.ToDouble(ry) / (double)
                     _pdfDocViewer.PageHeight;
                 _pdfDocViewer.RenderDPI = _pdfDocViewer.RenderDPI * zoomPercent;
