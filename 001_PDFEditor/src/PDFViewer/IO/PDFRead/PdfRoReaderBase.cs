@@ -278,14 +278,14 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                         }
                         return ((GraphicItem)item.Clone());
                     }
-                    catch
+                    catch (Exception exp)
                     {
-                        //do nothing!
+                        ErrorLogger.Instance.LogException(exp);
                     }
                 }
             }
-            // This is reached when rendering throws, because the catch above swallows every
-            // exception and callers see null instead.
+            // This is reached when rendering throws: the catch above logs the cause, and callers
+            // see null.
             return (null);
         }
 
