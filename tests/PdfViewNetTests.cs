@@ -1,12 +1,16 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using PDFEditor.PDFViewer;
+using PDFEditor.PDFViewer.IO;
+using PDFEditor.PDFViewer.IO.PDFRead;
 using PdfViewNet;
 using Xunit;
 
 namespace PDFEditor.Tests
 {
-    /// <summary>003 driven the way 001's PDFiumWrapperRef drives it: an engine per file, navigate, DPI, form filling, render.</summary>
+    /// <summary>003 driven the way 001's PDFiumWrapperRef drives it: an engine per file, navigate, DPI, form filling, render; and 001's readers letting it go.</summary>
     public class PdfViewNetTests
     {
         // Page 1 is Letter and empty; page 2 is 300 x 200 pt with a blue box from (50, 50) to (150, 100).
@@ -103,6 +107,57 @@ namespace PDFEditor.Tests
                 Assert.Throws<IOException>(() => engine.OpenFile(Path.Combine(Path.GetTempPath(), "no-such-file.pdf")));
                 engine.CloseEngine();
             }
+        }
+
+        [Fact]
+        public void ADisposedReaderClosesItsDocumentAndEngine()
+        {
+            int open = OpenInPdfiumSettled();
+            using (var wrapper = new PDFiumWrapperRef())
+                wrapper.LoadPDF(TwoPages);
+            Assert.Equal(open, OpenInPdfium());
+        }
+
+        [Fact]
+        public void ASaveClosesTheDocumentsReadBeforeIt()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdf");
+            int open = OpenInPdfiumSettled();
+            using (var reader = new DirectPDFReader(TwoPages))
+            {
+                reader.GetPage(1, false).Dispose();
+                Assert.True(reader.SaveToFile(saved));
+                Assert.Equal(open, OpenInPdfium());
+            }
+            File.Delete(saved);
+        }
+
+        [Fact]
+        public void APageCacheOverItsSizeDisposesThePageItDrops()
+        {
+            using (var cache = new GraphicItemsCache(1))
+            {
+                cache.TryAddItem(0, new GraphicItem { ItemIndex = 1, Image = new Bitmap(2, 2) });
+                object entry = ((System.Collections.IDictionary)Editor.Private(cache, "_cache"))[0];
+                var cached = (GraphicItem)entry.GetType().GetProperty("Item").GetValue(entry);
+                System.Threading.Thread.Sleep(1);
+                cache.TryAddItem(1, new GraphicItem { ItemIndex = 2, Image = new Bitmap(2, 2) });
+                Assert.Null(cached.Image);
+            }
+        }
+
+        /// <summary>The engines and documents that PDFium holds open.</summary>
+        static int OpenInPdfium()
+        {
+            return (int)typeof(EngineV1).Assembly.GetType("Module1").GetField("_libraryUsers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
+        /// <summary>The same, once readers that earlier tests let go are finalized.</summary>
+        static int OpenInPdfiumSettled()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            return OpenInPdfium();
         }
 
         static int DarkPixelsInField(FileManager file, bool fillForm)

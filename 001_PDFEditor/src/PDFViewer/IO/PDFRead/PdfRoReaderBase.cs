@@ -109,11 +109,6 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
         /// </summary>
         protected void SetReaderDpi()
         {
-            // In optimum mode the DPI is scaled by this height divided by the viewer's PageHeight.
-            // For example, a height of 792 against a PageHeight of 1056 gives 0.75, so a RenderDPI
-            // of 96 becomes 72.
-            Double ry = (_pdfDocViewer.GetPageSize(
-                _pdfDocViewer.CurrentPage).Height);
             if (_optimumDpi)
             {
                 // The viewer needs a valid 1-based page. In Bitmap mode that page is rendered once
@@ -126,6 +121,11 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                         _pdfDocViewer.RenderPage(IntPtr.Zero);
                     }
                 }
+                // The DPI is scaled by this page's height divided by the viewer's PageHeight. For
+                // example, a height of 792 against a PageHeight of 1056 gives 0.75, so a RenderDPI
+                // of 96 becomes 72.
+                Double ry = (_pdfDocViewer.GetPageSize(
+                    _pdfDocViewer.CurrentPage).Height);
                 double zoomPercent = Convert.ToDouble(ry) / (double)
                     _pdfDocViewer.PageHeight;
                 _pdfDocViewer.RenderDPI = _pdfDocViewer.RenderDPI * zoomPercent;
@@ -278,14 +278,14 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                         }
                         return ((GraphicItem)item.Clone());
                     }
-                    catch
+                    catch (Exception exp)
                     {
-                        //do nothing!
+                        ErrorLogger.Instance.LogException(exp);
                     }
                 }
             }
-            // This is reached when rendering throws, because the catch above swallows every
-            // exception and callers see null instead.
+            // This is reached when rendering throws: the catch above logs the cause, and callers
+            // see null.
             return (null);
         }
 
@@ -440,12 +440,16 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
         {
             if (disposing)
             {
-                if (_pdfDocViewer != null)
+                // The viewer closes its document, so a page read on another thread ends first.
+                lock (_lock)
                 {
-                    _pdfDocViewer.Dispose();
-                    // Clearing the field makes repeated Dispose calls do nothing. A later access
-                    // through DocViewerInstance would create a viewer and load the file again.
-                    _pdfDocViewer = null;
+                    if (_pdfDocViewer != null)
+                    {
+                        _pdfDocViewer.Dispose();
+                        // Clearing the field makes repeated Dispose calls do nothing. A later access
+                        // through DocViewerInstance would create a viewer and load the file again.
+                        _pdfDocViewer = null;
+                    }
                 }
             }
         }
