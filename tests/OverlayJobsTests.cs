@@ -129,11 +129,19 @@ namespace PDFEditor.Tests
                 Rectangle border = image.LastCalculatedPieces.DottedBorder;
                 Drag(image, new Point(border.X + 20, border.Y + 10), new Size(40, 60));
                 Drag(image, Centre(image.LastCalculatedPieces.GrabResize_S_E), new Size(60, 30));
+                double stretch = ((ImageOverlayValue)image.Value).ImageWidthStretchFactor;
                 Drag(image, Centre(((ImageOverlayPieces)image.LastCalculatedPieces).GrabRotate), new Size(90, 0));
                 Assert.Equal(90, ((ImageOverlayValue)image.Value).Angle);
                 shownCentre = ShownCentre(image);
                 Assert.Equal(before.X - 30 + 40 + 30, shownCentre.X, 1.0);
                 Assert.Equal(before.Y - 15 + 60 + 60, shownCentre.Y, 1.0);
+                // Undo takes back the turn alone, and redo turns the image again.
+                Func<ImageOverlayValue> stored = () => (ImageOverlayValue)((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(0).Fields[0].Value;
+                Editor.Field<RibbonButton>(window, "btnUndo").PerformClick();
+                Assert.Equal(0, stored().Angle);
+                Assert.Equal(stretch, stored().ImageWidthStretchFactor);
+                Editor.Field<RibbonButton>(window, "btnRedo").PerformClick();
+                Assert.Equal(90, stored().Angle);
                 return true;
             }).Concat(SavedAs(saved, document =>
             {

@@ -412,9 +412,9 @@ namespace PDFEditor.PDFViewer.MainView
         /// <summary>
         /// Records an undo entry only if the widget's root field differs from the given earlier
         /// state. Form fields are keyed by name, while extra fields are keyed by ID and creation
-        /// parameters.
+        /// parameters. With updateStateReference the caller's state becomes the recorded new state.
         /// </summary>
-        public static void NotifyControlChanged(IPdfView pdfView, Widget w, object stateOfCurrentlyActiveObject, EUserOperationType userOperationType, bool updateStateReference = false)
+        public static void NotifyControlChanged(IPdfView pdfView, Widget w, ref object stateOfCurrentlyActiveObject, EUserOperationType userOperationType, bool updateStateReference = false)
         {
             if (!w.RootField.IsChanged(stateOfCurrentlyActiveObject))
                 return;
@@ -467,7 +467,6 @@ namespace PDFEditor.PDFViewer.MainView
 
             // Adding a state clears the redo stack.
             pdfView.StateManager.AddState(stateInfo);           
-            // This assigns only the local parameter, so the caller's reference is not changed.
             if(updateStateReference == true)
                 stateOfCurrentlyActiveObject = newstate;
 

@@ -36,8 +36,9 @@ namespace PDFEditor.PDFViewer.MainView
         public event EventHandler<StateChangedEvenArgs> StateChanged;
 
         /// <summary>
-        /// Undo first settles the field being edited. If that field changed since it was activated,
-        /// only that change is rolled back and the undo stack is not touched.
+        /// Undo first settles the field being edited. If that field changed since it was activated
+        /// or since its last recorded step, only that change is rolled back and the undo stack is
+        /// not touched.
         /// </summary>
         public void Undo()
         {
@@ -49,7 +50,7 @@ namespace PDFEditor.PDFViewer.MainView
                 if (_w.RootField.IsChanged(_stateOfCurrentlyActiveObject))
                 {
                     // Restores the state captured in PDFView_MouseDown when the widget was
-                    // activated.
+                    // activated, or at its last recorded step.
                     _w.RootField.SetCurrentState(_stateOfCurrentlyActiveObject);
                     // The widget is closed after the restore, so CloseWidget compares the restored
                     // state with the captured one when it records the change.
@@ -181,8 +182,8 @@ namespace PDFEditor.PDFViewer.MainView
             HelperFillableDocument.CloseWidget(this, _w, _fieldControl, PDFView_CheckedChanged);
 
             // This must run while _w is still set, because the record is built from the widget and
-            // from the state captured when it was activated.
-            HelperUndoRedoDocument.NotifyControlChanged(this, _w, _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, false);
+            // from the state captured when it was activated or at its last recorded step.
+            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, false);
 
             _fieldControl = null;
             _w = null;
@@ -314,7 +315,7 @@ namespace PDFEditor.PDFViewer.MainView
                 CloseWidget();
 
                 // The deletion is recorded before the reader removes the overlay, using the
-                // snapshot taken at activation so undo can restore it.
+                // snapshot taken at activation or at the last recorded step, so undo can restore it.
                 HelperUndoRedoDocument.NotifyExtraControlDeleted(this, _stateOfCurrentlyActiveObject, value.Id, GetHoveredPageNumber());
 
                 imageReader.DeleteWatermark(value);
@@ -381,9 +382,8 @@ namespace PDFEditor.PDFViewer.MainView
         /// <param name="e"></param>
         void watermark_StateModified(object sender, EventArgs e)
         {
-            // Records each value change as a separate undo step, with the activation snapshot as
-            // the old state.
-            HelperUndoRedoDocument.NotifyControlChanged(this, _w, _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, false);
+            // Records each value change as a separate undo step, from the state the last step left.
+            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, true);
         }
 
 
