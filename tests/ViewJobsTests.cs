@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using PDFEditor.PDFViewer.MainView;
 using Xunit;
@@ -165,6 +166,27 @@ namespace PDFEditor.Tests
             }
             string[] file = { FourPages() };
             Run(file, file, steps.ToArray());
+        }
+
+        [Fact]
+        public void TheColumnLayoutPutsEachPageUnderThePageAboveItWhateverItsHeight()
+        {
+            // A page twice as high as the two after it.
+            string[] file = { TestPdf.Write(Path.GetRandomFileName() + " tall first page.pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R 4 0 R 4 0 R] /Count 3 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 800] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>") };
+            Run(file, file, window =>
+            {
+                if (PageBox(window) != "1 of 3")
+                    return false;
+                Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                PdfViewBase flow = Editor.View(window).Controls.OfType<PdfViewBase>().Single();
+                Rectangle[] pages = ((ILayoutTemplate)Editor.Private(flow, "_layoutTemplate")).GetPagesStretched(flow.ZoomLevel);
+                Assert.Equal(pages[1].Top - pages[0].Bottom, pages[2].Top - pages[1].Bottom, 1.0);
+                return true;
+            });
         }
 
         [Fact]

@@ -430,9 +430,9 @@ namespace PDFEditor.PDFViewer.MainView
                     }
                     _rows.Add(zRow);
                     zRow = new List<Zoomable>();
-                    // currentHeight is never reset between rows, so each row moves Y down by the
-                    // tallest page seen so far, not only the tallest page in that row.
+                    // Each row moves Y down by the tallest page in that row.
                     currentY += currentHeight;
+                    currentHeight = 0;
                     currentX = 0;
                 }
             }

@@ -131,6 +131,7 @@ namespace PDFEditor.PDFViewer.MainView
                     this._rows.Add(zoombleOnPage);
                     zoombleOnPage = new List<Zoomable>();
                     tTop += rowHeight;
+                    rowHeight = 0;
                 }
             }
 
