@@ -228,6 +228,35 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void ATextAddedToAPageScrolledOutOfAZoomedColumnViewIsScrolledIntoSight()
+        {
+            // Two blank pages, both much wider than the view at 400 %.
+            string[] file = { TestPdf.Write(Path.GetRandomFileName() + " wide pages.pdf",
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R 3 0 R] /Count 2 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 1000 400] >>") };
+            Run(file, file,
+                window =>
+                {
+                    if (PageBox(window) != "1 of 2")
+                        return false;
+                    Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                    ComboBox box = Editor.Field<ComboBox>(window, "selZoom");
+                    box.Focus();
+                    box.Text = "400";
+                    Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    // Down to the end of the second page, which leaves the first, the highlighted
+                    // one, out of sight.
+                    Editor.Raise(Editor.View(window).Controls.OfType<PdfViewBase>().Single(), "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -100000));
+                    Editor.Field<RibbonButton>(window, "btnTextOverlay").PerformClick();
+                    return true;
+                },
+                // The text goes to the middle of the first page, and the view to the text (the
+                // scrollbars' arrows alone make far less).
+                window => Dark(window) > 0.001);
+        }
+
+        [Fact]
         public void AViewModeThatFitsAPageWiderThanTheSmallestZoomLeavesTheSliderAtItsMinimum()
         {
             string[] file = { OnePage("0 0 6000 400") };

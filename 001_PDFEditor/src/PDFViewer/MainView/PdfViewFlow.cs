@@ -398,8 +398,7 @@ namespace PDFEditor.PDFViewer.MainView
             _queryImages = true;
             RedrawPages(VerticalScrollbar.Value);
             Invalidate();
-            // point.X is added without scaling by the zoom.
-            int horizontalScroll = highlightedRectangle.Left - HorizontalScrollbar.LargeChange + point.X;
+            int horizontalScroll = (int)(highlightedRectangle.Left - HorizontalScrollbar.LargeChange + point.X * _zoomLevel);
             if (HorizontalScrollbar.Visible)
             {
                 HorizontalScrollbar.Value = Math.Max(0, Math.Min(horizontalScroll, HorizontalScrollbar.Maximum - VerticalScrollbar.LargeChange));
