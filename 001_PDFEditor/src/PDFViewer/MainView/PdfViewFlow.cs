@@ -443,7 +443,11 @@ namespace PDFEditor.PDFViewer.MainView
                 int[] allNeededPages = layout.GetVisiblePageNumbers(_zoomLevel, ClientRectangle);
                 // Visible pages still waiting in the queue are removed first. The loop below adds
                 // them back if they still need a sharper image, so the queue holds no duplicates.
-                var pagesNoLongerNeededForHDAlready = _pagesQueuedForHDImage.Intersect(allNeededPages).ToList();
+                List<int> pagesNoLongerNeededForHDAlready;
+                lock (_pagesQueuedForHDImage)
+                {
+                    pagesNoLongerNeededForHDAlready = _pagesQueuedForHDImage.Intersect(allNeededPages).ToList();
+                }
                 foreach (var noLongerNeeded in pagesNoLongerNeededForHDAlready)
                 {
                     lock(_pagesQueuedForHDImage)
@@ -481,7 +485,10 @@ namespace PDFEditor.PDFViewer.MainView
                 }
                 if (pagesRequiringHdImages.Count > 0)
                 {
-                    _pagesQueuedForHDImage.AddRange(pagesRequiringHdImages);
+                    lock (_pagesQueuedForHDImage)
+                    {
+                        _pagesQueuedForHDImage.AddRange(pagesRequiringHdImages);
+                    }
                     GetHDImages();
                 }
             } 
