@@ -406,12 +406,14 @@ namespace PDFEditor.PDFViewer.MainView
             }
 
             widget = null;
-            if (_pages[pageIndex] != null && _pages[pageIndex].Fields != null)
+            // pageIndex counts laid-out pages, which skip null slots of _pages.
+            GraphicItem page = GetPage(pageIndex);
+            if (page != null && page.Fields != null)
             {
                 // Lowest ZIndex first, which is the field drawn on top.
-                var fList = _pages[pageIndex].Fields.OrderBy(f => f.ZIndex).ToList();
+                var fList = page.Fields.OrderBy(f => f.ZIndex).ToList();
 
-                for (int i = 0; i < _pages[pageIndex].Fields.Count; i++)
+                for (int i = 0; i < page.Fields.Count; i++)
                 {
                     IField fWidget = fList[i];
                     //only form if clicked
@@ -427,8 +429,8 @@ namespace PDFEditor.PDFViewer.MainView
 
                         // The clicked field's ZIndex is updated and the list is re-sorted into
                         // drawing order.
-                        ZIndexSorter.UpdateZIndex(_pages[pageIndex].Fields, fWidget, null);
-                        _pages[pageIndex].Fields = _pages[pageIndex].Fields.OrderByDescending(f => f.ZIndex).ToList();
+                        ZIndexSorter.UpdateZIndex(page.Fields, fWidget, null);
+                        page.Fields = page.Fields.OrderByDescending(f => f.ZIndex).ToList();
                         return true;
                     }
                 }
@@ -450,8 +452,9 @@ namespace PDFEditor.PDFViewer.MainView
                 HoveredRectangleIndex = 0;
             }
             // ItemIndex is 1-based, so the result is a 0-based page number. If nothing is hovered,
-            // the first page becomes hovered.
-            return _pages[HoveredRectangleIndex].ItemIndex - 1;
+            // the first page becomes hovered; with no page laid out it is 0.
+            GraphicItem page = GetPage(HoveredRectangleIndex);
+            return page == null ? 0 : page.ItemIndex - 1;
         }
 
         public GraphicItem GetPage(int index)
@@ -471,6 +474,10 @@ namespace PDFEditor.PDFViewer.MainView
 
                         currInd++;
                     }
+                }
+                else
+                {
+                    currInd += r.Count();
                 }
             }
             // Returns null when no laid-out page is found at index.
@@ -493,6 +500,10 @@ namespace PDFEditor.PDFViewer.MainView
 
                         currInd++;
                     }
+                }
+                else
+                {
+                    currInd += r.Count();
                 }
             }
             return null;
