@@ -149,6 +149,7 @@ namespace PDFEditor.PDFViewer.MainView
                     }
                 }
             }
+            p.Dispose();
 
             // The hover outline is drawn after all pages so that no page paints over it.
             if (_hoveded != null)
@@ -157,6 +158,7 @@ namespace PDFEditor.PDFViewer.MainView
                 rect = _hoveded.GetDrawingRectangle(zoomLevel);
                 rect.Offset(0, _deltaY);
                 g.DrawRectangle(selectP, rect);
+                selectP.Dispose();
             }
         }
 

@@ -48,6 +48,10 @@ namespace PDFEditor.PDFViewer.MainView
 
                 _contentItemIndex = value;
                 // Dropping the cached image makes the next Draw query the reader for the new page.
+                if (_item != null)
+                {
+                    _item.Dispose();
+                }
                 _item = null;
             }
         }
@@ -62,7 +66,7 @@ namespace PDFEditor.PDFViewer.MainView
         {
             // The tile is cleared first, so the previous content is covered even on the paths that
             // draw nothing else.
-            g.FillRectangle(new SolidBrush(Color.White), _rectange);
+            g.FillRectangle(Brushes.White, _rectange);
             if (graphicReader == null)
             {
                 return;
