@@ -297,7 +297,7 @@ namespace PDFEditor.PDFViewer.MainView
         /// <param name="skipRedraw"></param>.
         public void DeleteExtraControl(bool skipRedraw = false)
         {
-            (_pdfview as IFillableDocument).DeleteExtraControl(true);
+            (_pdfview as IFillableDocument).DeleteExtraControl(skipRedraw);
         }
         public void ForceReReadPageAndFields()
         {
