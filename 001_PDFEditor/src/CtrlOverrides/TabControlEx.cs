@@ -28,9 +28,9 @@ namespace PDFEditor.CtrlOverrides
             this.Multiline = false;
             Padding = new Point(15, 5);
             // A fixed size mode is required for ItemSize to take effect; every tab then gets the
-            // same large size, whatever its text.
+            // same size, whatever its text.
             this.SizeMode = TabSizeMode.Fixed;
-            ItemSize = new Size(600, 600);
+            ItemSize = new Size(200, 24);
         }
 
         #region Properties
