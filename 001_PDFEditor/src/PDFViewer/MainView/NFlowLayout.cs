@@ -149,6 +149,7 @@ namespace PDFEditor.PDFViewer.MainView
                     }
                 }
             }
+            p.Dispose();
 
             // The hover outline is drawn after all pages so that no page paints over it.
             if (_hoveded != null)
@@ -157,6 +158,7 @@ namespace PDFEditor.PDFViewer.MainView
                 rect = _hoveded.GetDrawingRectangle(zoomLevel);
                 rect.Offset(0, _deltaY);
                 g.DrawRectangle(selectP, rect);
+                selectP.Dispose();
             }
         }
 
@@ -430,9 +432,9 @@ namespace PDFEditor.PDFViewer.MainView
                     }
                     _rows.Add(zRow);
                     zRow = new List<Zoomable>();
-                    // currentHeight is never reset between rows, so each row moves Y down by the
-                    // tallest page seen so far, not only the tallest page in that row.
+                    // Each row moves Y down by the tallest page in that row.
                     currentY += currentHeight;
+                    currentHeight = 0;
                     currentX = 0;
                 }
             }
