@@ -149,6 +149,26 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void AnImageShrunkByItsTopLeftGripStopsAtItsSmallestSizeWithItsBottomRightInPlace()
+        {
+            ImageOverlay image = null;
+            Editor.Run(new[] { Pdf(1) }, Insert("btnInsertImage", SignaturePng(), window =>
+            {
+                image = (ImageOverlay)Click(window, 0);
+                return true;
+            }, window =>
+            {
+                if (((ImageOverlayValue)image.Value).ContainerPage == null)
+                    return false;
+                Point bottomRight = new Point(image.Right, image.Bottom);
+                Drag(image, Centre(image.LastCalculatedPieces.GrabResize_N_W), new Size(70, 40));
+                Assert.Equal(new Size(21, 21), image.Size);
+                Assert.Equal(bottomRight, new Point(image.Right, image.Bottom));
+                return true;
+            }));
+        }
+
+        [Fact]
         public void APageOfItsOwnSizeIsShownAtItAndAnImageOnItIsSavedWhereItIsShown()
         {
             // Page 2, US Letter landscape, between two A4 portrait pages.

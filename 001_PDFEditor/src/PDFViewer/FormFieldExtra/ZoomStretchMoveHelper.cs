@@ -410,8 +410,8 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         #region "Rst"
         /// <summary>
         /// Moves the top-left corner to the cursor minus the grab offset, keeping the bottom-right
-        /// corner fixed. The clamped deltas only limit the size; the location still uses desiredX
-        /// and desiredY unchanged.
+        /// corner fixed. Near the minimum size the deltas are clamped, and the corner moves only by
+        /// them.
         /// </summary>
         protected void UserResizesNW()
         {
@@ -430,14 +430,14 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             Size minSize = this._client.PiecesAndValueUpdater.GetMinimumSizeBox(_client.Value.ZoomLevel);
             if (this._client.Control.Size.Height - deltaY < minSize.Height)
             {
-                deltaY = minSize.Height - this._client.Control.Size.Height;
+                deltaY = this._client.Control.Size.Height - minSize.Height;
             }
             if (this._client.Control.Size.Width - deltaX < minSize.Width)
             {
-                deltaX = minSize.Width - this._client.Control.Size.Width;
+                deltaX = this._client.Control.Size.Width - minSize.Width;
             }
 
-            _client.Control.Location = new Point(desiredX, desiredY );
+            _client.Control.Location = new Point(_client.Control.Location.X + deltaX, _client.Control.Location.Y + deltaY);
             _client.Value.Location = _client.Control.Location;
             _client.Value.RememberThisLocation(_client.Value.Location);
 
