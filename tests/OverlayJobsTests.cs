@@ -149,6 +149,30 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void AnImageTurnedByHalfARightAngleKeepsItsShapeAndGrowsWithItsBox()
+        {
+            ImageOverlay image = null;
+            Editor.Run(new[] { Pdf(1) }, Insert("btnInsertImage", SignaturePng(), window =>
+            {
+                image = (ImageOverlay)Click(window, 0);
+                return true;
+            }, window =>
+            {
+                ImageOverlayValue value = (ImageOverlayValue)image.Value;
+                if (value.ContainerPage == null)
+                    return false;
+                Drag(image, Centre(((ImageOverlayPieces)image.LastCalculatedPieces).GrabRotate), new Size(45, 0));
+                Assert.Equal(45, value.Angle);
+                Drag(image, Centre(image.LastCalculatedPieces.GrabResize_S_E), new Size(20, 20));
+                // 60 x 30 turned by 45 degrees takes a box of 64 x 64; 20 more on each side
+                // makes it about a third larger.
+                Assert.InRange(value.ImageWidthStretchFactor, 1.25, 1.35);
+                Assert.InRange(value.ImageHeightStretchFactor, 1.25, 1.35);
+                return true;
+            }));
+        }
+
+        [Fact]
         public void AnImageShrunkByItsTopLeftGripStopsAtItsSmallestSizeWithItsBottomRightInPlace()
         {
             ImageOverlay image = null;

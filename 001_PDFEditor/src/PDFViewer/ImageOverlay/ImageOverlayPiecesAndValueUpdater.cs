@@ -191,7 +191,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
            
             // Inverts the bounding-box formula from SizesFromProperties by solving the two linear
             // equations for the unrotated width and height. The divisor cos²−sin² is zero at 45°,
-            // 135° and so on, so those angles give no usable size.
+            // 135° and so on, so those angles give no usable size; the fit below takes over there.
             double wOver = ((1.0 * pieces.UnzoomedStretchedRotatationImage.Width) *
                 Math.Abs(Math.Cos(angle)) - pieces.UnzoomedStretchedRotatationImage.Height * Math.Abs(Math.Sin(angle)))
                         / (Math.Abs(Math.Cos(angle)) * Math.Abs(Math.Cos(angle)) -
@@ -202,6 +202,17 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                 Math.Abs(Math.Sin(angle)) - pieces.UnzoomedStretchedRotatationImage.Height * Math.Abs(Math.Cos(angle)))
                         / (Math.Abs(Math.Sin(angle)) * Math.Abs(Math.Sin(angle)) -
                         Math.Abs(Math.Cos(angle)) * Math.Abs(Math.Cos(angle)));
+
+            // Within about 6° of those angles (cos²−sin² = cos 2a) the box says next to nothing of
+            // the image's shape, so the image keeps its own shape and is fitted into the box.
+            if (Math.Abs(Math.Cos(2 * angle)) < 0.2)
+            {
+                double w0 = value.ImageWidthStretchFactor * value.Image.Width, h0 = value.ImageHeightStretchFactor * value.Image.Height;
+                double fit = Math.Min(pieces.UnzoomedStretchedRotatationImage.Width / (Math.Abs(Math.Cos(angle)) * w0 + Math.Abs(Math.Sin(angle)) * h0),
+                    pieces.UnzoomedStretchedRotatationImage.Height / (Math.Abs(Math.Sin(angle)) * w0 + Math.Abs(Math.Cos(angle)) * h0));
+                wOver = fit * w0;
+                hOver = fit * h0;
+            }
 
             pieces.UnzoomedStretchedImage = new Size((int)wOver, (int)hOver);
 

@@ -157,12 +157,23 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             // Solves the bounding-box equations backwards to recover the unrotated size. At 45
             // degrees the divisor is 0 and the result is not a finite number. Near 45 degrees
-            // small changes give very large values.
+            // small changes give very large values, so there the fit below takes over.
             double x = (allSizes.UnzoomedStretchedRotatationImage.Width * Math.Abs(Math.Cos(radian)) - allSizes.UnzoomedStretchedRotatationImage.Height * Math.Abs(Math.Sin(radian)))
                  / (Math.Abs(Math.Cos(radian)) * Math.Abs(Math.Cos(radian)) - (Math.Abs(Math.Sin(radian)) * Math.Abs(Math.Sin(radian))));
 
             double y = (allSizes.UnzoomedStretchedRotatationImage.Width * Math.Abs(Math.Sin(radian)) - allSizes.UnzoomedStretchedRotatationImage.Height * Math.Abs(Math.Cos(radian)))
                  / (Math.Abs(Math.Sin(radian)) * Math.Abs(Math.Sin(radian)) - Math.Abs(Math.Cos(radian)) * Math.Abs(Math.Cos(radian)));
+
+            // Within about 6 degrees of those angles (the divisor is cos 2a) the box says next to
+            // nothing of the image's shape, so the image keeps its own shape and is fitted into it.
+            if (Math.Abs(Math.Cos(2 * radian)) < 0.2)
+            {
+                double w0 = value.ImageWidthStretchFactor * value.Image.Width, h0 = value.ImageHeightStretchFactor * value.Image.Height;
+                double fit = Math.Min(allSizes.UnzoomedStretchedRotatationImage.Width / (Math.Abs(Math.Cos(radian)) * w0 + Math.Abs(Math.Sin(radian)) * h0),
+                    allSizes.UnzoomedStretchedRotatationImage.Height / (Math.Abs(Math.Sin(radian)) * w0 + Math.Abs(Math.Cos(radian)) * h0));
+                x = fit * w0;
+                y = fit * h0;
+            }
 
             allSizes.UnzoomedStretchedImage = new Size((int)x, (int)y);
 
