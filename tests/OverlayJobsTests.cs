@@ -49,9 +49,12 @@ namespace PDFEditor.Tests
                     return false;
                 overlay = (TextOverlay)Click(window, 0);
                 Assert.True(overlay.Focused);
+                overlay.Update();
+                Image shown = (Image)Editor.Private(overlay, "_image");
                 // Replace the whole text, copy the line to a new one and take a letter back out.
                 Editor.Type(window, "^{END}+{HOME}Hello+{HOME}^c{END}{ENTER}^v{LEFT}{LEFT}{BACKSPACE}");
                 Assert.Equal("Hello" + Environment.NewLine + "Helo", overlay.TextBehind);
+                Assert.Throws<ArgumentException>(() => shown.Width);
                 Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
                 Pick(Editor.Field<RibbonItem>(window, "btnFontSize"), "24");
                 return Editor.Later(Editor.Field<RibbonButton>(window, "btnColorFore").PerformClick);
@@ -126,11 +129,15 @@ namespace PDFEditor.Tests
                 if (((ImageOverlayValue)image.Value).ContainerPage == null)
                     return false;
                 PointF before = ShownCentre(image);
+                image.Update();
+                Bitmap shown = (Bitmap)Editor.Private(image, "_image");
                 Rectangle border = image.LastCalculatedPieces.DottedBorder;
                 Drag(image, new Point(border.X + 20, border.Y + 10), new Size(40, 60));
                 Drag(image, Centre(image.LastCalculatedPieces.GrabResize_S_E), new Size(60, 30));
                 Drag(image, Centre(((ImageOverlayPieces)image.LastCalculatedPieces).GrabRotate), new Size(90, 0));
                 Assert.Equal(90, ((ImageOverlayValue)image.Value).Angle);
+                // The picture a paint keeps for the next is let go once another replaces it.
+                Assert.Throws<ArgumentException>(() => shown.Width);
                 shownCentre = ShownCentre(image);
                 Assert.Equal(before.X - 30 + 40 + 30, shownCentre.X, 1.0);
                 Assert.Equal(before.Y - 15 + 60 + 60, shownCentre.Y, 1.0);

@@ -116,7 +116,10 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                         }
 
                         // The clone is kept in _image because formWithMark is disposed at the end
-                        // of this using block, and the No branch redraws _image later.
+                        // of this using block, and the No branch redraws _image later. The one it
+                        // replaces is let go.
+                        if (_image != null)
+                            _image.Dispose();
                         _image = (Bitmap)formWithMark.Clone();
                         pe.Graphics.DrawImage(_image, 0,0);
                     }
@@ -134,6 +137,8 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                             return;
                         }
 
+                        if (_image != null)
+                            _image.Dispose();
                         _image = (Bitmap)formWithMark.Clone();
                         pe.Graphics.DrawImage(_image, 0, 0);
                     }

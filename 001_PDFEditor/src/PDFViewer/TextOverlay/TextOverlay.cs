@@ -283,8 +283,9 @@ namespace PDFEditor.PDFViewer.TextOverlay
         private Image _image;
 
         /// <summary>
-        /// Each redraw keeps a copy in _image. The No style paints that copy over white instead of
-        /// drawing the text again, and shows plain white before anything has been cached.
+        /// Each redraw keeps a copy in _image, letting go of the one before. The No style paints
+        /// that copy over white instead of drawing the text again, and shows plain white before
+        /// anything has been cached.
         /// </summary>
         protected override void OnPaint(PaintEventArgs pe)
         {
@@ -303,6 +304,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
                         }
                         if (image != null)
                         {
+                            if (_image != null)
+                                _image.Dispose();
                             _image = (Image)image.Clone();
                             if (_image != null)
                             {
@@ -320,6 +323,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
                         }
                         if (image != null)
                         {
+                            if (_image != null)
+                                _image.Dispose();
                             _image = (Image)image.Clone();
                             if (_image != null)
                             {
