@@ -112,6 +112,23 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void UndoAfterBoldIsSetAndClearedAgainTakesTheNewTextOverlayAway()
+        {
+            Editor.Run(new[] { Pdf(1) }, FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                Click(window, 0);
+                // The style is as it was, so there is no change to undo but the overlay's making.
+                Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
+                Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
+                Editor.Field<RibbonButton>(window, "btnUndo").PerformClick();
+                Assert.Empty(((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(0).Fields);
+                return true;
+            });
+        }
+
+        [Fact]
         public void AnImageMovedResizedAndRotatedIsSavedOnItsPageWhereItIsShown()
         {
             string pdf = Pdf(2), png = SignaturePng(), saved = Temp(".pdf");

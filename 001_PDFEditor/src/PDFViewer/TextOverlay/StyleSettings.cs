@@ -93,12 +93,16 @@ namespace PDFEditor.PDFViewer.TextOverlay
         }
 
         /// <summary>
-        /// Compares field by field and dereferences both sides, so a null operand throws instead of
-        /// comparing. Font is compared by reference, so two settings each rebuilt with UpdateFont
-        /// are unequal.
+        /// Compares field by field; a null operand equals only null. Font is compared by value, so
+        /// two settings each rebuilt with UpdateFont from the same fields are equal.
         /// </summary>
         public static bool operator == (StyleSettings x, StyleSettings y)
         {
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
+            {
+                return ReferenceEquals(x, y);
+            }
+
             if (x.FontFamily != y.FontFamily)
             {
                 return false;
@@ -154,7 +158,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 return false;
             }
 
-            if (x.Font != y.Font)
+            if (!object.Equals(x.Font, y.Font))
             {
                 return false;
             }
@@ -192,7 +196,6 @@ namespace PDFEditor.PDFViewer.TextOverlay
         public override int GetHashCode()
         {
             // XOR mixing: fields with equal hashes cancel each other, as two equal bool flags do.
-            // Throws while Font is null.
             return (FontFamily ?? string.Empty).GetHashCode() ^ 
                 ForeColor.GetHashCode() ^ 
                 FontSize.GetHashCode() ^
@@ -204,7 +207,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 LineSpacing.GetHashCode() ^
                 HAlign.GetHashCode() ^
                 Background.GetHashCode() ^
-                this._font.GetHashCode();
+                (this._font == null ? 0 : this._font.GetHashCode());
         }
     }
 }
