@@ -112,6 +112,22 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void TheCaretMovedUpOntoABlankLineOfPastedWindowsTextStaysOnThatLine()
+        {
+            Editor.Run(new[] { Pdf(1) }, FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                TextOverlay overlay = (TextOverlay)Click(window, 0);
+                // Lines that end in CR LF, as copied from a Windows text: the blank one is a lone CR.
+                Clipboard.SetText("Hello\r\n\r\nWorld");
+                Editor.Type(window, "^{END}+{HOME}^v{UP}X");
+                Assert.True(overlay.TextBehind.IndexOf('X') > "Hello".Length, overlay.TextBehind);
+                return true;
+            });
+        }
+
+        [Fact]
         public void UndoAfterBoldIsSetAndClearedAgainTakesTheNewTextOverlayAway()
         {
             Editor.Run(new[] { Pdf(1) }, FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>

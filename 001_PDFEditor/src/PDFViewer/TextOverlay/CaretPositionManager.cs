@@ -249,7 +249,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             if (_textBehindManager.TextOverlayClient.TextBehind.Substring(0, newIndexInTextBehind).EndsWith(" ") &&
                 !_textBehindManager.TextOverlayClient.TextBehind.Substring(newIndexInTextBehind).StartsWith(Environment.NewLine) && 
-                _textDrawManager.GetFullLine(_caret.Option1.CurentLine - 1).Length == match + 1)
+                _textDrawManager.GetFullLine(option.CurentLine - 1).Length == match + 1)
             {
                 newIndexInTextBehind = newIndexInTextBehind - 1;
             }

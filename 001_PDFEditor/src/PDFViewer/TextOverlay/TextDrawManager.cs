@@ -785,8 +785,10 @@ namespace PDFEditor.PDFViewer.TextOverlay {
                 }
                 else {
                     // Control characters other than the newline start are skipped when looking for
-                    // the line's first position.
-                    if (char.IsControl(tempChar[0]) && !tempChar.StartsWith(Environment.NewLine)) {
+                    // the line's first position, but only before it: the display lines keep such
+                    // characters, so one that opens the line (a tab, a lone carriage return) is
+                    // where it starts.
+                    if (i < end && char.IsControl(tempChar[0]) && !tempChar.StartsWith(Environment.NewLine)) {
                         continue;
                     }
                     else {
