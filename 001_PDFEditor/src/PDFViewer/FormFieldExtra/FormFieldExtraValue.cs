@@ -131,10 +131,9 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         }
         public Point UserSelectedLocation { get { return _userSelectedLocation; } }
         /// <summary>
-        /// The remembered location is already stored without padding, so subtracting padding here
-        /// again moves it a second time.
+        /// The remembered location is already stored without padding, so it is given as it is.
         /// </summary>
-        public Point UnpaddedUserSelectedLocation { get { return new Point(_userSelectedLocation.X - _paddingLeft, _userSelectedLocation.Y - _paddingTop); } }
+        public Point UnpaddedUserSelectedLocation { get { return _userSelectedLocation; } }
 
         #endregion
         /// <summary>

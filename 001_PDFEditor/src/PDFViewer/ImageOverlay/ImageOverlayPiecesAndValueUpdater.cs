@@ -157,11 +157,11 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             double h = uh * value.ZoomLevel;
             pieces.ZoomedStretchedRotatationImage = new Size((int)w, (int)h);
 
-            // Combines the zoomed handle margin with the unzoomed image size; it is not simply the
-            // zoomed size divided by zoom.
+            // The unzoomed handle margin with the unzoomed image size, as the size-based path
+            // gets by dividing the zoomed size by zoom.
             pieces.FullControlOriginalSize = new Size(
-                (int)(zoomedHalfDragHandleSize * 6 + pieces.UnzoomedStretchedRotatationImage.Width),
-                (int)(zoomedHalfDragHandleSize * 6 + pieces.UnzoomedStretchedRotatationImage.Height));
+                (int)(HALF_DRAG_HANDLE_SIZE * 6 + pieces.UnzoomedStretchedRotatationImage.Width),
+                (int)(HALF_DRAG_HANDLE_SIZE * 6 + pieces.UnzoomedStretchedRotatationImage.Height));
 
             return pieces;
 

@@ -129,9 +129,9 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             allSizes.ZoomedStretchedRotatationImage = new Size((int)zoomedX, (int)zoomedY);
 
-            // This size uses the unzoomed rotated image together with the zoomed handle size.
-            allSizes.FullControlOriginalSize = new System.Drawing.Size((int)(zoomedHalfDragHandleSize * 2 + allSizes.UnzoomedStretchedRotatationImage.Width),
-                                                                  (int)(zoomedHalfDragHandleSize * 2 + allSizes.UnzoomedStretchedRotatationImage.Height));
+            // This size uses the unzoomed rotated image together with the unzoomed handle size.
+            allSizes.FullControlOriginalSize = new System.Drawing.Size((int)(HALF_DRAG_HANDLE_SIZE * 2 + allSizes.UnzoomedStretchedRotatationImage.Width),
+                                                                  (int)(HALF_DRAG_HANDLE_SIZE * 2 + allSizes.UnzoomedStretchedRotatationImage.Height));
 
 
 
