@@ -49,9 +49,12 @@ namespace PDFEditor.Tests
                     return false;
                 overlay = (TextOverlay)Click(window, 0);
                 Assert.True(overlay.Focused);
+                overlay.Update();
+                Image shown = (Image)Editor.Private(overlay, "_image");
                 // Replace the whole text, copy the line to a new one and take a letter back out.
                 Editor.Type(window, "^{END}+{HOME}Hello+{HOME}^c{END}{ENTER}^v{LEFT}{LEFT}{BACKSPACE}");
                 Assert.Equal("Hello" + Environment.NewLine + "Helo", overlay.TextBehind);
+                Assert.Throws<ArgumentException>(() => shown.Width);
                 Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
                 Pick(Editor.Field<RibbonItem>(window, "btnFontSize"), "24");
                 return Editor.Later(Editor.Field<RibbonButton>(window, "btnColorFore").PerformClick);
@@ -109,6 +112,39 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void TheCaretMovedUpOntoABlankLineOfPastedWindowsTextStaysOnThatLine()
+        {
+            Editor.Run(new[] { Pdf(1) }, FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                TextOverlay overlay = (TextOverlay)Click(window, 0);
+                // Lines that end in CR LF, as copied from a Windows text: the blank one is a lone CR.
+                Clipboard.SetText("Hello\r\n\r\nWorld");
+                Editor.Type(window, "^{END}+{HOME}^v{UP}X");
+                Assert.True(overlay.TextBehind.IndexOf('X') > "Hello".Length, overlay.TextBehind);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void UndoAfterBoldIsSetAndClearedAgainTakesTheNewTextOverlayAway()
+        {
+            Editor.Run(new[] { Pdf(1) }, FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                Click(window, 0);
+                // The style is as it was, so there is no change to undo but the overlay's making.
+                Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
+                Editor.Field<RibbonButton>(window, "btnFontBold").PerformClick();
+                Editor.Field<RibbonButton>(window, "btnUndo").PerformClick();
+                Assert.Empty(((IPdfViewContainer)Editor.View(window)).GetImageReader().GetPageFields(0).Fields);
+                return true;
+            });
+        }
+
+        [Fact]
         public void AnImageMovedResizedAndRotatedIsSavedOnItsPageWhereItIsShown()
         {
             string pdf = Pdf(2), png = SignaturePng(), saved = Temp(".pdf");
@@ -126,12 +162,16 @@ namespace PDFEditor.Tests
                 if (((ImageOverlayValue)image.Value).ContainerPage == null)
                     return false;
                 PointF before = ShownCentre(image);
+                image.Update();
+                Bitmap shown = (Bitmap)Editor.Private(image, "_image");
                 Rectangle border = image.LastCalculatedPieces.DottedBorder;
                 Drag(image, new Point(border.X + 20, border.Y + 10), new Size(40, 60));
                 Drag(image, Centre(image.LastCalculatedPieces.GrabResize_S_E), new Size(60, 30));
                 double stretch = ((ImageOverlayValue)image.Value).ImageWidthStretchFactor;
                 Drag(image, Centre(((ImageOverlayPieces)image.LastCalculatedPieces).GrabRotate), new Size(90, 0));
                 Assert.Equal(90, ((ImageOverlayValue)image.Value).Angle);
+                // The picture a paint keeps for the next is let go once another replaces it.
+                Assert.Throws<ArgumentException>(() => shown.Width);
                 shownCentre = ShownCentre(image);
                 Assert.Equal(before.X - 30 + 40 + 30, shownCentre.X, 1.0);
                 Assert.Equal(before.Y - 15 + 60 + 60, shownCentre.Y, 1.0);
@@ -154,6 +194,50 @@ namespace PDFEditor.Tests
                 Assert.Equal(shownCentre.X, bounds.Centroid.X, 1.5);
                 Assert.Equal(shownCentre.Y, 400 - bounds.Centroid.Y, 1.5);
             })).ToArray());
+        }
+
+        [Fact]
+        public void AnImageTurnedByHalfARightAngleKeepsItsShapeAndGrowsWithItsBox()
+        {
+            ImageOverlay image = null;
+            Editor.Run(new[] { Pdf(1) }, Insert("btnInsertImage", SignaturePng(), window =>
+            {
+                image = (ImageOverlay)Click(window, 0);
+                return true;
+            }, window =>
+            {
+                ImageOverlayValue value = (ImageOverlayValue)image.Value;
+                if (value.ContainerPage == null)
+                    return false;
+                Drag(image, Centre(((ImageOverlayPieces)image.LastCalculatedPieces).GrabRotate), new Size(45, 0));
+                Assert.Equal(45, value.Angle);
+                Drag(image, Centre(image.LastCalculatedPieces.GrabResize_S_E), new Size(20, 20));
+                // 60 x 30 turned by 45 degrees takes a box of 64 x 64; 20 more on each side
+                // makes it about a third larger.
+                Assert.InRange(value.ImageWidthStretchFactor, 1.25, 1.35);
+                Assert.InRange(value.ImageHeightStretchFactor, 1.25, 1.35);
+                return true;
+            }));
+        }
+
+        [Fact]
+        public void AnImageShrunkByItsTopLeftGripStopsAtItsSmallestSizeWithItsBottomRightInPlace()
+        {
+            ImageOverlay image = null;
+            Editor.Run(new[] { Pdf(1) }, Insert("btnInsertImage", SignaturePng(), window =>
+            {
+                image = (ImageOverlay)Click(window, 0);
+                return true;
+            }, window =>
+            {
+                if (((ImageOverlayValue)image.Value).ContainerPage == null)
+                    return false;
+                Point bottomRight = new Point(image.Right, image.Bottom);
+                Drag(image, Centre(image.LastCalculatedPieces.GrabResize_N_W), new Size(70, 40));
+                Assert.Equal(new Size(21, 21), image.Size);
+                Assert.Equal(bottomRight, new Point(image.Right, image.Bottom));
+                return true;
+            }));
         }
 
         [Fact]
