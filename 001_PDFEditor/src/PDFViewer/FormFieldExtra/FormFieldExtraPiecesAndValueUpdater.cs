@@ -62,6 +62,23 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         }
 
         /// <summary>
+        /// Within about 6 degrees of 45, 135 and so on the divisor of the bounding-box solve
+        /// (cos²−sin², that is cos 2a) is near 0 and the box says next to nothing of the image's
+        /// shape, so the image keeps its own shape (width by height) and is fitted into the box;
+        /// elsewhere the solved size stays.
+        /// </summary>
+        protected static void FitNearHalfRightAngle(Size rotatedBox, double radians, double width, double height, ref double solvedWidth, ref double solvedHeight)
+        {
+            if (Math.Abs(Math.Cos(2 * radians)) < 0.2)
+            {
+                double fit = Math.Min(rotatedBox.Width / (Math.Abs(Math.Cos(radians)) * width + Math.Abs(Math.Sin(radians)) * height),
+                    rotatedBox.Height / (Math.Abs(Math.Sin(radians)) * width + Math.Abs(Math.Cos(radians)) * height));
+                solvedWidth = fit * width;
+                solvedHeight = fit * height;
+            }
+        }
+
+        /// <summary>
         /// Stays null until a derived class assigns it.
         /// </summary>
         public FormFieldExtraPieces LastCalculatedPieces { get { return _lastCalculatedPieces; } }

@@ -203,16 +203,8 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                         / (Math.Abs(Math.Sin(angle)) * Math.Abs(Math.Sin(angle)) -
                         Math.Abs(Math.Cos(angle)) * Math.Abs(Math.Cos(angle)));
 
-            // Within about 6° of those angles (cos²−sin² = cos 2a) the box says next to nothing of
-            // the image's shape, so the image keeps its own shape and is fitted into the box.
-            if (Math.Abs(Math.Cos(2 * angle)) < 0.2)
-            {
-                double w0 = value.ImageWidthStretchFactor * value.Image.Width, h0 = value.ImageHeightStretchFactor * value.Image.Height;
-                double fit = Math.Min(pieces.UnzoomedStretchedRotatationImage.Width / (Math.Abs(Math.Cos(angle)) * w0 + Math.Abs(Math.Sin(angle)) * h0),
-                    pieces.UnzoomedStretchedRotatationImage.Height / (Math.Abs(Math.Sin(angle)) * w0 + Math.Abs(Math.Cos(angle)) * h0));
-                wOver = fit * w0;
-                hOver = fit * h0;
-            }
+            FitNearHalfRightAngle(pieces.UnzoomedStretchedRotatationImage, angle, value.ImageWidthStretchFactor * value.Image.Width,
+                value.ImageHeightStretchFactor * value.Image.Height, ref wOver, ref hOver);
 
             pieces.UnzoomedStretchedImage = new Size((int)wOver, (int)hOver);
 

@@ -164,16 +164,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
             double y = (allSizes.UnzoomedStretchedRotatationImage.Width * Math.Abs(Math.Sin(radian)) - allSizes.UnzoomedStretchedRotatationImage.Height * Math.Abs(Math.Cos(radian)))
                  / (Math.Abs(Math.Sin(radian)) * Math.Abs(Math.Sin(radian)) - Math.Abs(Math.Cos(radian)) * Math.Abs(Math.Cos(radian)));
 
-            // Within about 6 degrees of those angles (the divisor is cos 2a) the box says next to
-            // nothing of the image's shape, so the image keeps its own shape and is fitted into it.
-            if (Math.Abs(Math.Cos(2 * radian)) < 0.2)
-            {
-                double w0 = value.ImageWidthStretchFactor * value.Image.Width, h0 = value.ImageHeightStretchFactor * value.Image.Height;
-                double fit = Math.Min(allSizes.UnzoomedStretchedRotatationImage.Width / (Math.Abs(Math.Cos(radian)) * w0 + Math.Abs(Math.Sin(radian)) * h0),
-                    allSizes.UnzoomedStretchedRotatationImage.Height / (Math.Abs(Math.Sin(radian)) * w0 + Math.Abs(Math.Cos(radian)) * h0));
-                x = fit * w0;
-                y = fit * h0;
-            }
+            FitNearHalfRightAngle(allSizes.UnzoomedStretchedRotatationImage, radian, value.ImageWidthStretchFactor * value.Image.Width,
+                value.ImageHeightStretchFactor * value.Image.Height, ref x, ref y);
 
             allSizes.UnzoomedStretchedImage = new Size((int)x, (int)y);
 
