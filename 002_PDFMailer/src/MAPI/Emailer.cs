@@ -82,10 +82,7 @@ namespace PDFMailer.MAPI
 
         private string GetErrorDescription(int errorCode)
         {
-            // A negative code becomes a large unsigned value, so it falls to the default case.
-            ulong i = (ulong)errorCode;
-
-            switch (i)
+            switch (errorCode)
             {
                 case 0: { return "OK"; }
                 case 1: { return "User abort"; }
