@@ -37,24 +37,24 @@ namespace std
 
 namespace msclr.interop.details
 {
-    internal struct df { }
+    internal struct char_buffer { }
 }
 
 internal struct _iobuf { }
 internal struct _s__ThrowInfo { }
 internal struct _EXCEPTION_POINTERS { }
-internal struct bc { }
-internal struct dg { }
-internal struct di { }
-internal struct dp { }
+internal struct StdBase { }
+internal struct StdAllocator { }
+internal struct StdCharAllocator { }
+internal struct StdPair { }
 
-internal struct dh
+internal struct StdStringValue
 {
     internal uint _Mysize;
     internal uint _Myres;
 }
 
-internal struct dl
+internal struct StdStringStorage
 {
     internal uint _Mysize;
     internal uint _Myres;

@@ -14,8 +14,8 @@ using PdfViewNet;
 internal partial class Module1
 {
     /// <summary>
-    /// Initialised engines and open documents. FPDF_InitLibrary runs for the first of them (yk) and
-    /// FPDF_DestroyLibrary after the last (ShutdownLibrary).
+    /// Initialised engines and open documents. FPDF_InitLibrary runs for the first of them (InitLibrary)
+    /// and FPDF_DestroyLibrary after the last (ShutdownLibrary).
     /// </summary>
     private static int _libraryUsers;
 
@@ -52,13 +52,13 @@ internal partial class Module1
     internal static unsafe PDFiumV1* ConstructPdfium(PDFiumV1* s)
     {
         *s = default(PDFiumV1);
-        zj((bd*)((nuint)s + 40U), false, 0U);
+        TidyString((StdString*)((nuint)s + 40U), false, 0U);
         s->_zoom = 100;
         return s;
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
-    internal static unsafe void yk(PDFiumV1* s)
+    internal static unsafe void InitLibrary(PDFiumV1* s)
     {
         if (_libraryUsers++ == 0)
         {
@@ -76,10 +76,10 @@ internal partial class Module1
     /// </summary>
     [MethodImpl(MethodImplOptions.Synchronized)]
     [return:MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool ym(PDFiumV1* s, bd* fileName)
+    internal static unsafe bool LoadDocument(PDFiumV1* s, StdString* fileName)
     {
         _libraryUsers++;
-        bd* _Name = (bd*)((nuint)s + 40U);
+        StdString* _Name = (StdString*)((nuint)s + 40U);
         AssignOperator(_Name, fileName);
         sbyte* _Mode = stackalloc sbyte[] { (sbyte)'r', (sbyte)'b', 0 };
         _iobuf* _File = fopen(StringData(_Name), _Mode);
@@ -166,7 +166,7 @@ internal partial class Module1
     /// <summary>
     /// Writes one rendered page (BGRx, stride bytes a row) to "name.index.ppm" as a binary PPM.
     /// </summary>
-    internal static unsafe void yv(PDFiumV1* s, sbyte* name, int index, void* buffer, int stride, int width, int height)
+    internal static unsafe void WritePageImage(PDFiumV1* s, sbyte* name, int index, void* buffer, int stride, int width, int height)
     {
         byte[] _Header = Encoding.ASCII.GetBytes("P6\n" + width + " " + height + "\n255\n");
         byte[] _Rgb = new byte[width * height * 3];
@@ -188,7 +188,7 @@ internal partial class Module1
         }
     }
 
-    private static unsafe sbyte* StringData(bd* s)
+    private static unsafe sbyte* StringData(StdString* s)
     {
         return 15 < s->_Myres ? s->_Bx._Ptr : (sbyte*)s;
     }
@@ -197,7 +197,7 @@ internal partial class Module1
     /// std::string::_Tidy: a string built on the heap moves its first newSize chars inline and frees
     /// the heap buffer; the string then holds newSize (at most 15) chars inline.
     /// </summary>
-    internal static unsafe void zj(bd* s, bool built, uint newSize)
+    internal static unsafe void TidyString(StdString* s, bool built, uint newSize)
     {
         if (built && 15 < s->_Myres)
         {
@@ -213,21 +213,21 @@ internal partial class Module1
     /// <summary>
     /// std::string::assign(right, pos, count): the chars of right from pos, count at most.
     /// </summary>
-    internal static unsafe bd* zh(bd* s, bd* right, uint pos, uint count)
+    internal static unsafe StdString* Assign(StdString* s, StdString* right, uint pos, uint count)
     {
-        return zh(s, StringData(right) + pos, Math.Min(count, right->_Mysize - pos));
+        return Assign(s, StringData(right) + pos, Math.Min(count, right->_Mysize - pos));
     }
 
     /// <summary>
     /// std::string::assign(ptr, count). The text may lie inside the string itself: it then fits, and
     /// memmove copies it in place.
     /// </summary>
-    internal static unsafe bd* zh(bd* s, sbyte* ptr, uint count)
+    internal static unsafe StdString* Assign(StdString* s, sbyte* ptr, uint count)
     {
         if (s->_Myres < count)
         {
             sbyte* _New = (sbyte*)@new((count | 15U) + 1U);
-            zj(s, true, 0U);
+            TidyString(s, true, 0U);
             s->_Bx._Ptr = _New;
             s->_Myres = count | 15U;
         }

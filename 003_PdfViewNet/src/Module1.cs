@@ -29,15 +29,15 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe bd* ConstructString(bd* p0);
+    internal static extern unsafe StdString* ConstructString(StdString* p0);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sbyte* StringAt(bd* p0, uint p1);
+    internal static extern unsafe sbyte* StringAt(StdString* p0, uint p1);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void ResizeString(bd* p0, uint p1);
+    internal static extern unsafe void ResizeString(StdString* p0, uint p1);
 
     [DllImport("KERNEL32.dll", EntryPoint="WideCharToMultiByte", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -427,7 +427,7 @@ internal partial class Module1
     {
         // The string member at offset 40 is destroyed first. The object itself is freed only when
         // bit 0 of flags is set, which lets the same routine serve both destruction and deletion.
-        DestroyString((bd*)((nuint)s + 40U));
+        DestroyString((StdString*)((nuint)s + 40U));
         if ((flags & 1U) != 0U)
         {
             delete(s);
@@ -440,21 +440,21 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DestructPdfium(PDFiumV1* s)
     {
-        DestroyString((bd*)((nuint)s + 40U));
+        DestroyString((StdString*)((nuint)s + 40U));
     }
 
-    internal static unsafe msclr.interop.details.df* CreateCharBuffer(msclr.interop.details.df* s, uint _size)
+    internal static unsafe msclr.interop.details.char_buffer* CreateCharBuffer(msclr.interop.details.char_buffer* s, uint _size)
     {
         *(sbyte**)s = (sbyte*)MallocBase(_size);
         return s;
     }
 
-    internal static unsafe void DestroyCharBuffer(msclr.interop.details.df* s)
+    internal static unsafe void DestroyCharBuffer(msclr.interop.details.char_buffer* s)
     {
         FreeBase(*(sbyte**)s);
     }
 
-    internal static unsafe sbyte* GetCharBuffer(msclr.interop.details.df* s)
+    internal static unsafe sbyte* GetCharBuffer(msclr.interop.details.char_buffer* s)
     {
         return *(sbyte**)s;
     }
@@ -463,7 +463,7 @@ internal partial class Module1
     /// Ownership of the buffer passes to the caller. The held pointer is set to null so that
     /// DestroyCharBuffer, which calls FreeBase, does not free it again.
     /// </summary>
-    internal static unsafe sbyte* ReleaseCharBuffer(msclr.interop.details.df* s)
+    internal static unsafe sbyte* ReleaseCharBuffer(msclr.interop.details.char_buffer* s)
     {
         sbyte* _Buffer = *(sbyte**)s;
         *(sbyte**)s = null;
@@ -545,7 +545,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe bc* CopyBase(bc* s, bc* A_0)
+    internal static unsafe StdBase* CopyBase(StdBase* s, StdBase* A_0)
     {
         return s;
     }
@@ -659,9 +659,9 @@ internal partial class Module1
         // The document is closed before the availability object it was obtained from is destroyed.
         FPDF_CloseDocument(s->m_pDocument);
         FPDFAvail_Destroy(s->m_pPDFAvail);
-        // The file that ym read into memory is no longer read.
+        // The file that LoadDocument read into memory is no longer read.
         free(s->_loader.m_pBuf);
-        // The open document kept the library up (see ym); its hold goes with it.
+        // The open document kept the library up (see LoadDocument); its hold goes with it.
         ShutdownLibrary(s);
     }
 
@@ -731,7 +731,7 @@ internal partial class Module1
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
-    internal static unsafe void WritePage(PDFiumV1* s, bd* name)
+    internal static unsafe void WritePage(PDFiumV1* s, StdString* name)
     {
         sbyte* _StrideTemp1;
         sbyte* _StrideTemp4;
@@ -750,7 +750,7 @@ internal partial class Module1
         sbyte* _StrideTemp2 = _StrideTemp1;
         // Page pixels are passed with the bitmap's own stride, which may be larger than width
         // times 4 bytes.
-        yv(s, _StrideTemp2, s->_index, (void*)_StrideTemp4, _Stride, s->_bitmapScaledWidth, s->_bitmapScaledHeight);
+        WritePageImage(s, _StrideTemp2, s->_index, (void*)_StrideTemp4, _Stride, s->_bitmapScaledWidth, s->_bitmapScaledHeight);
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
@@ -803,11 +803,11 @@ internal partial class Module1
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool ConvertFile(PDFiumV1* s, bd* fileName)
+    internal static unsafe bool ConvertFile(PDFiumV1* s, StdString* fileName)
     {
-        // The document is opened through ym before conversion. The result is always true, whatever
-        // ym or the per-page steps did.
-        ym(s, fileName);
+        // The document is opened through LoadDocument before conversion. The result is always true,
+        // whatever LoadDocument or the per-page steps did.
+        LoadDocument(s, fileName);
         ConvertAllPages(s);
         CloseDocument(s);
         return true;
@@ -831,7 +831,7 @@ internal partial class Module1
                     RenderPage(s);
                     // Every page is written with the string stored at offset 40 in PDFiumV1. That
                     // is the same string DeletePdfium and DestructPdfium destroy.
-                    WritePage(s, (bd*)((nuint)s + (nuint)40U));
+                    WritePage(s, (StdString*)((nuint)s + (nuint)40U));
                     UnloadPage(s);
                 }
                 i++;
@@ -879,22 +879,22 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe bd* ConstructString(bd* s, bd* _Right)
+    internal static unsafe StdString* ConstructString(StdString* s, StdString* _Right)
     {
         s->_Mysize = 0U;
         s->_Myres = 0U;
         // The string is first set up as empty inline storage, then filled from _Right, where
         // uint.MaxValue means the whole of it.
-        zj(s, false, 0U);
-        zh(s, _Right, 0U, uint.MaxValue);
+        TidyString(s, false, 0U);
+        Assign(s, _Right, 0U, uint.MaxValue);
         return s;
     }
 
-    internal static unsafe bd* ConstructString(bd* s, sbyte* _Ptr)
+    internal static unsafe StdString* ConstructString(StdString* s, sbyte* _Ptr)
     {
         s->_Mysize = 0U;
         s->_Myres = 0U;
-        zj(s, false, 0U);
+        TidyString(s, false, 0U);
         uint _StrideTemp6;
         // The byte length is counted up to the first zero. An empty input gives length 0. _Ptr
         // must not be null.
@@ -912,26 +912,26 @@ internal partial class Module1
             while (*(sbyte*)_Ptr2 != 0);
             _StrideTemp6 = (uint)((int)((nint)_Ptr2 - (nint)_Ptr));
         }
-        zh(s, _Ptr, _StrideTemp6);
+        Assign(s, _Ptr, _StrideTemp6);
         return s;
     }
 
-    internal static unsafe void DestroyString(bd* s)
+    internal static unsafe void DestroyString(StdString* s)
     {
-        zj(s, true, 0U);
+        TidyString(s, true, 0U);
     }
 
-    internal static unsafe bd* AssignOperator(bd* s, bd* _Right)
+    internal static unsafe StdString* AssignOperator(StdString* s, StdString* _Right)
     {
         // Self-assignment is skipped so the source is not changed while it is being copied.
         if (s != _Right)
         {
-            zh(s, _Right, 0U, uint.MaxValue);
+            Assign(s, _Right, 0U, uint.MaxValue);
         }
         return s;
     }
 
-    internal static unsafe bd* AssignOperator(bd* s, sbyte* _Ptr)
+    internal static unsafe StdString* AssignOperator(StdString* s, sbyte* _Ptr)
     {
         uint _StrideTemp6;
         if (*(sbyte*)_Ptr == 0)
@@ -948,15 +948,15 @@ internal partial class Module1
             while (*(sbyte*)_Ptr2 != 0);
             _StrideTemp6 = (uint)((int)((nint)_Ptr2 - (nint)_Ptr));
         }
-        return zh(s, _Ptr, _StrideTemp6);
+        return Assign(s, _Ptr, _StrideTemp6);
     }
 
-    internal static unsafe bd* AssignString(bd* s, bd* _Right)
+    internal static unsafe StdString* AssignString(StdString* s, StdString* _Right)
     {
-        return zh(s, _Right, 0U, uint.MaxValue);
+        return Assign(s, _Right, 0U, uint.MaxValue);
     }
 
-    internal static unsafe bd* AssignString(bd* s, sbyte* _Ptr)
+    internal static unsafe StdString* AssignString(StdString* s, sbyte* _Ptr)
     {
         uint _StrideTemp6;
         if (*(sbyte*)_Ptr == 0)
@@ -973,42 +973,42 @@ internal partial class Module1
             while (*(sbyte*)_Ptr2 != 0);
             _StrideTemp6 = (uint)((int)((nint)_Ptr2 - (nint)_Ptr));
         }
-        return zh(s, _Ptr, _StrideTemp6);
+        return Assign(s, _Ptr, _StrideTemp6);
     }
 
-    internal static unsafe uint StringSize(bd* s)
+    internal static unsafe uint StringSize(StdString* s)
     {
         return s->_Mysize;
     }
 
-    internal static unsafe dg* ConstructAllocator(dg* s)
+    internal static unsafe StdAllocator* ConstructAllocator(StdAllocator* s)
     {
         return s;
     }
 
-    internal static unsafe dh* ConstructStringValue(dh* s, dg* A_0)
+    internal static unsafe StdStringValue* ConstructStringValue(StdStringValue* s, StdAllocator* A_0)
     {
         s->_Mysize = 0U;
         s->_Myres = 0U;
         return s;
     }
 
-    internal static unsafe void FreeProxy(dh* s, di* A_0)
+    internal static unsafe void FreeProxy(StdStringValue* s, StdCharAllocator* A_0)
     {
     }
 
-    internal static unsafe di* SelectAllocator(dh* s, di* t)
+    internal static unsafe StdCharAllocator* SelectAllocator(StdStringValue* s, StdCharAllocator* t)
     {
         return t;
     }
 
-    internal static unsafe di* SelectCharAllocator(di* s, di* t)
+    internal static unsafe StdCharAllocator* SelectCharAllocator(StdCharAllocator* s, StdCharAllocator* t)
     {
         return t;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsInside(bd* s, sbyte* _Ptr)
+    internal static unsafe bool IsInside(StdString* s, sbyte* _Ptr)
     {
         if (_Ptr != null)
         {
@@ -1044,62 +1044,62 @@ internal partial class Module1
         return false;
     }
 
-    internal static unsafe di* ConstructCharAllocator(di* s)
+    internal static unsafe StdCharAllocator* ConstructCharAllocator(StdCharAllocator* s)
     {
         return s;
     }
 
-    internal static unsafe di* ConstructCharAllocator(di* s, dg* _Right)
+    internal static unsafe StdCharAllocator* ConstructCharAllocator(StdCharAllocator* s, StdAllocator* _Right)
     {
         return s;
     }
 
-    internal static unsafe void DeallocateChars(di* s, sbyte* _Ptr, uint _Count)
+    internal static unsafe void DeallocateChars(StdCharAllocator* s, sbyte* _Ptr, uint _Count)
     {
         delete(_Ptr);
     }
 
-    internal static unsafe dg* CopyAllocator(dg* s, dg* _Al)
+    internal static unsafe StdAllocator* CopyAllocator(StdAllocator* s, StdAllocator* _Al)
     {
         return s;
     }
 
-    internal static unsafe dl* ConstructStringStorage(dl* s)
+    internal static unsafe StdStringStorage* ConstructStringStorage(StdStringStorage* s)
     {
         s->_Mysize = 0U;
         s->_Myres = 0U;
         return s;
     }
 
-    internal static unsafe uint MaxStringSize(bd* s)
+    internal static unsafe uint MaxStringSize(StdString* s)
     {
         // This is one less than the largest count, which leaves room for the terminating zero.
         return uint.MaxValue - 1U;
     }
 
-    internal static unsafe dg* SelectAllocatorCopy(dg* s, dg* t)
+    internal static unsafe StdAllocator* SelectAllocatorCopy(StdAllocator* s, StdAllocator* t)
     {
         return t;
     }
 
     [SpecialName]
-    internal static unsafe dg* ConstructAllocator(dg* s, dg* A_0)
+    internal static unsafe StdAllocator* ConstructAllocator(StdAllocator* s, StdAllocator* A_0)
     {
         return s;
     }
 
-    internal static unsafe void DeallocateWithAllocator(dg* s, sbyte* _Ptr, uint __unnamed001)
+    internal static unsafe void DeallocateWithAllocator(StdAllocator* s, sbyte* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
 
     [SpecialName]
-    internal static unsafe dp* ConstructPair(dp* s, dp* A_0)
+    internal static unsafe StdPair* ConstructPair(StdPair* s, StdPair* A_0)
     {
         return s;
     }
 
-    internal static unsafe sbyte* AllocateChars(di* s, uint _Count)
+    internal static unsafe sbyte* AllocateChars(StdCharAllocator* s, uint _Count)
     {
         void* _Left = null;
         if (_Count != 0U)
@@ -1115,12 +1115,12 @@ internal partial class Module1
         return (sbyte*)_Left;
     }
 
-    internal static unsafe uint MaxCharCount(di* s)
+    internal static unsafe uint MaxCharCount(StdCharAllocator* s)
     {
         return uint.MaxValue;
     }
 
-    internal static unsafe sbyte* AllocateWithAllocator(dg* s, uint _Count)
+    internal static unsafe sbyte* AllocateWithAllocator(StdAllocator* s, uint _Count)
     {
         void* _Left = null;
         if (_Count != 0U)
@@ -1134,18 +1134,18 @@ internal partial class Module1
         return (sbyte*)_Left;
     }
 
-    internal static unsafe uint MaxAllocatorCount(dg* _Al)
+    internal static unsafe uint MaxAllocatorCount(StdAllocator* _Al)
     {
         return uint.MaxValue;
     }
 
-    internal static unsafe uint MaxCount(dg* s)
+    internal static unsafe uint MaxCount(StdAllocator* s)
     {
         return uint.MaxValue;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AllocatorsDiffer(di* _Left, di* _Right)
+    internal static unsafe bool AllocatorsDiffer(StdCharAllocator* _Left, StdCharAllocator* _Right)
     {
         return false;
     }
@@ -1154,7 +1154,7 @@ internal partial class Module1
     /// The slot receives a copy of the pointer at t. A null slot is left untouched. The placement
     /// delete in finally runs only if the copy did not complete, and it does nothing.
     /// </summary>
-    internal static unsafe void ConstructPointer(di* s, sbyte** _Ptr, sbyte** t)
+    internal static unsafe void ConstructPointer(StdCharAllocator* s, sbyte** _Ptr, sbyte** t)
     {
         sbyte** _Left = _Ptr;
         bool _Complete = false;
@@ -1175,7 +1175,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyPointer(di* s, sbyte** _Ptr)
+    internal static unsafe void DestroyPointer(StdCharAllocator* s, sbyte** _Ptr)
     {
     }
 
@@ -1199,13 +1199,13 @@ internal partial class Module1
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AllocatorsEqual(di* _Left, di* _Right)
+    internal static unsafe bool AllocatorsEqual(StdCharAllocator* _Left, StdCharAllocator* _Right)
     {
         return true;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AllocatorEqual(dg* A_0, dg* A_1)
+    internal static unsafe bool AllocatorEqual(StdAllocator* A_0, StdAllocator* A_1)
     {
         return true;
     }
@@ -1215,7 +1215,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static unsafe void ConstructPointerWithAllocator(dg* _Al, sbyte** _Ptr, sbyte** s)
+    internal static unsafe void ConstructPointerWithAllocator(StdAllocator* _Al, sbyte** _Ptr, sbyte** s)
     {
         sbyte** _Left = _Ptr;
         bool _Complete = false;
@@ -1236,11 +1236,11 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyPointerWithAllocator(dg* _Al, sbyte** _Ptr)
+    internal static unsafe void DestroyPointerWithAllocator(StdAllocator* _Al, sbyte** _Ptr)
     {
     }
 
-    internal static unsafe void ConstructPointerInAllocator(dg* s, sbyte** _Ptr, sbyte** t)
+    internal static unsafe void ConstructPointerInAllocator(StdAllocator* s, sbyte** _Ptr, sbyte** t)
     {
         sbyte** _Left = _Ptr;
         bool _Complete = false;
@@ -1261,7 +1261,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyPointerInAllocator(dg* s, sbyte** _Ptr)
+    internal static unsafe void DestroyPointerInAllocator(StdAllocator* s, sbyte** _Ptr)
     {
     }
 }

@@ -51,7 +51,7 @@ namespace PdfViewNet
 
         public unsafe void InitEngine()
         {
-            Module1.yk(_generalManager);
+            Module1.InitLibrary(_generalManager);
             _engineInitialized = true;
         }
 

@@ -21,10 +21,10 @@ namespace PdfViewNet
         {
             _fileManager = Module1.ConstructPdfium((PDFiumV1*)Module1.@new(232u));
             IntPtr name = Marshal.StringToHGlobalAnsi(filename);
-            bd fileName;
+            StdString fileName;
             Module1.ConstructString(&fileName, (sbyte*)name);
             Marshal.FreeHGlobal(name);
-            _initialized = Module1.ym(_fileManager, &fileName);
+            _initialized = Module1.LoadDocument(_fileManager, &fileName);
             Module1.DestroyString(&fileName);
             if (!_initialized)
             {

@@ -55,7 +55,7 @@ namespace PdfViewNet
 
 /// <summary>The std::string that Module1's string helpers work on: 15 chars inline, more on the heap.</summary>
 [StructLayout(LayoutKind.Explicit, Size = 24)]
-internal unsafe struct bd
+internal unsafe struct StdString
 {
     [FieldOffset(0)] internal _Bxty _Bx;
     [FieldOffset(16)] internal uint _Mysize;
