@@ -499,7 +499,7 @@ internal partial class Module1
     {
         sbyte* _Ptr;
         uint _Diff;
-        if (*(sbyte*)_First == 0)
+        if (*_First == 0)
         {
             _Diff = 0;
         }
@@ -508,10 +508,10 @@ internal partial class Module1
             _Ptr = _First;
             do
             {
-                _Ptr = (sbyte*)((nuint)_Ptr + (nuint)1U);
+                _Ptr++;
             }
-            while (*(sbyte*)_Ptr != 0);
-            _Diff = (uint)((int)((nint)_Ptr - (nint)_First));
+            while (*_Ptr != 0);
+            _Diff = (uint)(_Ptr - _First);
         }
         return _Diff;
     }
@@ -533,7 +533,7 @@ internal partial class Module1
 
     internal static unsafe void AssignChar(sbyte* _Left, sbyte* _Right)
     {
-        *(sbyte*)_Left = *(sbyte*)_Right;
+        *_Left = *_Right;
     }
 
     internal static unsafe void AdoptProxy(_Iterator_base12* s, _Container_base12* _Parent)
@@ -558,8 +558,7 @@ internal partial class Module1
     [return:MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool CategoryEquals(error_category* s, error_category* _Right)
     {
-        bool _Result = s == _Right;
-        return _Result;
+        return s == _Right;
     }
 
     internal static unsafe int CodeValue(error_code* s)
@@ -594,8 +593,7 @@ internal partial class Module1
     {
         // Two conditions are equal only when both the category pointer and the value match.
         // Categories are compared by identity, not by content.
-        int _Result = ((byte)(s->_Mycat == _Right->_Mycat ? 1 : 0) != 0 && s->_Myval == _Right->_Myval) ? 1 : 0;
-        return (byte)_Result != 0;
+        return s->_Mycat == _Right->_Mycat && s->_Myval == _Right->_Myval;
     }
 
     internal static unsafe error_condition* DefaultErrorCondition(error_category* s, error_condition* t, int _Errval)
@@ -610,8 +608,7 @@ internal partial class Module1
     {
         // A code is equivalent only if it belongs to this same category object and carries exactly
         // this value.
-        int _Result = ((byte)(s == _Code->_Mycat ? 1 : 0) != 0 && _Code->_Myval == _Errval) ? 1 : 0;
-        return (byte)_Result != 0;
+        return s == _Code->_Mycat && _Code->_Myval == _Errval;
     }
 
     internal static unsafe void DestroySystemErrorBase(_System_error* s)
@@ -698,8 +695,6 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void RenderPage(PDFiumV1* s)
     {
-        void* _BgraBuffer;
-        int _StrideTemp3;
         // _zoom is a percentage, so 100 renders at the page's own size in points. For example, a
         // 612 x 792 page at zoom 150 gives a 918 x 1188 bitmap, with the fraction cut off by the
         // int cast.
@@ -711,13 +706,11 @@ internal partial class Module1
         FORM_OnAfterLoadPage(s->m_pPDFPage, s->m_pFormHandle);
         FORM_DoPageAAction(s->m_pPDFPage, s->m_pFormHandle, 0);
         s->_bitmapScaledWidth = (int)(FPDF_GetPageWidth(s->m_pPDFPage) * _ZoomFactor);
-        _StrideTemp3 = (int)(FPDF_GetPageHeight(s->m_pPDFPage) * _ZoomFactor);
-        s->_bitmapScaledHeight = _StrideTemp3;
-        _BgraBuffer = FPDFBitmap_Create(s->_bitmapScaledWidth, _StrideTemp3, 0);
-        s->_bgraBuffer = _BgraBuffer;
+        s->_bitmapScaledHeight = (int)(FPDF_GetPageHeight(s->m_pPDFPage) * _ZoomFactor);
+        s->_bgraBuffer = FPDFBitmap_Create(s->_bitmapScaledWidth, s->_bitmapScaledHeight, 0);
         // This fills the whole bitmap with opaque white (all bits set) before rendering, so
         // transparent areas of the page come out white instead of holding leftover memory.
-        FPDFBitmap_FillRect(_BgraBuffer, 0, 0, s->_bitmapScaledWidth, s->_bitmapScaledHeight, uint.MaxValue);
+        FPDFBitmap_FillRect(s->_bgraBuffer, 0, 0, s->_bitmapScaledWidth, s->_bitmapScaledHeight, uint.MaxValue);
         FPDF_RenderPageBitmap(s->_bgraBuffer, s->m_pPDFPage, 0, 0, s->_bitmapScaledWidth, s->_bitmapScaledHeight, 0, 0);
         if (s->formsSupport != 0)
         {
@@ -733,24 +726,22 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Synchronized)]
     internal static unsafe void WritePage(PDFiumV1* s, StdString* name)
     {
-        sbyte* _StrideTemp1;
-        sbyte* _StrideTemp4;
+        sbyte* _Name;
         int _Stride = FPDFBitmap_GetStride(s->_bgraBuffer);
-        _StrideTemp4 = (sbyte*)FPDFBitmap_GetBuffer(s->_bgraBuffer);
+        void* _Buffer = FPDFBitmap_GetBuffer(s->_bgraBuffer);
         // The string keeps up to 15 characters inline in its own storage. Only when the capacity
         // is above 15 is the text on the heap, behind _Bx._Ptr.
         if (15 < name->_Myres)
         {
-            _StrideTemp1 = name->_Bx._Ptr;
+            _Name = name->_Bx._Ptr;
         }
         else
         {
-            _StrideTemp1 = (sbyte*)name;
+            _Name = (sbyte*)name;
         }
-        sbyte* _StrideTemp2 = _StrideTemp1;
         // Page pixels are passed with the bitmap's own stride, which may be larger than width
         // times 4 bytes.
-        WritePageImage(s, _StrideTemp2, s->_index, (void*)_StrideTemp4, _Stride, s->_bitmapScaledWidth, s->_bitmapScaledHeight);
+        WritePageImage(s, _Name, s->_index, _Buffer, _Stride, s->_bitmapScaledWidth, s->_bitmapScaledHeight);
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
@@ -760,20 +751,19 @@ internal partial class Module1
         // A zero width or height gives null instead of an empty bitmap.
         if (s->_bitmapScaledWidth > 0 && s->_bitmapScaledHeight > 0)
         {
-            int _StrideTemp6 = FPDFBitmap_GetStride(s->_bgraBuffer);
+            int _Stride = FPDFBitmap_GetStride(s->_bgraBuffer);
             int _Height = s->_bitmapScaledHeight;
             // This byte count uses the PDFium stride, and the same count is written to Scan0. That
             // assumes the GDI+ 32bpp stride equals the PDFium stride for the same width.
-            int _StrideTemp3 = _Height * _StrideTemp6;
+            int _ByteCount = _Height * _Stride;
             _Result = new Bitmap(s->_bitmapScaledWidth, _Height, PixelFormat.Format32bppRgb);
             Rectangle _Rect = new Rectangle(0, 0, s->_bitmapScaledWidth, s->_bitmapScaledHeight);
             BitmapData _BitmapData = _Result.LockBits(_Rect, ImageLockMode.ReadWrite, _Result.PixelFormat);
             // The pixels are copied through a managed array because there is no direct
             // native-to-native copy here. It costs one extra buffer of _Height * stride bytes.
-            byte[] _Data = new byte[_StrideTemp3];
-            System.Runtime.InteropServices.Marshal.Copy((IntPtr)FPDFBitmap_GetBuffer(s->_bgraBuffer), _Data, 0, _StrideTemp3);
-            IntPtr _StrideTemp2 = _BitmapData.Scan0;
-            System.Runtime.InteropServices.Marshal.Copy(_Data, 0, _StrideTemp2, _StrideTemp3);
+            byte[] _Data = new byte[_ByteCount];
+            Marshal.Copy((IntPtr)FPDFBitmap_GetBuffer(s->_bgraBuffer), _Data, 0, _ByteCount);
+            Marshal.Copy(_Data, 0, _BitmapData.Scan0, _ByteCount);
             _Result.UnlockBits(_BitmapData);
             // Bitmaps made under Mono have no resolution; the callers scale by it as by the
             // screen's 96 dpi.
@@ -820,10 +810,10 @@ internal partial class Module1
         {
             // Offset 24 inside PDFiumV1 is written with the current page index on each pass,
             // before LoadPage runs.
-            PDFiumV1* _StrideTemp4 = (PDFiumV1*)((nuint)s + (nuint)24U);
+            int* _CurrentPage = (int*)((nuint)s + 24U);
             do
             {
-                *(int*)_StrideTemp4 = i;
+                *_CurrentPage = i;
                 // A page that fails to load is skipped. Nothing is rendered, written or unloaded
                 // for it, and the loop goes on to the next index.
                 if (LoadPage(s, i))
@@ -831,7 +821,7 @@ internal partial class Module1
                     RenderPage(s);
                     // Every page is written with the string stored at offset 40 in PDFiumV1. That
                     // is the same string DeletePdfium and DestructPdfium destroy.
-                    WritePage(s, (StdString*)((nuint)s + (nuint)40U));
+                    WritePage(s, (StdString*)((nuint)s + 40U));
                     UnloadPage(s);
                 }
                 i++;
@@ -853,8 +843,7 @@ internal partial class Module1
         }
         // The nonzero PDFium result is reduced to a bool. width and height are written only by the
         // PDFium call.
-        byte _Result = FPDF_GetPageSizeByIndex(_PdfDoc, page_index, width, height) == 0 ? (byte)0 : (byte)1;
-        return (byte)_Result != 0;
+        return FPDF_GetPageSizeByIndex(_PdfDoc, page_index, width, height) != 0;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
@@ -895,24 +884,24 @@ internal partial class Module1
         s->_Mysize = 0U;
         s->_Myres = 0U;
         TidyString(s, false, 0U);
-        uint _StrideTemp6;
+        uint _Length;
         // The byte length is counted up to the first zero. An empty input gives length 0. _Ptr
         // must not be null.
-        if (*(sbyte*)_Ptr == 0)
+        if (*_Ptr == 0)
         {
-            _StrideTemp6 = 0;
+            _Length = 0;
         }
         else
         {
             sbyte* _Ptr2 = _Ptr;
             do
             {
-                _Ptr2 = (sbyte*)((nuint)_Ptr2 + (nuint)1U);
+                _Ptr2++;
             }
-            while (*(sbyte*)_Ptr2 != 0);
-            _StrideTemp6 = (uint)((int)((nint)_Ptr2 - (nint)_Ptr));
+            while (*_Ptr2 != 0);
+            _Length = (uint)(_Ptr2 - _Ptr);
         }
-        Assign(s, _Ptr, _StrideTemp6);
+        Assign(s, _Ptr, _Length);
         return s;
     }
 
@@ -933,22 +922,22 @@ internal partial class Module1
 
     internal static unsafe StdString* AssignOperator(StdString* s, sbyte* _Ptr)
     {
-        uint _StrideTemp6;
-        if (*(sbyte*)_Ptr == 0)
+        uint _Length;
+        if (*_Ptr == 0)
         {
-            _StrideTemp6 = 0;
+            _Length = 0;
         }
         else
         {
             sbyte* _Ptr2 = _Ptr;
             do
             {
-                _Ptr2 = (sbyte*)((nuint)_Ptr2 + (nuint)1U);
+                _Ptr2++;
             }
-            while (*(sbyte*)_Ptr2 != 0);
-            _StrideTemp6 = (uint)((int)((nint)_Ptr2 - (nint)_Ptr));
+            while (*_Ptr2 != 0);
+            _Length = (uint)(_Ptr2 - _Ptr);
         }
-        return Assign(s, _Ptr, _StrideTemp6);
+        return Assign(s, _Ptr, _Length);
     }
 
     internal static unsafe StdString* AssignString(StdString* s, StdString* _Right)
@@ -958,22 +947,22 @@ internal partial class Module1
 
     internal static unsafe StdString* AssignString(StdString* s, sbyte* _Ptr)
     {
-        uint _StrideTemp6;
-        if (*(sbyte*)_Ptr == 0)
+        uint _Length;
+        if (*_Ptr == 0)
         {
-            _StrideTemp6 = 0;
+            _Length = 0;
         }
         else
         {
             sbyte* _Ptr2 = _Ptr;
             do
             {
-                _Ptr2 = (sbyte*)((nuint)_Ptr2 + (nuint)1U);
+                _Ptr2++;
             }
-            while (*(sbyte*)_Ptr2 != 0);
-            _StrideTemp6 = (uint)((int)((nint)_Ptr2 - (nint)_Ptr));
+            while (*_Ptr2 != 0);
+            _Length = (uint)(_Ptr2 - _Ptr);
         }
-        return Assign(s, _Ptr, _StrideTemp6);
+        return Assign(s, _Ptr, _Length);
     }
 
     internal static unsafe uint StringSize(StdString* s)
@@ -1016,8 +1005,8 @@ internal partial class Module1
             // For the pointer to count as inside, it must fall in the range from the start of the
             // data up to, but not including, start plus _Mysize. The data lives inline or on the
             // heap depending on whether _Myres is above 15. A null pointer is never inside.
-            uint _StrideTemp4 = s->_Myres;
-            if (15 < _StrideTemp4)
+            uint _Capacity = s->_Myres;
+            if (15 < _Capacity)
             {
                 _Ptr2 = s->_Bx._Ptr;
             }
@@ -1027,7 +1016,7 @@ internal partial class Module1
             }
             if ((nuint)_Ptr >= (nuint)_Ptr2)
             {
-                if (15 < _StrideTemp4)
+                if (15 < _Capacity)
                 {
                     _Ptr2 = s->_Bx._Ptr;
                 }
@@ -1101,18 +1090,18 @@ internal partial class Module1
 
     internal static unsafe sbyte* AllocateChars(StdCharAllocator* s, uint _Count)
     {
-        void* _Left = null;
+        void* _Result = null;
         if (_Count != 0U)
         {
             // A zero count gives null without allocating. The comparison with uint.MaxValue can
             // never be true, so only a null result from new leads to ThrowBadAlloc.
-            if (uint.MaxValue < _Count || (_Left = @new(_Count)) == null)
+            if (uint.MaxValue < _Count || (_Result = @new(_Count)) == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (sbyte*)_Left;
+        return (sbyte*)_Result;
     }
 
     internal static unsafe uint MaxCharCount(StdCharAllocator* s)
@@ -1122,16 +1111,16 @@ internal partial class Module1
 
     internal static unsafe sbyte* AllocateWithAllocator(StdAllocator* s, uint _Count)
     {
-        void* _Left = null;
+        void* _Result = null;
         if (_Count != 0U)
         {
-            if (uint.MaxValue < _Count || (_Left = @new(_Count)) == null)
+            if (uint.MaxValue < _Count || (_Result = @new(_Count)) == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (sbyte*)_Left;
+        return (sbyte*)_Result;
     }
 
     internal static unsafe uint MaxAllocatorCount(StdAllocator* _Al)

@@ -12,27 +12,27 @@ namespace PdfViewNet
         {
             _engineInitialized = false;
 
-            // Allocates 232 bytes for the native object; if ConstructPdfium throws, flag stays false
-            // and finally deletes the block.
-            PDFiumV1* pdFiumV = (PDFiumV1*)Module1.@new(232u);
-            bool flag = false;
+            // Allocates 232 bytes for the native object; if ConstructPdfium throws, constructed stays
+            // false and finally deletes the block.
+            PDFiumV1* block = (PDFiumV1*)Module1.@new(232u);
+            bool constructed = false;
             try
             {
-                if (pdFiumV != null)
+                if (block != null)
                 {
-                    this._generalManager = Module1.ConstructPdfium(pdFiumV);
-                    flag = true;
-                    // The finally still runs after this return, but flag is already true, so the
-                    // block is kept.
+                    this._generalManager = Module1.ConstructPdfium(block);
+                    constructed = true;
+                    // The finally still runs after this return, but constructed is already true, so
+                    // the block is kept.
                     return;
                 }
                 this._generalManager = null;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
-                    Module1.delete(pdFiumV);
+                if (!constructed)
+                    Module1.delete(block);
             }
         }
 

@@ -83,9 +83,8 @@ namespace PdfViewNet
             // navigating to the last page; a negative page number or a failed move returns null.
             if (!_fileManager->IsLoaded)
             {
-                var res = _lastAccessedPage;
-                if (res < 0) return null;
-                if (!NavigateToPage(res)) return null;
+                if (_lastAccessedPage < 0) return null;
+                if (!NavigateToPage(_lastAccessedPage)) return null;
             }
 
             // Keep this order: the bitmap is read after RenderPage and before UnloadPage.
