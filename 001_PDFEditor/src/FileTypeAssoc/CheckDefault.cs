@@ -14,10 +14,9 @@ namespace PDFEditor.FileTypeAssoc
         public static void EnsureCheckAtStartup(Form parent)
         {
             PDFEditor.Properties.Settings.Default.Reload();
-            // Despite the variable name, true means the check should run.
-            bool IGNOREDEFAULT = Settings.Default.CheckDefault;
+            bool checkAtStartup = Settings.Default.CheckDefault;
 
-            if (IGNOREDEFAULT == false)
+            if (checkAtStartup == false)
             {
                 // Skip check
                 return;
