@@ -182,55 +182,55 @@ namespace PDFEditor.FileTypeAssoc
         private static bool IsUseChoiceSetOk()
         {
             RegistryKey currentUser = Registry.CurrentUser;
-            RegistryKey javaPlugin2Key = currentUser.OpenSubKey("Software", false);
-            if (javaPlugin2Key == null)
+            RegistryKey userChoiceKey = currentUser.OpenSubKey("Software", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("Microsoft", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("Microsoft", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("Windows", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("Windows", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("CurrentVersion", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("CurrentVersion", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("Explorer", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("Explorer", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("FileExts", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("FileExts", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey(".pdf", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey(".pdf", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("UserChoice", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("UserChoice", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            object val = javaPlugin2Key.GetValue("Progid", "", RegistryValueOptions.None);
+            object val = userChoiceKey.GetValue("Progid", "", RegistryValueOptions.None);
             if (val == null)
             {
                 return false;
@@ -252,7 +252,7 @@ namespace PDFEditor.FileTypeAssoc
             {
                 if (MustHaveHash(AssemblyDetails.AssemblyName))
                 {
-                    val = javaPlugin2Key.GetValue("Hash", "", RegistryValueOptions.None);
+                    val = userChoiceKey.GetValue("Hash", "", RegistryValueOptions.None);
                     if (val == null)
                     {
                         return false;
