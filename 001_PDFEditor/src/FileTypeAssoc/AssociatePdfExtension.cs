@@ -98,8 +98,8 @@ namespace PDFEditor.FileTypeAssoc
         {
             // The per-user classes, where SetDefaultApplication writes: Windows shows them in
             // HKEY_CLASSES_ROOT as well, Mono's registry does not.
-            RegistryKey classesRoot = Registry.CurrentUser;
-            RegistryKey progKey = classesRoot.OpenSubKey(@"Software\Classes\" + PROGID, false);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey progKey = currentUser.OpenSubKey(@"Software\Classes\" + PROGID, false);
             if (progKey == null)
             {
                 return false;
@@ -145,10 +145,10 @@ namespace PDFEditor.FileTypeAssoc
 
         private static bool IsIconSetOk()
         {
-            RegistryKey classesRoot = Registry.CurrentUser;
+            RegistryKey currentUser = Registry.CurrentUser;
             // The ProgID key is not checked for null here; IsAssociated calls IsCommandSetOk
             // first, and that method returns false when the key is absent.
-            RegistryKey progKey = classesRoot.OpenSubKey(@"Software\Classes\" + PROGID, false);
+            RegistryKey progKey = currentUser.OpenSubKey(@"Software\Classes\" + PROGID, false);
             progKey = progKey.OpenSubKey("DefaultIcon", false);
             if (progKey == null)
             {
