@@ -45,7 +45,7 @@ namespace PDFEditor
                 string location = Assembly.GetExecutingAssembly().Location;
                 UriBuilder uri = new UriBuilder(location);
                 string path = Uri.UnescapeDataString(uri.Path);
-                return System.IO.Path.GetDirectoryName(path);
+                return Path.GetDirectoryName(path);
             }
         }
 
@@ -56,7 +56,7 @@ namespace PDFEditor
                 string location = Assembly.GetExecutingAssembly().Location;
                 UriBuilder uri = new UriBuilder(location);
                 string path = Uri.UnescapeDataString(uri.Path);
-                return System.IO.Path.GetFileName(path);
+                return Path.GetFileName(path);
             }
         }
     }

@@ -35,9 +35,9 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         static string GetExpectedCommandString()
         {
-            string fullPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string fullPath = Assembly.GetExecutingAssembly().Location;
 
-            string baseDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             string quotedDir = Path.Combine(fullPath, baseDirectory);
             // Only the assembly location ends up in the command; the combined value above is
             // overwritten.
@@ -53,7 +53,7 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         static string GetExpectedIconString()
         {
-            string baseDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             string iconFileName = ICON;
             iconFileName = Path.Combine(baseDirectory, ICON);
             if (iconFileName != null)
@@ -532,7 +532,7 @@ namespace PDFEditor.FileTypeAssoc
                 // helper once; any other error is ignored.
                 DeleteSubKey(RegHive, subKey, "UserChoice");
             }
-            catch (System.UnauthorizedAccessException) {
+            catch (UnauthorizedAccessException) {
                 if (isRetry == false)
                     ResetPDFRegistration(strAppPath, strExeName);
             }
@@ -621,7 +621,7 @@ namespace PDFEditor.FileTypeAssoc
             RegKey = hKey.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl); ;
             if (RegKey == null)
             {
-                string account = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
+                string account = Environment.UserDomainName + "\\" + Environment.UserName;
                 System.Security.AccessControl.RegistrySecurity rs = new System.Security.AccessControl.RegistrySecurity();
                 System.Security.AccessControl.RegistryAccessRule rule = new System.Security.AccessControl.RegistryAccessRule(account, System.Security.AccessControl.RegistryRights.FullControl, System.Security.AccessControl.AccessControlType.Allow);
                 rs.AddAccessRule(rule);

@@ -13,7 +13,7 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         public static void EnsureCheckAtStartup(Form parent)
         {
-            PDFEditor.Properties.Settings.Default.Reload();
+            Settings.Default.Reload();
             bool checkAtStartup = Settings.Default.CheckDefault;
 
             if (checkAtStartup == false)

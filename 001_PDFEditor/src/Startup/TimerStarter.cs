@@ -130,7 +130,7 @@ namespace PDFEditor.Startup
 
                     fileToOpen = _filesToOpen.Dequeue();
                     // DoEvents pumps messages on the timer thread, not the UI thread.
-                    System.Windows.Forms.Application.DoEvents();
+                    Application.DoEvents();
 
                     OpenFile(fileToOpen);
                     _openingNewFile = false;
