@@ -8,8 +8,7 @@ namespace PDFEditor
     {
         public static string GetApplicationVersion()
         {
-            string version = Assembly.GetExecutingAssembly().GetName().Version.ToString(2);
-            return version;
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString(2);
         }
 
         public static string GetProductName()

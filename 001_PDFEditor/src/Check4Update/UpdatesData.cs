@@ -19,7 +19,7 @@ namespace PDFEditor.Check4Update
         public static UpdatesDataModel ReadDataModel()
         {
             Settings.Default.Reload();
-            var model = new UpdatesDataModel
+            return new UpdatesDataModel
                 {
                     LastCheckForUpdates = new DateTime(Settings.Default.LastCheckForUpdates),
                     ReminderDays = Settings.Default.ReminderDays,
@@ -27,7 +27,6 @@ namespace PDFEditor.Check4Update
                     LastVersionFound = Settings.Default.LastVersionFound,
                     LastRemindedDate = new DateTime(Settings.Default.LastRemindedDate)
                 };
-            return model;
         }
 
         public static void WriteDataModel(UpdatesDataModel model)

@@ -119,8 +119,7 @@ namespace PDFEditor.Check4Update
                 Version versionServer;
                 if (Version.TryParse(serverVersion, out versionServer))
                 {
-                    var result = versionServer.CompareTo(versionLocal);
-                    return (result>0);
+                    return versionServer.CompareTo(versionLocal) > 0;
                 }
             }
 

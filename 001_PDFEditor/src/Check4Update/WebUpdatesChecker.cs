@@ -19,8 +19,7 @@ namespace PDFEditor.Check4Update
                 var requestUrl = CreateRequest(currentVersion, automaticCheck, 
                     installDateUnixTS, firstInstallDateUnixTS, parameterKT);
 
-                var response = MakeRequest(requestUrl);
-                return response;
+                return MakeRequest(requestUrl);
             }
             catch (Exception e)
             {
@@ -33,14 +32,13 @@ namespace PDFEditor.Check4Update
             string currentVersion, bool automaticCheck, 
             string installDateUnixTS, string firstInstallDateUnixTS, string parameterKT)
         {
-            var requestUrl = string.Format(URL_CHECK_4_UPDATES, 
+            return string.Format(URL_CHECK_4_UPDATES, 
                 currentVersion, 
                 automaticCheck ? "auto" : "manual",
                 installDateUnixTS,
                 parameterKT,
                 firstInstallDateUnixTS
                 );
-            return requestUrl;
         }
 
         private static CheckUpdateWebResponse MakeRequest(string requestUrl)
@@ -55,9 +53,7 @@ namespace PDFEditor.Check4Update
                         "Server error (HTTP {0}: {1}).", response.StatusCode, response.StatusDescription));
 
                     var serializer = new DataContractJsonSerializer(typeof(CheckUpdateWebResponse));
-                    object objResponse = serializer.ReadObject(response.GetResponseStream());
-                    var webResponse = objResponse as CheckUpdateWebResponse;
-                    return webResponse;
+                    return serializer.ReadObject(response.GetResponseStream()) as CheckUpdateWebResponse;
                 }
             }
             catch (Exception e)

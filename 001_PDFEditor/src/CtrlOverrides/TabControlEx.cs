@@ -171,12 +171,11 @@ namespace PDFEditor.CtrlOverrides
         /// </summary>
         private Rectangle GetCloseButtonBounds(Rectangle tabBounds)
         {
-            Rectangle rect = new Rectangle(
+            return new Rectangle(
                 tabBounds.Left + tabBounds.Width - 1 - CLOSE_BUTTON_IMAGE_WIDTH - (tabBounds.Height - CLOSE_BUTTON_IMAGE_WIDTH) / 2,
                 tabBounds.Top + (tabBounds.Height - CLOSE_BUTTON_IMAGE_WIDTH) / 2,
                 CLOSE_BUTTON_IMAGE_WIDTH,
                 CLOSE_BUTTON_IMAGE_WIDTH);
-            return rect;
         }
 
         /// <summary>
@@ -185,12 +184,11 @@ namespace PDFEditor.CtrlOverrides
         /// </summary>
         private Rectangle GetTextBounds(Rectangle tabBounds)
         {
-            Rectangle rect = new Rectangle(
+            return new Rectangle(
                 tabBounds.Left + (tabBounds.Height - CLOSE_BUTTON_IMAGE_WIDTH) / 2,
                 tabBounds.Top,
                 tabBounds.Width - CLOSE_BUTTON_IMAGE_WIDTH - 3 * (tabBounds.Height - CLOSE_BUTTON_IMAGE_WIDTH) / 2,
                 tabBounds.Height);
-            return rect;
         }
 
         private void DrawText(Graphics g, Rectangle bounds, string newText, Font font, int index, StringFormat sf)

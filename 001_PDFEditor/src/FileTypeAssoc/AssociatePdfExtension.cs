@@ -43,8 +43,7 @@ namespace PDFEditor.FileTypeAssoc
             // overwritten.
             quotedDir = fullPath;
 
-            string toReturn = string.Format(COMMAND_VALUE_FORMAT, quotedDir);
-            return toReturn;
+            return string.Format(COMMAND_VALUE_FORMAT, quotedDir);
         }
 
         /// <summary>
@@ -488,7 +487,6 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         public static int SetDefaultApplication(string strAppPath, string strExeName, bool isRetry = false)
         {
-            int returnCode = -1;
             RegistryKey RegHive = Registry.CurrentUser;
 
             /* Set .PDF extension to open by our specific executable */
@@ -557,8 +555,7 @@ namespace PDFEditor.FileTypeAssoc
 
             }
 
-            returnCode = 0;
-            return returnCode;
+            return 0;
         }
 
         /// <summary>

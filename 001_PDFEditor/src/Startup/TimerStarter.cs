@@ -142,8 +142,7 @@ namespace PDFEditor.Startup
         {
             if (Program.Form == null) return false;
             Func<bool> f = () => Program.Form.IsBusyOpeningAFile;
-            object o = Program.Form.Invoke(f);
-            return (bool)o;
+            return (bool)Program.Form.Invoke(f);
         }
     }
 }
