@@ -49,8 +49,7 @@ Make it your default pdf reader.
         private void FrmSetAsDefault_Load(object sender, EventArgs e)
         {
             var productName = AssemblyDetails.GetProductName();
-            var text = string.Format(NOTIFICATION, productName);
-            lblText.Text = text;
+            lblText.Text = string.Format(NOTIFICATION, productName);
         }
     }
 }

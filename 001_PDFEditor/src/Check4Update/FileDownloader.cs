@@ -24,8 +24,7 @@ namespace PDFEditor.Check4Update
                     new DownloadProgressChangedEventHandler(Client_DownloadProgressChanged);
                 wc.DownloadFileCompleted += 
                     new AsyncCompletedEventHandler(Client_DownloadFileCompleted);
-                var uri = new Uri(url);
-                wc.DownloadFileAsync(uri, destination);
+                wc.DownloadFileAsync(new Uri(url), destination);
             }
         }
        

@@ -28,13 +28,12 @@ namespace PDFEditor.Check4Update
 
             DateTime now = DateTime.Now;
 
-            const int updateCheckMinHours = UPDATE_CHECK_MIN_HOURS;
             var model = UpdatesDataIO.ReadDataModel();
 
             UpdatesDataIO.WriteDataModel(model);
 
 
-            if (model.LastCheckForUpdates.AddHours(updateCheckMinHours) < now || manual)
+            if (model.LastCheckForUpdates.AddHours(UPDATE_CHECK_MIN_HOURS) < now || manual)
             {
                 lastVersionWasRead = model.LastVersionFound;
 

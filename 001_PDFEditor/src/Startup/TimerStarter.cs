@@ -126,9 +126,7 @@ namespace PDFEditor.Startup
                 if (!busyOpeningFile && !_openingNewFile)
                 {
                     _openingNewFile = true;
-                    string fileToOpen = _filesToOpen.Peek();
-
-                    fileToOpen = _filesToOpen.Dequeue();
+                    string fileToOpen = _filesToOpen.Dequeue();
                     // DoEvents pumps messages on the timer thread, not the UI thread.
                     Application.DoEvents();
 

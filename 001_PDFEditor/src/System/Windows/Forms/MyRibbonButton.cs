@@ -174,16 +174,14 @@ namespace System.Windows.Forms
             {
                 // The && binds tighter than ||, so any non-null small image passes the check
                 // whatever the size mode.
-                bool flag = sMode == RibbonElementSizeMode.Large && FlashImage != null || FlashSmallImage != null;
-                if (flag)
+                if (sMode == RibbonElementSizeMode.Large && FlashImage != null || FlashSmallImage != null)
                 {
                     Owner.Renderer.OnRenderRibbonItemImage(new RibbonItemBoundsEventArgs(Owner, e.Graphics, e.Clip, this, OnGetImageBounds(sMode, Bounds)));
                 }
             }
             else
             {
-                bool flag2 = sMode == RibbonElementSizeMode.Large && Image != null || SmallImage != null;
-                if (flag2)
+                if (sMode == RibbonElementSizeMode.Large && Image != null || SmallImage != null)
                 {
                     if (!_customBehavior)
                     {
