@@ -40,7 +40,7 @@ namespace PDFEditor
             }
             else
             {
-                lblClosing.Text = $"Converting ... {_handler.ConversionProgressIndicator}{""}";
+                lblClosing.Text = $"Converting ... {_handler.ConversionProgressIndicator}";
                 lblClosing.Invalidate();
             }
         }
