@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Runtime;
 using System.Windows.Forms;
 
 namespace PDFEditor.CtrlOverrides
@@ -10,7 +9,6 @@ namespace PDFEditor.CtrlOverrides
     public class PageClosingEventArgs : CancelEventArgs
     {
         private TabPage _closingTabPage = null;
-        [TargetedPatchingOptOut("Performance critical to inline this type of method across NGen image boundaries")]
         public PageClosingEventArgs(TabPage closingTabPage, bool cancel) : base(cancel)
         {
             _closingTabPage = closingTabPage;
