@@ -53,8 +53,7 @@ namespace PDFEditor.FileTypeAssoc
         static string GetExpectedIconString()
         {
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string iconFileName = ICON;
-            iconFileName = Path.Combine(baseDirectory, ICON);
+            string iconFileName = Path.Combine(baseDirectory, ICON);
             if (iconFileName != null)
             {
                 iconFileName = string.Format("\"{0}\"", iconFileName);
