@@ -8,8 +8,7 @@ namespace PDFEditor
     {
         public static string GetApplicationVersion()
         {
-            string version = Assembly.GetExecutingAssembly().GetName().Version.ToString(2);
-            return version;
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString(2);
         }
 
         public static string GetProductName()
@@ -42,10 +41,10 @@ namespace PDFEditor
             {
                 // Location is a plain file path; the UriBuilder round trip unescapes it into a
                 // path string.
-                string codeBase = Assembly.GetExecutingAssembly().Location;
-                UriBuilder uri = new UriBuilder(codeBase);
+                string location = Assembly.GetExecutingAssembly().Location;
+                UriBuilder uri = new UriBuilder(location);
                 string path = Uri.UnescapeDataString(uri.Path);
-                return System.IO.Path.GetDirectoryName(path);
+                return Path.GetDirectoryName(path);
             }
         }
 
@@ -53,10 +52,10 @@ namespace PDFEditor
         {
             get
             {
-                string codeBase = Assembly.GetExecutingAssembly().Location;
-                UriBuilder uri = new UriBuilder(codeBase);
+                string location = Assembly.GetExecutingAssembly().Location;
+                UriBuilder uri = new UriBuilder(location);
                 string path = Uri.UnescapeDataString(uri.Path);
-                return System.IO.Path.GetFileName(path);
+                return Path.GetFileName(path);
             }
         }
     }

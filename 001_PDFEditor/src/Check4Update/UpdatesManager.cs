@@ -28,13 +28,12 @@ namespace PDFEditor.Check4Update
 
             DateTime now = DateTime.Now;
 
-            const int updateCheckMinHours = UPDATE_CHECK_MIN_HOURS;
             var model = UpdatesDataIO.ReadDataModel();
 
             UpdatesDataIO.WriteDataModel(model);
 
 
-            if (model.LastCheckForUpdates.AddHours(updateCheckMinHours) < now || manual)
+            if (model.LastCheckForUpdates.AddHours(UPDATE_CHECK_MIN_HOURS) < now || manual)
             {
                 lastVersionWasRead = model.LastVersionFound;
 
@@ -119,8 +118,7 @@ namespace PDFEditor.Check4Update
                 Version versionServer;
                 if (Version.TryParse(serverVersion, out versionServer))
                 {
-                    var result = versionServer.CompareTo(versionLocal);
-                    return (result>0);
+                    return versionServer.CompareTo(versionLocal) > 0;
                 }
             }
 

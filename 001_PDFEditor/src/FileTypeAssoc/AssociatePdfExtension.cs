@@ -35,16 +35,15 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         static string GetExpectedCommandString()
         {
-            string fullPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string fullPath = Assembly.GetExecutingAssembly().Location;
 
-            string baseDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             string quotedDir = Path.Combine(fullPath, baseDirectory);
             // Only the assembly location ends up in the command; the combined value above is
             // overwritten.
             quotedDir = fullPath;
 
-            string toReturn = string.Format(COMMAND_VALUE_FORMAT, quotedDir);
-            return toReturn;
+            return string.Format(COMMAND_VALUE_FORMAT, quotedDir);
         }
 
         /// <summary>
@@ -53,9 +52,8 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         static string GetExpectedIconString()
         {
-            string baseDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
-            string iconFileName = ICON;
-            iconFileName = Path.Combine(baseDirectory, ICON);
+            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            string iconFileName = Path.Combine(baseDirectory, ICON);
             if (iconFileName != null)
             {
                 iconFileName = string.Format("\"{0}\"", iconFileName);
@@ -98,8 +96,8 @@ namespace PDFEditor.FileTypeAssoc
         {
             // The per-user classes, where SetDefaultApplication writes: Windows shows them in
             // HKEY_CLASSES_ROOT as well, Mono's registry does not.
-            RegistryKey classesRoot = Registry.CurrentUser;
-            RegistryKey progKey = classesRoot.OpenSubKey(@"Software\Classes\" + PROGID, false);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey progKey = currentUser.OpenSubKey(@"Software\Classes\" + PROGID, false);
             if (progKey == null)
             {
                 return false;
@@ -145,10 +143,10 @@ namespace PDFEditor.FileTypeAssoc
 
         private static bool IsIconSetOk()
         {
-            RegistryKey classesRoot = Registry.CurrentUser;
+            RegistryKey currentUser = Registry.CurrentUser;
             // The ProgID key is not checked for null here; IsAssociated calls IsCommandSetOk
             // first, and that method returns false when the key is absent.
-            RegistryKey progKey = classesRoot.OpenSubKey(@"Software\Classes\" + PROGID, false);
+            RegistryKey progKey = currentUser.OpenSubKey(@"Software\Classes\" + PROGID, false);
             progKey = progKey.OpenSubKey("DefaultIcon", false);
             if (progKey == null)
             {
@@ -182,55 +180,55 @@ namespace PDFEditor.FileTypeAssoc
         private static bool IsUseChoiceSetOk()
         {
             RegistryKey currentUser = Registry.CurrentUser;
-            RegistryKey javaPlugin2Key = currentUser.OpenSubKey("Software", false);
-            if (javaPlugin2Key == null)
+            RegistryKey userChoiceKey = currentUser.OpenSubKey("Software", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("Microsoft", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("Microsoft", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("Windows", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("Windows", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("CurrentVersion", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("CurrentVersion", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("Explorer", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("Explorer", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("FileExts", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("FileExts", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey(".pdf", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey(".pdf", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            javaPlugin2Key = javaPlugin2Key.OpenSubKey("UserChoice", false);
-            if (javaPlugin2Key == null)
+            userChoiceKey = userChoiceKey.OpenSubKey("UserChoice", false);
+            if (userChoiceKey == null)
             {
                 return false;
             }
 
-            object val = javaPlugin2Key.GetValue("Progid", "", RegistryValueOptions.None);
+            object val = userChoiceKey.GetValue("Progid", "", RegistryValueOptions.None);
             if (val == null)
             {
                 return false;
@@ -252,7 +250,7 @@ namespace PDFEditor.FileTypeAssoc
             {
                 if (MustHaveHash(AssemblyDetails.AssemblyName))
                 {
-                    val = javaPlugin2Key.GetValue("Hash", "", RegistryValueOptions.None);
+                    val = userChoiceKey.GetValue("Hash", "", RegistryValueOptions.None);
                     if (val == null)
                     {
                         return false;
@@ -488,7 +486,6 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         public static int SetDefaultApplication(string strAppPath, string strExeName, bool isRetry = false)
         {
-            int returnCode = -1;
             RegistryKey RegHive = Registry.CurrentUser;
 
             /* Set .PDF extension to open by our specific executable */
@@ -532,7 +529,7 @@ namespace PDFEditor.FileTypeAssoc
                 // helper once; any other error is ignored.
                 DeleteSubKey(RegHive, subKey, "UserChoice");
             }
-            catch (System.UnauthorizedAccessException) {
+            catch (UnauthorizedAccessException) {
                 if (isRetry == false)
                     ResetPDFRegistration(strAppPath, strExeName);
             }
@@ -557,8 +554,7 @@ namespace PDFEditor.FileTypeAssoc
 
             }
 
-            returnCode = 0;
-            return returnCode;
+            return 0;
         }
 
         /// <summary>
@@ -621,7 +617,7 @@ namespace PDFEditor.FileTypeAssoc
             RegKey = hKey.OpenSubKey(strRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl); ;
             if (RegKey == null)
             {
-                string account = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
+                string account = Environment.UserDomainName + "\\" + Environment.UserName;
                 System.Security.AccessControl.RegistrySecurity rs = new System.Security.AccessControl.RegistrySecurity();
                 System.Security.AccessControl.RegistryAccessRule rule = new System.Security.AccessControl.RegistryAccessRule(account, System.Security.AccessControl.RegistryRights.FullControl, System.Security.AccessControl.AccessControlType.Allow);
                 rs.AddAccessRule(rule);

@@ -13,11 +13,10 @@ namespace PDFEditor.FileTypeAssoc
         /// </summary>
         public static void EnsureCheckAtStartup(Form parent)
         {
-            PDFEditor.Properties.Settings.Default.Reload();
-            // Despite the variable name, true means the check should run.
-            bool IGNOREDEFAULT = Settings.Default.CheckDefault;
+            Settings.Default.Reload();
+            bool checkAtStartup = Settings.Default.CheckDefault;
 
-            if (IGNOREDEFAULT == false)
+            if (checkAtStartup == false)
             {
                 // Skip check
                 return;

@@ -126,11 +126,9 @@ namespace PDFEditor.Startup
                 if (!busyOpeningFile && !_openingNewFile)
                 {
                     _openingNewFile = true;
-                    string fileToOpen = _filesToOpen.Peek();
-
-                    fileToOpen = _filesToOpen.Dequeue();
+                    string fileToOpen = _filesToOpen.Dequeue();
                     // DoEvents pumps messages on the timer thread, not the UI thread.
-                    System.Windows.Forms.Application.DoEvents();
+                    Application.DoEvents();
 
                     OpenFile(fileToOpen);
                     _openingNewFile = false;
@@ -142,8 +140,7 @@ namespace PDFEditor.Startup
         {
             if (Program.Form == null) return false;
             Func<bool> f = () => Program.Form.IsBusyOpeningAFile;
-            object o = Program.Form.Invoke(f);
-            return (bool)o;
+            return (bool)Program.Form.Invoke(f);
         }
     }
 }
