@@ -70,7 +70,7 @@ namespace PDFEditor.MainWindowControl
       EnsureSelected(tab);
       // {0} is the tab Name, which holds the full file path; {1} is the line break.
       string text = string.Format(FILE_DIALOG_CLOSEPDF_MESSAGE, tab.Name, Environment.NewLine);
-      DialogResult result = MessageBox.Show(this.mainWindow, text, string.Format(FILE_DIALOG_CLOSEPDF_TITLE, "Contoso PDF Editor"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+      DialogResult result = MessageBox.Show(this.mainWindow, text, string.Format(FILE_DIALOG_CLOSEPDF_TITLE, MainWindow.APPLICATION_NAME), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 
       if (result == DialogResult.Cancel)
       {

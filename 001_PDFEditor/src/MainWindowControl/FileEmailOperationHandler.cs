@@ -38,7 +38,7 @@ namespace PDFEditor.MainWindowControl
       if (pdfView.GetImageReader().IsDirty)
       {
         string text = string.Format(FILE_DIALOG_EMAILPDF_MESSAGE, tab.Name, Environment.NewLine);
-        DialogResult result = MessageBox.Show(this.mainWindow, text, string.Format(FILE_DIALOG_EMAILPDF_TITLE, "Contoso PDF Editor"), MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+        DialogResult result = MessageBox.Show(this.mainWindow, text, string.Format(FILE_DIALOG_EMAILPDF_TITLE, MainWindow.APPLICATION_NAME), MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
         if (result == DialogResult.Cancel)
           return;
         // Nothing is emailed when the save dialog is cancelled.

@@ -40,7 +40,7 @@ namespace PDFEditor.MainWindowControl
     {
       OpenFileDialog openFileDialog = new OpenFileDialog();
       openFileDialog.Filter = FILE_DIALOG_OPENPDF_FILTER;
-      openFileDialog.Title = string.Format(FILE_DIALOG_OPENPDF_TITLE, "Contoso PDF Editor");
+      openFileDialog.Title = string.Format(FILE_DIALOG_OPENPDF_TITLE, MainWindow.APPLICATION_NAME);
       openFileDialog.Multiselect = false;
       // Only the first dialog starts in the user's documents folder; RestoreDirectory keeps the
       // process working directory unchanged after each dialog.

@@ -33,7 +33,7 @@ namespace PDFEditor.MainWindowControl
       pdfView.CloseWidget();
       SaveFileDialog saveFileDialog = new SaveFileDialog();
       saveFileDialog.Filter = FILE_DIALOG_SAVEPDF_FILTER;
-      saveFileDialog.Title = string.Format(FILE_DIALOG_SAVEPDF_TITLE, "Contoso PDF Editor");
+      saveFileDialog.Title = string.Format(FILE_DIALOG_SAVEPDF_TITLE, MainWindow.APPLICATION_NAME);
       saveFileDialog.FileName = Path.GetFileName(pdfView.GetImageReader().FileName);
       DialogResult result = saveFileDialog.ShowDialog();
       // The focus goes back to the tab, as after Open, so that the next field clicked takes the keys.
