@@ -62,8 +62,7 @@ namespace PDFEditor.MainWindowControl
 
             // Throws InvalidCastException if the tab holds a control with this name that is not an
             // IPdfViewContainer; a missing control gives null.
-            IPdfViewContainer control = (IPdfViewContainer)tab.Controls["scrollablePdfView"];
-            return control;
+            return (IPdfViewContainer)tab.Controls["scrollablePdfView"];
         }
 
         public string Convert(TabPage tab)

@@ -190,9 +190,7 @@ namespace PDFEditor.MainWindowControl
 
     private PDFViewer.MainView.IPdfViewContainer CreateNewPdfViewer()
     {
-      PDFViewer.MainView.IPdfViewContainer pdfView = new PDFViewer.MainView.PdfViewContainer();
-
-      return pdfView;
+      return new PDFViewer.MainView.PdfViewContainer();
     }
 
 

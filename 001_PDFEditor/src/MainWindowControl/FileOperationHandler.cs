@@ -12,8 +12,7 @@ namespace PDFEditor.MainWindowControl
         protected IPdfViewContainer GetTabPdfView(TabPage tab)
         {
             if (tab == null) return null;
-            var pdfView = (IPdfViewContainer)tab.Controls["scrollablePdfView"];
-            return pdfView;
+            return (IPdfViewContainer)tab.Controls["scrollablePdfView"];
         }
 
         /// <summary>

@@ -336,7 +336,6 @@ namespace PDFEditor.MainWindowControl
         private void _fileDownloader_DownloadFileCompletedIsolated(object sender, AsyncCompletedEventArgs e)
         {
             _downloadingUpdate = false;
-            string downloadProgress = string.Empty;
             if (e.Error != null)
             {
                 return;
