@@ -105,11 +105,11 @@ namespace PDFEditor.MainWindowControl
             this.btnFontSize = btnFontSize;
             this.btnFontFamily = btnFontFamily;
 
-            btnFillForm.Click += new System.EventHandler(this.btnFillForm_Click);
-            btnInsertImage.Click += new System.EventHandler(this.btnInsertImage_Click);
-            btnInsertWatermark.Click += new System.EventHandler(this.btnInsertWatermark_Click);
-            btnTextOverlay.Click += new System.EventHandler(this.btnTextOverlay_Click);
-            btnDeleteSignature.Click += new System.EventHandler(this.btnDeleteSignature_Click);
+            btnFillForm.Click += new EventHandler(this.btnFillForm_Click);
+            btnInsertImage.Click += new EventHandler(this.btnInsertImage_Click);
+            btnInsertWatermark.Click += new EventHandler(this.btnInsertWatermark_Click);
+            btnTextOverlay.Click += new EventHandler(this.btnTextOverlay_Click);
+            btnDeleteSignature.Click += new EventHandler(this.btnDeleteSignature_Click);
 
             // Line Spacing
             btnLineSpacing.DropDownItemClicked += new RibbonButton.RibbonItemEventHandler(btnLineSpacing_DropDownItemClicked);
@@ -434,8 +434,8 @@ namespace PDFEditor.MainWindowControl
 
             // This image only builds the default overlay value. The value's Image is then loaded
             // again from the same file, and this one disposed.
-            Image img = System.Drawing.Image.FromFile(selectImage.FileName);
-            ImageOverlayValue extraVal = PDFEditor.PDFViewer.ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(img);
+            Image img = Image.FromFile(selectImage.FileName);
+            ImageOverlayValue extraVal = ImageOverlayValue.CreateDefaultFormFieldExtraValue(img);
 
             extraVal.Id = Guid.NewGuid().ToString();
             // Set creation parameters
@@ -455,7 +455,7 @@ namespace PDFEditor.MainWindowControl
             creationParameters.ZoomLevel = 1.0;
             extraVal.CreationParameters = creationParameters;
             // Set extra values
-            extraVal.Image = System.Drawing.Image.FromFile(creationParameters.FileName);
+            extraVal.Image = Image.FromFile(creationParameters.FileName);
             img.Dispose();
             extraVal.Angle = creationParameters.Angle;
             extraVal.ZoomLevel = creationParameters.ZoomLevel;
@@ -498,8 +498,8 @@ namespace PDFEditor.MainWindowControl
                 return;
             }
 
-            Image img = System.Drawing.Image.FromFile(selectImage.FileName);
-            ImageOverlayValue extraVal = PDFEditor.PDFViewer.ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(img);
+            Image img = Image.FromFile(selectImage.FileName);
+            ImageOverlayValue extraVal = ImageOverlayValue.CreateDefaultFormFieldExtraValue(img);
 
             extraVal.Id = Guid.NewGuid().ToString();
             // Set creation parameters
@@ -520,7 +520,7 @@ namespace PDFEditor.MainWindowControl
             creationParameters.ZoomLevel = 1.0;
             extraVal.CreationParameters = creationParameters;
             // Set extra values
-            extraVal.Image = System.Drawing.Image.FromFile(creationParameters.FileName);
+            extraVal.Image = Image.FromFile(creationParameters.FileName);
             img.Dispose();
             extraVal.Angle = creationParameters.Angle;
             extraVal.ZoomLevel = creationParameters.ZoomLevel;
@@ -577,16 +577,16 @@ namespace PDFEditor.MainWindowControl
             // Left wins over Right, and Right over Center. With none checked, the text is centred.
             if (btnAlignLeft.Checked)
             {
-                res.HAlign = System.Windows.Forms.HorizontalAlignment.Left;
+                res.HAlign = HorizontalAlignment.Left;
             }
             else if (btnAlignRight.Checked)
             {
-                res.HAlign = System.Windows.Forms.HorizontalAlignment.Right;
+                res.HAlign = HorizontalAlignment.Right;
 
             }
             else
             {
-                res.HAlign = System.Windows.Forms.HorizontalAlignment.Center;
+                res.HAlign = HorizontalAlignment.Center;
 
             }
             res.Highlight = btnColorHighlight.Color;
@@ -635,9 +635,9 @@ namespace PDFEditor.MainWindowControl
             btnFontFamily.TextBoxText = GetFontFriendlyName(styleSettings.FontFamily);
 
             btnColorFore.Color = styleSettings.ForeColor;
-            btnAlignLeft.Checked = (styleSettings.HAlign == System.Windows.Forms.HorizontalAlignment.Left);
-            btnAlignRight.Checked = (styleSettings.HAlign == System.Windows.Forms.HorizontalAlignment.Right);
-            btnAlignCenter.Checked = (styleSettings.HAlign == System.Windows.Forms.HorizontalAlignment.Center);
+            btnAlignLeft.Checked = (styleSettings.HAlign == HorizontalAlignment.Left);
+            btnAlignRight.Checked = (styleSettings.HAlign == HorizontalAlignment.Right);
+            btnAlignCenter.Checked = (styleSettings.HAlign == HorizontalAlignment.Center);
 
             btnColorHighlight.Color = styleSettings.Highlight;
             btnFontItalic.Checked = styleSettings.Italic;

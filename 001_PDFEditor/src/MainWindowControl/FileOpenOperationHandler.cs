@@ -101,7 +101,7 @@ namespace PDFEditor.MainWindowControl
       // keeps the window responsive, so other UI actions can run in this loop.
       while (CheckIsBusy())
       {
-        System.Windows.Forms.Application.DoEvents();
+        Application.DoEvents();
         Thread.Sleep(200);
       }
 
@@ -158,7 +158,7 @@ namespace PDFEditor.MainWindowControl
       try
       {
         // A file that fails to load shows the error messages and yields no tab.
-        pdfView.SetImageReader(new PDFViewer.IO.FileReaderProxy(fileName));
+        pdfView.SetImageReader(new FileReaderProxy(fileName));
       }
       catch (Exception ex)
       {
@@ -206,7 +206,7 @@ namespace PDFEditor.MainWindowControl
       TabPage tabPage = tabControlPages.SelectedTab;
 
       PDFViewer.MainView.IPdfViewContainer pdfView = GetTabPdfView(tabPage);
-      PDFViewer.IO.IFileReader _imageReader = pdfView.GetImageReader();
+      IFileReader _imageReader = pdfView.GetImageReader();
       if (this._isBusyOpeningAFile)
       {
         return true;

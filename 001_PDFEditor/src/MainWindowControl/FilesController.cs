@@ -129,7 +129,7 @@ namespace PDFEditor.MainWindowControl
 		}
 
 		// Handle the DragEnter event. 
-		private void MainWindow_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
+		private void MainWindow_DragEnter(object sender, DragEventArgs e)
 		{
 			if (e.Data.GetDataPresent(DataFormats.FileDrop))
 				e.Effect = DragDropEffects.Copy;
@@ -138,7 +138,7 @@ namespace PDFEditor.MainWindowControl
 		}
 
 		// Handle the DragDrop event. 
-		private void MainWindow_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
+		private void MainWindow_DragDrop(object sender, DragEventArgs e)
 		{
 			// Only handle event if there are file paths in the data object. 
 			if (e.Data.GetDataPresent(DataFormats.FileDrop))
@@ -187,7 +187,7 @@ namespace PDFEditor.MainWindowControl
 		{
 			// Element zero is the program path, so the first real argument is at index one and any
 			// later ones are ignored.
-			string[] cmdlineargs = System.Environment.GetCommandLineArgs();
+			string[] cmdlineargs = Environment.GetCommandLineArgs();
 
 			if (cmdlineargs.Length > 1)
 				_fileOpenHandler.OpenFile(cmdlineargs[1]);
@@ -195,7 +195,7 @@ namespace PDFEditor.MainWindowControl
 
 		// Called when a file is dragged over the tab control area.
 		private void tabControlPages_DragEnter(object sender,
-			System.Windows.Forms.DragEventArgs e)
+			DragEventArgs e)
 		{
 			if (e.Data.GetDataPresent(DataFormats.FileDrop))
 				e.Effect = DragDropEffects.Copy;
@@ -206,7 +206,7 @@ namespace PDFEditor.MainWindowControl
 		// Called when a file is dropped onto the tabpane.
 		// Opens the file in a new tab.
 		private void tabControlPages_DragDrop(object sender,
-			System.Windows.Forms.DragEventArgs e)
+			DragEventArgs e)
 		{
 			// Only handle event if there are file paths in the data object. 
 			if (e.Data.GetDataPresent(DataFormats.FileDrop))

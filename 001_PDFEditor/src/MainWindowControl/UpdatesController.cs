@@ -129,7 +129,7 @@ namespace PDFEditor.MainWindowControl
             Application.DoEvents();
             try
             {
-                System.Diagnostics.Process.Start(_downloadedFile);
+                Process.Start(_downloadedFile);
                 // Under Mono an Application.Exit inside a dialog's loop (such as the set-as-default
                 // prompt's at a first start) loses its quit: the dialogs close, and the exit waits
                 // for the window's own loop.
@@ -350,7 +350,7 @@ namespace PDFEditor.MainWindowControl
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(_downloadedFile);
+                    Process.Start(_downloadedFile);
                     Application.Exit();
                 }
                 catch (Exception exception)

@@ -46,22 +46,22 @@ namespace PDFEditor.MainWindowControl
 
         void ShowOnlyOnePage_Click(object sender, EventArgs e)
         {
-            SetDisplayMode(PDFEditor.PDFViewer.MainView.EDisplayMode.SingleSet);            
+            SetDisplayMode(EDisplayMode.SingleSet);            
         }
 
         void ShowOneColumn_Click(object sender, EventArgs e)
         {
-            SetDisplayMode(PDFEditor.PDFViewer.MainView.EDisplayMode.SingleFlow);
+            SetDisplayMode(EDisplayMode.SingleFlow);
         }
 
         void Show2Columns_Click(object sender, EventArgs e)
         {
-            SetDisplayMode(PDFEditor.PDFViewer.MainView.EDisplayMode.TwinFlow);
+            SetDisplayMode(EDisplayMode.TwinFlow);
         }
 
         void ShowOnly2Columns_Click(object sender, EventArgs e)
         {
-            SetDisplayMode(PDFEditor.PDFViewer.MainView.EDisplayMode.TwinSet);            
+            SetDisplayMode(EDisplayMode.TwinSet);            
         }
 
         private void SetDisplayMode(EDisplayMode displayMode)
@@ -99,7 +99,7 @@ namespace PDFEditor.MainWindowControl
 
             switch (pdfView.DisplayMode)
             {
-                case PDFEditor.PDFViewer.MainView.EDisplayMode.SingleSet:
+                case EDisplayMode.SingleSet:
                     this.rbShowOnly1Page.Checked = true;
                     this.rbShowOnly2Pages.Checked = false;
                     this.rbShow1Column.Checked = false;
@@ -111,7 +111,7 @@ namespace PDFEditor.MainWindowControl
                     this.rbPanelViewDocView.Image = this.rbShowOnly1Page.Image;
 
                     break;
-                case PDFEditor.PDFViewer.MainView.EDisplayMode.TwinSet:
+                case EDisplayMode.TwinSet:
                     this.rbShowOnly1Page.Checked = false;
                     this.rbShowOnly2Pages.Checked = true;
                     this.rbShow1Column.Checked = false;
@@ -123,7 +123,7 @@ namespace PDFEditor.MainWindowControl
                     this.rbPanelViewDocView.Image = this.rbShowOnly2Pages.Image;
 
                     break;
-                case PDFEditor.PDFViewer.MainView.EDisplayMode.SingleFlow:
+                case EDisplayMode.SingleFlow:
                     this.rbShowOnly1Page.Checked = false;
                     this.rbShowOnly2Pages.Checked = false;
                     this.rbShow1Column.Checked = true;
@@ -135,7 +135,7 @@ namespace PDFEditor.MainWindowControl
                     this.rbPanelViewDocView.Image = this.rbShow1Column.Image;
 
                     break;
-                case PDFEditor.PDFViewer.MainView.EDisplayMode.TwinFlow:
+                case EDisplayMode.TwinFlow:
                     this.rbShowOnly1Page.Checked = false;
                     this.rbShowOnly2Pages.Checked = false;
                     this.rbShow1Column.Checked = false;
@@ -146,7 +146,7 @@ namespace PDFEditor.MainWindowControl
                     this.btnShow2Columns.FlatStyle = FlatStyle.Standard;
                     this.rbPanelViewDocView.Image = this.rbShow2Columns.Image;
                     break;
-                case PDFEditor.PDFViewer.MainView.EDisplayMode.NSet:
+                case EDisplayMode.NSet:
                 {
                     this.rbPanelViewDocView.Image = this.rbShowOnly1Page.Image;
                     break;
