@@ -217,7 +217,7 @@ namespace PDFEditor.MainWindowControl
                 sliderZoom.Enabled = true;
                 selZoom.Enabled = true;
                 sliderZoom.Value = 100;
-                selZoom.Text = string.Format("{0:P0}", 1.0);
+                selZoom.Text = string.Format("{0:P0}", DEFAULT_ZOOM);
 
                 sliderZoom.Enabled = false;
                 btnZoomIn.Enabled = false;
