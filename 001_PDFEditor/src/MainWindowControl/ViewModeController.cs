@@ -35,10 +35,10 @@ namespace PDFEditor.MainWindowControl
             this._zoomController = zoomController;
             
             this.rbShowOnly1Page.Click += new EventHandler(ShowOnlyOnePage_Click);
-            this.rbShowOnly2Pages.Click += new EventHandler(ShowOnly2Columns_Click);
+            this.rbShowOnly2Pages.Click += new EventHandler(ShowOnly2Pages_Click);
             this.rbShow1Column.Click += new EventHandler(ShowOneColumn_Click);
             this.rbShow2Columns.Click += new EventHandler(Show2Columns_Click);
-            this.btnShowOnly2Pages.Click += new EventHandler(ShowOnly2Columns_Click);
+            this.btnShowOnly2Pages.Click += new EventHandler(ShowOnly2Pages_Click);
             this.btnShow2Columns.Click += new EventHandler(Show2Columns_Click);
             this.btnShow1Column.Click += new EventHandler(ShowOneColumn_Click);
             this.btnShowOnly1Page.Click += new EventHandler(ShowOnlyOnePage_Click);
@@ -59,7 +59,7 @@ namespace PDFEditor.MainWindowControl
             SetDisplayMode(EDisplayMode.TwinFlow);
         }
 
-        void ShowOnly2Columns_Click(object sender, EventArgs e)
+        void ShowOnly2Pages_Click(object sender, EventArgs e)
         {
             SetDisplayMode(EDisplayMode.TwinSet);            
         }
