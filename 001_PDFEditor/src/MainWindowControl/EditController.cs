@@ -287,11 +287,11 @@ namespace PDFEditor.MainWindowControl
         private void btnFontSize_TextBoxValidating(object sender, EventArgs e)
         {
             string newVal = btnFontSize.TextBoxText;
-            float sze;
+            float size;
             // Accepts sizes from 6 to 32, ends included. Anything else, or text that does not
             // parse, is put back to the last accepted Value. Typing "40" shows the previous size
             // again.
-            if (float.TryParse(newVal, out sze) && sze >= 6 && sze <= 32)
+            if (float.TryParse(newVal, out size) && size >= 6 && size <= 32)
             {
                 return;
             }
