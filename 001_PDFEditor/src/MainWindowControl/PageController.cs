@@ -136,9 +136,9 @@ namespace PDFEditor.MainWindowControl
 			{
 				// Rounds down to the first page of the visible set. For example, with 2 slots,
 				// page 5 gives a set start of 4 and a highlight of 1.
-				int oldCurrentPageStart = pageNumber - pageNumber % pdfView.VisiblePageSlots;
+				int setStart = pageNumber - pageNumber % pdfView.VisiblePageSlots;
 
-				pdfView.CurrentPage = oldCurrentPageStart;
+				pdfView.CurrentPage = setStart;
 				pdfView.HighlightedPageInSet = pageNumber - pdfView.CurrentPage;
 				pdfView.ViewTop();
 				pdfView.ForceUpdateUI();
