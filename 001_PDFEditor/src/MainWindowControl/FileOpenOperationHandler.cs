@@ -40,7 +40,7 @@ namespace PDFEditor.MainWindowControl
     {
       OpenFileDialog openFileDialog = new OpenFileDialog();
       openFileDialog.Filter = FILE_DIALOG_OPENPDF_FILTER;
-      openFileDialog.Title = string.Format(FILE_DIALOG_OPENPDF_TITLE, "Contoso PDF Editor");
+      openFileDialog.Title = string.Format(FILE_DIALOG_OPENPDF_TITLE, MainWindow.APPLICATION_NAME);
       openFileDialog.Multiselect = false;
       // Only the first dialog starts in the user's documents folder; RestoreDirectory keeps the
       // process working directory unchanged after each dialog.
@@ -101,7 +101,7 @@ namespace PDFEditor.MainWindowControl
       // keeps the window responsive, so other UI actions can run in this loop.
       while (CheckIsBusy())
       {
-        System.Windows.Forms.Application.DoEvents();
+        Application.DoEvents();
         Thread.Sleep(200);
       }
 
@@ -158,7 +158,7 @@ namespace PDFEditor.MainWindowControl
       try
       {
         // A file that fails to load shows the error messages and yields no tab.
-        pdfView.SetImageReader(new PDFViewer.IO.FileReaderProxy(fileName));
+        pdfView.SetImageReader(new FileReaderProxy(fileName));
       }
       catch (Exception ex)
       {
@@ -190,9 +190,7 @@ namespace PDFEditor.MainWindowControl
 
     private PDFViewer.MainView.IPdfViewContainer CreateNewPdfViewer()
     {
-      PDFViewer.MainView.IPdfViewContainer pdfView = new PDFViewer.MainView.PdfViewContainer();
-
-      return pdfView;
+      return new PDFViewer.MainView.PdfViewContainer();
     }
 
 
@@ -208,7 +206,7 @@ namespace PDFEditor.MainWindowControl
       TabPage tabPage = tabControlPages.SelectedTab;
 
       PDFViewer.MainView.IPdfViewContainer pdfView = GetTabPdfView(tabPage);
-      PDFViewer.IO.IFileReader _imageReader = pdfView.GetImageReader();
+      IFileReader _imageReader = pdfView.GetImageReader();
       if (this._isBusyOpeningAFile)
       {
         return true;
