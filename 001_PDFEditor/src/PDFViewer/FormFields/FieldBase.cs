@@ -275,7 +275,7 @@ namespace PDFEditor.PDFViewer.FormFields
 				// The first widget in list order that contains the point wins.
 				if (GetWidgetClickDetectionRectangle(_widgets[i]).Contains(point))
 				{
-					widget = _widgets[i] as Widget;
+					widget = _widgets[i];
 
 					return true;
 				}

@@ -350,7 +350,7 @@ namespace PDFEditor.PDFViewer.FormFields
 			}
 			// Lines that fit the unzoomed height, e.g. height 40 with font size 12 gives 3.33,
 			// floored to 3.
-			double calculate = ((double)1.0 * (widget.OriginalRectangle.Height)) / widget.GetFontSize();
+			double calculate = (1.0 * (widget.OriginalRectangle.Height)) / widget.GetFontSize();
 
 			return (int)Math.Floor(calculate);
 		}

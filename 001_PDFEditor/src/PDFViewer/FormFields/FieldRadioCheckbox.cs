@@ -70,7 +70,7 @@ namespace PDFEditor.PDFViewer.FormFields
             // gives the index. The early return keeps a later duplicate from overriding it.
             for (int i = 0; i < field.Widgets.Count; i++)
             {
-                if (((PDFCheckBoxField)pdfRadiobox).Value.ToString() == ((PDFCheckWidget)field.Widgets[i]).ExportValue)
+                if (pdfRadiobox.Value.ToString() == ((PDFCheckWidget)field.Widgets[i]).ExportValue)
                 {
                     Value = i;
                     return;
