@@ -382,14 +382,7 @@ namespace PDFEditor.PDFViewer.FormFields
 
 			// The drawing rectangle is derived from the unzoomed size and position, the padding
 			// and the zoom.
-			Rectangle r = z.GetDrawingRectangle(zoomLevel);
-
-			int x = r.X;
-			int y = r.Y;
-			int width = r.Width;
-			int height = r.Height;
-
-			return new Rectangle(x, y, width, height);
+			return z.GetDrawingRectangle(zoomLevel);
 		}
 
 		protected virtual Rectangle CalculateOriginalRectangle(PDFFieldWidget fieldWidget)

@@ -149,8 +149,7 @@ namespace PDFEditor.PDFViewer.FormFields
 		public PDFFont GetPDFFont()
 		{
 			// Only the stored size is used here; family and style do not reach the document font.
-			PDFFont res = new PDFFont(PDFFontFace.Helvetica, _fontSize);
-			return res;
+			return new PDFFont(PDFFontFace.Helvetica, _fontSize);
 		}
 
 		public System.Drawing.Font GetFont()

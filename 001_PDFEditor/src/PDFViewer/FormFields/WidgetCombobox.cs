@@ -69,9 +69,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// </summary>
         public void SetPDFTextAlign(PDFFieldTextAlign pDFTextAlign)
         {
-            PDFFieldTextAlign fieldValue = pDFTextAlign;
-
-            switch (fieldValue)
+            switch (pDFTextAlign)
             {
                 case PDFFieldTextAlign.Center:
                     _TextAlign = StringAlignment.Center;
