@@ -48,7 +48,7 @@ namespace PDFEditor.PDFViewer.FormFields
                 double adjustedleft = overlay.UserSelectedLocation.X - _value.ContainerPage.OriginalLeft;
                 double adjustedtop = overlay.UserSelectedLocation.Y - _value.ContainerPage.OriginalTop;
 
-                mystate.LocationInUnZoomedPage = new System.Drawing.Point((int)adjustedleft, (int)adjustedtop);
+                mystate.LocationInUnZoomedPage = new Point((int)adjustedleft, (int)adjustedtop);
             }
             else
             {
@@ -75,7 +75,7 @@ namespace PDFEditor.PDFViewer.FormFields
             double absolutex = _value.ZoomLevel * rememberMe.X + _value.PaddingLeft;
             double absolutey = _value.ZoomLevel * rememberMe.Y + _value.PaddingTop;
 
-            _value.RememberThisLocation(new System.Drawing.Point((int)absolutex, (int)absolutey));
+            _value.RememberThisLocation(new Point((int)absolutex, (int)absolutey));
             // The displayed Location is only updated from the remembered point once RecalcLocation
             // runs at the current zoom.
             _value.RecalcLocation(_value.ZoomLevel);
@@ -106,7 +106,7 @@ namespace PDFEditor.PDFViewer.FormFields
                 double adjustedleft = overlay.UserSelectedLocation.X - _value.ContainerPage.OriginalLeft;
                 double adjustedtop = overlay.UserSelectedLocation.Y - _value.ContainerPage.OriginalTop;
 
-                Point comparewith = new System.Drawing.Point((int)adjustedleft, (int)adjustedtop);
+                Point comparewith = new Point((int)adjustedleft, (int)adjustedtop);
                 if (myoldstate.LocationInUnZoomedPage != comparewith)
                     return true;
             }
@@ -230,7 +230,7 @@ namespace PDFEditor.PDFViewer.FormFields
                 // afterwards.
                 double oldzoom = _value.ZoomLevel;
                 _value.ZoomLevel = 1.0;
-                _value.RememberThisLocation(new System.Drawing.Point((int)(_value.UserSelectedLocation.X + _value.ContainerPage.OriginalX - _value.ContainerPage.OriginalLeft),
+                _value.RememberThisLocation(new Point((int)(_value.UserSelectedLocation.X + _value.ContainerPage.OriginalX - _value.ContainerPage.OriginalLeft),
                 (int)(_value.UserSelectedLocation.Y + _value.ContainerPage.OriginalY - _value.ContainerPage.OriginalTop)));
                 _value.ZoomLevel = oldzoom;
             }
@@ -303,7 +303,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// The hit test uses the overlay's current Location and its full zoomed control size,
         /// matching what DrawOnForm painted. On a miss the out widget is null.
         /// </summary>
-        public bool IsAnyWidgetImageClicked(System.Drawing.Point point, double zoomLevel, PDFEditor.PDFViewer.MainView.Zoomable containerPage, out Widget widget)
+        public bool IsAnyWidgetImageClicked(Point point, double zoomLevel, Zoomable containerPage, out Widget widget)
         {
             widget = null;
             if (this._widgets == null)

@@ -28,7 +28,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// Shared by every page copy. Drawing and editing always go through the clone in _value
         /// instead.
         /// </summary>
-        private ImageOverlay.ImageOverlayValue _sharedValue;
+        private ImageOverlayValue _sharedValue;
 
         private List<Widget> _widgets;
 
@@ -49,7 +49,7 @@ namespace PDFEditor.PDFViewer.FormFields
                 double adjustedleft = overlay.UserSelectedLocation.X - _value.ContainerPage.OriginalLeft;
                 double adjustedtop = overlay.UserSelectedLocation.Y - _value.ContainerPage.OriginalTop;
 
-                mystate.LocationInUnZoomedPage = new System.Drawing.Point((int)adjustedleft, (int)adjustedtop);
+                mystate.LocationInUnZoomedPage = new Point((int)adjustedleft, (int)adjustedtop);
             }
             else
             {
@@ -75,7 +75,7 @@ namespace PDFEditor.PDFViewer.FormFields
             double absolutex = _value.ZoomLevel * rememberMe.X + _value.PaddingLeft;
             double absolutey = _value.ZoomLevel * rememberMe.Y + _value.PaddingTop;
 
-            _value.RememberThisLocation(new System.Drawing.Point((int)absolutex, (int)absolutey));
+            _value.RememberThisLocation(new Point((int)absolutex, (int)absolutey));
             _value.RecalcLocation(_value.ZoomLevel);
 
 
@@ -103,7 +103,7 @@ namespace PDFEditor.PDFViewer.FormFields
                 double adjustedleft = overlay.UserSelectedLocation.X - _value.ContainerPage.OriginalLeft;
                 double adjustedtop = overlay.UserSelectedLocation.Y - _value.ContainerPage.OriginalTop;
 
-                Point comparewith = new System.Drawing.Point((int)adjustedleft, (int)adjustedtop);
+                Point comparewith = new Point((int)adjustedleft, (int)adjustedtop);
                 if (myoldstate.LocationInUnZoomedPage != comparewith)
                     return true;
             }
@@ -238,7 +238,7 @@ namespace PDFEditor.PDFViewer.FormFields
                 // puts the zoom back.
                 double oldzoom = _value.ZoomLevel;
                 _value.ZoomLevel = 1.0;
-                _value.RememberThisLocation(new System.Drawing.Point((int)(_value.UserSelectedLocation.X + _value.ContainerPage.OriginalX - _value.ContainerPage.OriginalLeft),
+                _value.RememberThisLocation(new Point((int)(_value.UserSelectedLocation.X + _value.ContainerPage.OriginalX - _value.ContainerPage.OriginalLeft),
                     (int)(_value.UserSelectedLocation.Y + _value.ContainerPage.OriginalY - _value.ContainerPage.OriginalTop)));
                 _value.ZoomLevel = oldzoom;
             }
@@ -336,7 +336,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// The hit test uses this copy's Location and its full zoomed control size. On a miss the
         /// out widget is null.
         /// </summary>
-        public bool IsAnyWidgetImageClicked(System.Drawing.Point point, double zoomLevel, PDFEditor.PDFViewer.MainView.Zoomable containerPage, out Widget widget)
+        public bool IsAnyWidgetImageClicked(Point point, double zoomLevel, Zoomable containerPage, out Widget widget)
         {
             widget = null;
             if (this._widgets == null)
@@ -394,7 +394,7 @@ namespace PDFEditor.PDFViewer.FormFields
             {
                 double oldzoom = temp.ZoomLevel;
                 temp.ZoomLevel = 1.0;
-                temp.RememberThisLocation(new System.Drawing.Point((int)(temp.UserSelectedLocation.X + temp.ContainerPage.OriginalX - temp.ContainerPage.OriginalLeft),
+                temp.RememberThisLocation(new Point((int)(temp.UserSelectedLocation.X + temp.ContainerPage.OriginalX - temp.ContainerPage.OriginalLeft),
                 (int)(temp.UserSelectedLocation.Y + temp.ContainerPage.OriginalY - temp.ContainerPage.OriginalTop)));
                 temp.ZoomLevel = oldzoom;
             }
@@ -420,7 +420,7 @@ namespace PDFEditor.PDFViewer.FormFields
             {
                 double oldzoom = temp.ZoomLevel;
                 temp.ZoomLevel = 1.0;
-                temp.RememberThisLocation(new System.Drawing.Point((int)(temp.UserSelectedLocation.X + temp.ContainerPage.OriginalX - temp.ContainerPage.OriginalLeft),
+                temp.RememberThisLocation(new Point((int)(temp.UserSelectedLocation.X + temp.ContainerPage.OriginalX - temp.ContainerPage.OriginalLeft),
                 (int)(temp.UserSelectedLocation.Y + temp.ContainerPage.OriginalY - temp.ContainerPage.OriginalTop)));
                 temp.ZoomLevel = oldzoom;
             }

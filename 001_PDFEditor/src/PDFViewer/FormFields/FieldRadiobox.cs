@@ -156,14 +156,14 @@ namespace PDFEditor.PDFViewer.FormFields
             control.Checked = ((WidgetRadiobox)widget).Checked;
 
             // The handler reads _radiobox, so it follows the control most recently prepared.
-            control.CheckedChanged += new System.EventHandler(this.radiobox_CheckedChanged);
+            control.CheckedChanged += new EventHandler(this.radiobox_CheckedChanged);
 
             this._radiobox = control;
 
             return control;
         }
 
-        void radiobox_CheckedChanged(object sender, System.EventArgs e)
+        void radiobox_CheckedChanged(object sender, EventArgs e)
         {
             if (this.Widgets == null) return;
 

@@ -20,7 +20,7 @@ namespace PDFEditor.PDFViewer.FormFields
 	public class FieldTextOverlay: IField, IDisposable, IStateAware
 	{
 		TextOverlay.TextOverlay _uc;
-		TextOverlay.TextOverlayValue _value;
+		TextOverlayValue _value;
 		List<Widget> _widgets;
 		string _name;
 

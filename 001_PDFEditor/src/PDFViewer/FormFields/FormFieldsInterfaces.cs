@@ -29,7 +29,7 @@ namespace PDFEditor.PDFViewer.FormFields
     public interface IField : IDisposable, IStateAware
     {
         EFieldType FieldType { get;}
-        System.Collections.Generic.List<Widget> Widgets { get; set;}
+        List<Widget> Widgets { get; set;}
         string Name { get; set;}
         object Value { get; set;}
         int MaxLength { get; set;}
@@ -45,7 +45,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// <summary>
         /// Hit test in zoomed page coordinates; widget is set only when the result is true.
         /// </summary>
-        bool IsAnyWidgetImageClicked(System.Drawing.Point point, double zoomLevel, Zoomable containerPage, out Widget widget);
+        bool IsAnyWidgetImageClicked(Point point, double zoomLevel, Zoomable containerPage, out Widget widget);
         /// <summary>
         /// Builds the Windows Forms editor shown while a single widget is being filled in.
         /// </summary>

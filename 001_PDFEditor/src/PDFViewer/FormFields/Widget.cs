@@ -152,7 +152,7 @@ namespace PDFEditor.PDFViewer.FormFields
 			return new PDFFont(PDFFontFace.Helvetica, _fontSize);
 		}
 
-		public System.Drawing.Font GetFont()
+		public Font GetFont()
 		{
 			// The Font constructor throws on a zero size, so 10 is used instead and stored back;
 			// FontSize then returns 10 as well.

@@ -48,7 +48,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// <summary>
         /// Center, Left and Right map one to one; any other value falls back to Left.
         /// </summary>
-        public O2S.Components.PDF4NET.Forms.PDFFieldTextAlign GetPDFTextAlign()
+        public PDFFieldTextAlign GetPDFTextAlign()
         {
             switch (_TextAlign)
             {
@@ -68,7 +68,7 @@ namespace PDFEditor.PDFViewer.FormFields
         /// PDF alignments without a Windows Forms match become Left, so converting there and back
         /// is lossy only for those values.
         /// </summary>
-        public void SetPDFTextAlign(O2S.Components.PDF4NET.Forms.PDFFieldTextAlign pDFTextAlign)
+        public void SetPDFTextAlign(PDFFieldTextAlign pDFTextAlign)
         {
             switch (pDFTextAlign)
             {
