@@ -166,13 +166,13 @@ namespace PDFEditor.PDFViewer.FormFields
 
         protected override Rectangle CalculateOriginalRectangle(PDFFieldWidget fieldWidget)
         {
-            int X = (int)fieldWidget.Rectangle.X;
+            int x = (int)fieldWidget.Rectangle.X;
             int y = (int)fieldWidget.Rectangle.Y;
             // The width is widened by 3 units beyond the PDF rectangle, and the coordinates are
             // truncated to ints.
             int width = (int)fieldWidget.Rectangle.Width + 3;
             int height = (int)fieldWidget.Rectangle.Height;
-            return new Rectangle(X, y, width, height);
+            return new Rectangle(x, y, width, height);
         }
 
         /// <summary>
@@ -202,17 +202,17 @@ namespace PDFEditor.PDFViewer.FormFields
             listbox.TopIndex = ((WidgetListbox)widget).TopIndex;
             // Items are added and the match is searched in a single pass. SelectedIndex is set
             // only once all items are present, so the index is valid.
-            int ind1 = -1;
+            int ind = -1;
             for (int i = 0; i < _items.Count; i++)
             {
                 if (Value.ToString() == _items[i].Value)
                 {
-                    ind1 = i;
+                    ind = i;
                 }
                 listbox.Items.Add(_items[i]);
             }
             // -1 leaves the list with no selection when Value matches no export value.
-            listbox.SelectedIndex = ind1;
+            listbox.SelectedIndex = ind;
             listbox.Height = widget.CurrentRectangle.Size.Height;
             listbox.Font = widget.GetFont();
             // The field keeps a single live control. UpdateControl and SetCurrentState act on

@@ -59,9 +59,9 @@ namespace PDFEditor.PDFViewer.FormFields
         /// </summary>
         public override bool IsChanged(object oldState)
         {
-            int val1 = (int)(this.Value);
-            int val2 =(int)( oldState);
-            return val2 != val1;
+            int val = (int)(this.Value);
+            int oldVal =(int)( oldState);
+            return oldVal != val;
         }
 
         public FieldRadiobox()

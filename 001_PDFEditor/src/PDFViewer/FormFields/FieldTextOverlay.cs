@@ -58,11 +58,11 @@ namespace PDFEditor.PDFViewer.FormFields
 
 			_value.Angle = ((ExtraFieldState) state).Angle;
 			_value.Textbehind = ((ExtraFieldState) state).Text;
-			Point a = ((ExtraFieldState) state).LocationInUnZoomedPage;
+			Point location = ((ExtraFieldState) state).LocationInUnZoomedPage;
 			// Maps the stored location back to the current zoom: zoom 2, X 150 and PaddingLeft 40
 			// give 340.
-			double x = _value.ZoomLevel * a.X + _value.PaddingLeft;
-			double y = _value.ZoomLevel * a.Y + _value.PaddingTop;
+			double x = _value.ZoomLevel * location.X + _value.PaddingLeft;
+			double y = _value.ZoomLevel * location.Y + _value.PaddingTop;
 			_value.RememberThisLocation(new Point((int) x, (int) y));
 
 			// Recalculates Location from the point just remembered, so this call must follow

@@ -35,9 +35,9 @@ namespace PDFEditor.PDFViewer.FormFields
         public override bool IsChanged(object oldState)
         {
             // Values are compared by their string form, so a null value or state will throw.
-            string val1 = this.Value.ToString();
-            string val2 = oldState.ToString();
-            return val2 != val1;
+            string val = this.Value.ToString();
+            string oldVal = oldState.ToString();
+            return oldVal != val;
         }
 
         public FieldTextbox():base()
