@@ -59,9 +59,9 @@ namespace PDFEditor.PDFViewer.FormFields
         /// </summary>
         public override bool IsChanged(object oldState)
         {
-            int val1 = (int)(this.Value);
-            int val2 =(int)( oldState);
-            return val2 != val1;
+            int val = (int)(this.Value);
+            int oldVal =(int)( oldState);
+            return oldVal != val;
         }
 
         public FieldRadiobox()
@@ -156,14 +156,14 @@ namespace PDFEditor.PDFViewer.FormFields
             control.Checked = ((WidgetRadiobox)widget).Checked;
 
             // The handler reads _radiobox, so it follows the control most recently prepared.
-            control.CheckedChanged += new System.EventHandler(this.radiobox_CheckedChanged);
+            control.CheckedChanged += new EventHandler(this.radiobox_CheckedChanged);
 
             this._radiobox = control;
 
             return control;
         }
 
-        void radiobox_CheckedChanged(object sender, System.EventArgs e)
+        void radiobox_CheckedChanged(object sender, EventArgs e)
         {
             if (this.Widgets == null) return;
 

@@ -149,11 +149,10 @@ namespace PDFEditor.PDFViewer.FormFields
 		public PDFFont GetPDFFont()
 		{
 			// Only the stored size is used here; family and style do not reach the document font.
-			PDFFont res = new PDFFont(PDFFontFace.Helvetica, _fontSize);
-			return res;
+			return new PDFFont(PDFFontFace.Helvetica, _fontSize);
 		}
 
-		public System.Drawing.Font GetFont()
+		public Font GetFont()
 		{
 			// The Font constructor throws on a zero size, so 10 is used instead and stored back;
 			// FontSize then returns 10 as well.
