@@ -34,7 +34,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
     /// </summary>
     public interface IHelperClient
     {
-        System.Windows.Forms.Control Control { get; }
+        Control Control { get; }
         Point GetMousePosition();
         FormFieldExtraValue Value {get;set;}
         FormFieldExtraPieces LastCalculatedPieces { get; }

@@ -117,7 +117,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
 
         protected bool IsCursorMoved()
         {
-            Point crsPos = System.Windows.Forms.Cursor.Position;
+            Point crsPos = Cursor.Position;
             if (crsPos.X != _prevCrsPos.X || crsPos.Y != _prevCrsPos.Y)
             {
                 _prevCrsPos = crsPos;
@@ -253,7 +253,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             {
                 deltaX = minSize.Width - _client.Control.Size.Width;
             }
-            _client.Control.Size = new System.Drawing.Size(_client.Control.Size.Width + deltaX, _client.Control.Size.Height + deltaY);
+            _client.Control.Size = new Size(_client.Control.Size.Width + deltaX, _client.Control.Size.Height + deltaY);
             // Must advance even when clamped, or the next step would reapply the same movement.
             this._cursorOnScreenIni = mouseXY;
 
@@ -387,7 +387,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             
             _userMovingControl = false;
             // An empty rectangle releases the cursor clip.
-            System.Windows.Forms.Cursor.Clip = new Rectangle();
+            Cursor.Clip = new Rectangle();
             _client.SetAlterationMode( EAlterationDirection.None );
 
             _client.Control.Invalidate();

@@ -60,7 +60,7 @@ namespace PDFEditor.PDFViewer.IO
         /// <summary>
         /// PageSize
         /// </summary>
-        public virtual System.Drawing.Size PageSize
+        public virtual Size PageSize
         {
             // This and the other pass-through members need InternalReader to be set; without it
             // they throw NullReferenceException.

@@ -18,7 +18,7 @@ namespace PDFEditor.PDFViewer.IO
         /// Raised as thumbnails finish loading in the background, so the view can repaint them.
         /// </summary>
         event EventHandler ThumbnailLoaded;
-        event EventHandler<PDFEditor.PDFViewer.IO.PDFRead.PageReadCompletedEventArgs> PageReadCompleted;
+        event EventHandler<PageReadCompletedEventArgs> PageReadCompleted;
 
         string FileName { get;}
         int PageCount { get;}

@@ -77,25 +77,25 @@ namespace PDFEditor.PDFViewer.IO
             get { return FormsViewerInstance.DocumentInformation.Author; }
         }
 
-        private PDFEditor.PDFViewer.FormFields.IField ReadFormSignature(ImageOverlayValue signature, int pageNumber)
+        private IField ReadFormSignature(ImageOverlayValue signature, int pageNumber)
         {
-            PDFEditor.PDFViewer.FormFields.IField signatureField;
+            IField signatureField;
             signatureField = new FieldImageOverlaySignature();
             signatureField.ReadFromPDFField(signature, pageNumber);
             return signatureField;
         }
 
-        private PDFEditor.PDFViewer.FormFields.IField ReadFormWatermark(ImageOverlayValue watermark, int pageNumber)
+        private IField ReadFormWatermark(ImageOverlayValue watermark, int pageNumber)
         {
-            PDFEditor.PDFViewer.FormFields.IField watermarkField;
+            IField watermarkField;
             watermarkField = new FieldImageOverlayWatermark();
             watermarkField.ReadFromPDFField(watermark, pageNumber);
             return watermarkField;
         }
 
-        private PDFEditor.PDFViewer.FormFields.IField ReadFormTextOverlay(TextOverlayValue textOverlay, int pageNumber)
+        private IField ReadFormTextOverlay(TextOverlayValue textOverlay, int pageNumber)
         {
-            PDFEditor.PDFViewer.FormFields.IField textOverlayField;
+            IField textOverlayField;
             textOverlayField = new FieldTextOverlay();
             textOverlayField.ReadFromPDFField(textOverlay, pageNumber);
             return textOverlayField;
@@ -105,9 +105,9 @@ namespace PDFEditor.PDFViewer.IO
         /// Picks the editor field class from the PDF field type; every type gets an instance, so
         /// the result is never null.
         /// </summary>
-        private PDFEditor.PDFViewer.FormFields.IField ReadFormField(PDFField field, int pageNumber)
+        private IField ReadFormField(PDFField field, int pageNumber)
         {
-            PDFEditor.PDFViewer.FormFields.IField formField;
+            IField formField;
             switch (field.Type)
             {
                 case PDFFieldType.CheckBox:
@@ -180,7 +180,7 @@ namespace PDFEditor.PDFViewer.IO
         {
             if (page.Fields == null)
             {
-                page.Fields = new List<PDFEditor.PDFViewer.FormFields.IField>();
+                page.Fields = new List<IField>();
             }
             if (extraFieldsManager.CountPageTextOverlays(pageNumber) > 0)
             {
@@ -305,11 +305,11 @@ namespace PDFEditor.PDFViewer.IO
         private void ReadBasicFields(int pageNumber, GraphicItem page)
         {
             PDFField field;
-            O2S.Components.PDF4NET.Forms.PDFFieldCollection fc = FormsViewerInstance.Pages[pageNumber].Fields;
+            PDFFieldCollection fc = FormsViewerInstance.Pages[pageNumber].Fields;
             for (int i = 0; i < fc.Count; i++)
             {
                 field = fc[i];
-                PDFEditor.PDFViewer.FormFields.IField formField = ReadFormField(field, pageNumber);
+                IField formField = ReadFormField(field, pageNumber);
                 // Form fields all get the largest ZIndex value.
                 formField.ZIndex = Int32.MaxValue;
                 if (formField != null)
@@ -324,7 +324,7 @@ namespace PDFEditor.PDFViewer.IO
             for (int i = 0; i < extraFieldsManager.CountPageTextOverlays(pageNumber); i++)
             {
                 TextOverlayValue textOverlay = extraFieldsManager.GetTextOverlay(pageNumber, i);
-                PDFEditor.PDFViewer.FormFields.IField textOverlayField = ReadFormTextOverlay(textOverlay, pageNumber);
+                IField textOverlayField = ReadFormTextOverlay(textOverlay, pageNumber);
                 if (textOverlayField != null)
                 {
                     page.Fields.Add(textOverlayField);
@@ -337,7 +337,7 @@ namespace PDFEditor.PDFViewer.IO
             for (int i = 0; i < extraFieldsManager.CountPageSignatures(pageNumber); i++)
             {
                 ImageOverlayValue signature = extraFieldsManager.GetSignature(pageNumber, i);
-                PDFEditor.PDFViewer.FormFields.IField signatureField = ReadFormSignature(signature, pageNumber);
+                IField signatureField = ReadFormSignature(signature, pageNumber);
                 if (signatureField != null)
                 {
                     page.Fields.Add(signatureField);
@@ -351,7 +351,7 @@ namespace PDFEditor.PDFViewer.IO
             for (int i = 0; i < extraFieldsManager.CountWatermarks(); i++)
             {
                 ImageOverlayValue watermark = extraFieldsManager.GetWatermark(i);
-                PDFEditor.PDFViewer.FormFields.IField watermarkField = ReadFormWatermark(watermark, pageNumber);
+                IField watermarkField = ReadFormWatermark(watermark, pageNumber);
                 if (watermarkField != null)
                 {
                     page.Fields.Add(watermarkField);

@@ -8,7 +8,7 @@ using PDFEditor.PDFViewer.FormFieldExtra;
 
 namespace PDFEditor.PDFViewer.ImageOverlay
 {
-    public partial class ImageOverlay : Control, IRotateClient, PDFEditor.PDFViewer.FormFieldExtra.IHelperClient
+    public partial class ImageOverlay : Control, IRotateClient, IHelperClient
     {
         RotateZoomStretchMoveHelper _zoomStretchMoveHelper = null;
         protected IPiecesAndValueUpdater _piecesAndValueUpdater;
@@ -24,7 +24,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             // line throws.
             this.SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             this.BackColor = Color.Transparent;
-            Size = new System.Drawing.Size(100, 100);
+            Size = new Size(100, 100);
             _piecesAndValueUpdater = new ImageOverlayPiecesAndValueUpdater();
             // The helper is given this control, so it must be built after the updater and sizing
             // above are in place.
@@ -150,7 +150,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                     }
                     // Clears first so the previous frame does not show through the transparent
                     // areas of the cached image.
-                    pe.Graphics.Clear(System.Drawing.Color.White);
+                    pe.Graphics.Clear(Color.White);
                     pe.Graphics.DrawImage(_image, 0, 0);
                     break;
             }
@@ -180,7 +180,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
         /// location. A control under 1 pixel in either dimension draws nothing.
         /// </summary>
         public void DrawOnPage(Graphics g, FormFieldExtraValue myvalue,
-                                        System.Drawing.Rectangle movingSlack, PDFEditor.PDFViewer.MainView.Zoomable containerPage)
+                                        Rectangle movingSlack, PDFEditor.PDFViewer.MainView.Zoomable containerPage)
         {
             Size s = this.Size;
             if (s.Width < 1 || this.Size.Height < 1)
@@ -238,15 +238,15 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                     // The pipeline runs in this order: stretch unzoomed, pad onto a larger canvas,
                     // rotate about the centre, then zoom. Padding before rotating keeps the
                     // corners from being clipped.
-                    using (System.Drawing.Image stretchedImagePlain = ScaleToFit(value.Image, pieces.UnzoomedStretchedImage))
+                    using (Image stretchedImagePlain = ScaleToFit(value.Image, pieces.UnzoomedStretchedImage))
                     {
-                        using (System.Drawing.Image borderedImagePlain = RotateableImage_Waste(stretchedImagePlain, pieces.UnzoomedStretchedRotatationImage))
+                        using (Image borderedImagePlain = RotateableImage_Waste(stretchedImagePlain, pieces.UnzoomedStretchedRotatationImage))
                         {
-                            using (System.Drawing.Image stretchedImageRotated = RotateImage(borderedImagePlain, new PointF(borderedImagePlain.Width / 2.0f, borderedImagePlain.Height / 2.0f), value.Angle))
+                            using (Image stretchedImageRotated = RotateImage(borderedImagePlain, new PointF(borderedImagePlain.Width / 2.0f, borderedImagePlain.Height / 2.0f), value.Angle))
                             {
                                 // Zoom is applied last. For example, a 200x100 rotated image at
                                 // zoom 1.5 becomes 300x150, with the fractions truncated.
-                                using (System.Drawing.Image stretchedImageRotatedZoomed = ScaleToFit(stretchedImageRotated, new Size((int)(stretchedImageRotated.Width * value.ZoomLevel), (int)(stretchedImageRotated.Height * value.ZoomLevel))))
+                                using (Image stretchedImageRotatedZoomed = ScaleToFit(stretchedImageRotated, new Size((int)(stretchedImageRotated.Width * value.ZoomLevel), (int)(stretchedImageRotated.Height * value.ZoomLevel))))
                                 {
                                     // Crops the centred region of the zoomed image sized to the
                                     // zoomed rotation box, dropping the padding.
@@ -335,7 +335,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                 return new Font(font.Name, (float)(font.Size), font.Style);
             }
         }
-        private static Bitmap ScaleToFit(System.Drawing.Image image, Size size)
+        private static Bitmap ScaleToFit(Image image, Size size)
         {
             int width = size.Width;
             int height = size.Height;
@@ -370,7 +370,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             }
         }
 
-        private static Bitmap RotateableImage(System.Drawing.Image image, Size rotatedSize)
+        private static Bitmap RotateableImage(Image image, Size rotatedSize)
         {
             if (image == null)
             {
@@ -393,7 +393,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             }
         }
 
-        private static Bitmap RotateableImage_Sqare(System.Drawing.Image image, Size rotatedSize)
+        private static Bitmap RotateableImage_Sqare(Image image, Size rotatedSize)
         {
             if (image == null)
             {
@@ -417,7 +417,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             }
         }
 
-        private static Bitmap RotateableImage_Waste(System.Drawing.Image image, Size rotatedSize)
+        private static Bitmap RotateableImage_Waste(Image image, Size rotatedSize)
         {
             if (image == null)
             {
@@ -439,7 +439,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    Rectangle destDimensions = PDFEditor.PDFViewer.FormFieldExtra.FormFieldExtraPieces.CreateCenteredRectangle(bitmap.Width/2, bitmap.Height/2, image.Width, image.Height);
+                    Rectangle destDimensions = FormFieldExtraPieces.CreateCenteredRectangle(bitmap.Width/2, bitmap.Height/2, image.Width, image.Height);
                     Rectangle sourceDimensions = new Rectangle(0, 0, image.Width, image.Height);
                     graphics.DrawImage(image, destDimensions, sourceDimensions, GraphicsUnit.Pixel);
                 }
@@ -463,7 +463,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
         /// Rotates by angle degrees about offset, keeping the source size, so corners outside the
         /// canvas are clipped. A null image throws.
         /// </summary>
-        public static Bitmap RotateImage(System.Drawing.Image image, PointF offset, float angle)
+        public static Bitmap RotateImage(Image image, PointF offset, float angle)
         {
             if (image == null)
                 throw new ArgumentNullException("image");

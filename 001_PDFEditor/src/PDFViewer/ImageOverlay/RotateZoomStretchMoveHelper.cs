@@ -69,7 +69,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                 base.UpdateCursorAndDirection(cursorLocation);
         }
 
-        protected override void PerformUseManipulation(System.Windows.Forms.MouseEventArgs e)
+        protected override void PerformUseManipulation(MouseEventArgs e)
         {                       
             Point cursorLocation = new Point();            
 

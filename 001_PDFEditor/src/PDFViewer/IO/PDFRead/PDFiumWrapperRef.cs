@@ -88,7 +88,7 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
 
         #region IPDFWrapperProxy Members
 
-        public System.Drawing.Rectangle ClientBounds
+        public Rectangle ClientBounds
         {
             get
             {

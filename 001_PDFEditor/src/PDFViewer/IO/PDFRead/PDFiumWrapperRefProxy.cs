@@ -188,7 +188,7 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
             }
         }
 
-        public bool DrawPage(out System.Drawing.Bitmap pageImage)
+        public bool DrawPage(out Bitmap pageImage)
         {
             return this._pdfViewerWrapper.DrawPage(out pageImage);
         }
