@@ -270,13 +270,13 @@ namespace PDFEditor.PDFViewer.IO
                     }
                     break;
                 case PDFFieldType.DropDownList:
-                    ((PDFDropDownListField)(FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFDropDownListField)).Value = (string)value;
+                    (FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFDropDownListField).Value = (string)value;
                     break;
                 case PDFFieldType.ListBox:
-                    ((PDFListBoxField)(FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFListBoxField)).Value = (string)value;
+                    (FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFListBoxField).Value = (string)value;
                     break;
                 case PDFFieldType.RadioButtonList:
-                    PDFRadioButtonListField field = (PDFRadioButtonListField)(FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFRadioButtonListField);
+                    PDFRadioButtonListField field = FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFRadioButtonListField;
                     // Every item is cleared before SelectedIndex is set, so at most one stays
                     // checked.
                     for (int i = 0; i < field.Widgets.Count; i++)
@@ -287,7 +287,7 @@ namespace PDFEditor.PDFViewer.IO
                     field.SelectedIndex = (int)value;
                     break;
                 case PDFFieldType.Text:
-                    ((PDFTextBoxField)(FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFTextBoxField)).Value = (string)value;
+                    (FormsViewerInstance.Pages[pageNumber].Fields[name] as PDFTextBoxField).Value = (string)value;
                     break;
                 default:
                     break;

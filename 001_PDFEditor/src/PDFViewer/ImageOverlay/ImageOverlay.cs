@@ -316,12 +316,12 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                 while (FontFits(g, text, font, proposedSize))
                 {
                     oldFont = font;
-                    font = new Font(oldFont.Name, (float)(oldFont.Size * (1f + enlargeRatio)), oldFont.Style);
+                    font = new Font(oldFont.Name, oldFont.Size * (1f + enlargeRatio), oldFont.Style);
                     oldFont.Dispose(); oldFont = null;
                 }
                 // One step back from the first font that no longer fits. This gives size*0.9 of
                 // the last size, which only approximates the last fitting size.
-                return new Font(font.Name, (float)(font.Size * (1.0f - enlargeRatio)), font.Style);
+                return new Font(font.Name, font.Size * (1.0f - enlargeRatio), font.Style);
             }
             else
             {
@@ -329,10 +329,10 @@ namespace PDFEditor.PDFViewer.ImageOverlay
                 while (!FontFits(g, text, font, proposedSize))
                 {
                     oldFont = font;
-                    font = new Font(oldFont.Name, (float)(oldFont.Size * (1f - enlargeRatio)), oldFont.Style);
+                    font = new Font(oldFont.Name, oldFont.Size * (1f - enlargeRatio), oldFont.Style);
                     oldFont.Dispose(); oldFont = null;
                 }
-                return new Font(font.Name, (float)(font.Size), font.Style);
+                return new Font(font.Name, font.Size, font.Style);
             }
         }
         private static Bitmap ScaleToFit(Image image, Size size)

@@ -126,8 +126,7 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                 // of 96 becomes 72.
                 Double ry = (_pdfDocViewer.GetPageSize(
                     _pdfDocViewer.CurrentPage).Height);
-                double zoomPercent = Convert.ToDouble(ry) / (double)
-                    _pdfDocViewer.PageHeight;
+                double zoomPercent = ry / _pdfDocViewer.PageHeight;
                 _pdfDocViewer.RenderDPI = _pdfDocViewer.RenderDPI * zoomPercent;
             }
             else
