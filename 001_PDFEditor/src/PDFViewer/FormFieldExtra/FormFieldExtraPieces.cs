@@ -143,10 +143,9 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         /// </summary>
         public static Rectangle CreateCenteredRectangle(double X, double Y, double fullWidth, double fullHeight)
         {
-            Rectangle rec = new Rectangle(
+            return new Rectangle(
                 (int)(X - fullWidth / 2), (int)(Y - fullHeight / 2),
                 (int)fullWidth, (int)fullHeight);
-            return rec;
         }
 
     }//end class

@@ -21,12 +21,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         public virtual Size GetMinimumSizeBox(double zoomLevel)
         {
             //this is the total size.
-            Size sz = new Size(
+            return new Size(
                 (int)(zoomLevel * (DRAG_HANDLE_SIZE * 3)),
                 (int)(zoomLevel * (DRAG_HANDLE_SIZE * 3))
                 );
-
-            return sz;
         }
 
         /// <summary>
@@ -36,19 +34,16 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         protected static Rectangle CreateGrabHadle(double left, double top, double zoomLevel)
         {
             double zoomedHalfSize = HALF_DRAG_HANDLE_SIZE * zoomLevel;
-            Rectangle rect = new Rectangle(
+            return new Rectangle(
                 (int)(left - zoomedHalfSize),
                 (int)(top - zoomedHalfSize),
                 (int)(2 * zoomedHalfSize),
                 (int)(2 * zoomedHalfSize));
-
-            return rect;
         }
 
         protected static double GetZoomedHalfDragHandleSize(FormFieldExtraValue value)
         {
-            double zoomedHalfSize = HALF_DRAG_HANDLE_SIZE * value.ZoomLevel;
-            return zoomedHalfSize;
+            return HALF_DRAG_HANDLE_SIZE * value.ZoomLevel;
         }
 
 
@@ -57,8 +52,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
         /// </summary>
         public static double DegreeToRadians(int degrees)
         {
-            double radians = (Math.PI * degrees) / 180;
-            return radians;
+            return (Math.PI * degrees) / 180;
         }
 
         /// <summary>

@@ -176,9 +176,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
 
 
 
-            Point newLocationMaxzoom = new Point((int)remeberZoomedLocX, (int)remeberZoomedLocY);
-
-            Location = newLocationMaxzoom;
+            Location = new Point((int)remeberZoomedLocX, (int)remeberZoomedLocY);
             // The zoom is updated last so that any later RememberThisLocation divides by the zoom
             // the new Location was built for.
             _zoomLevel = newZoomLevel;

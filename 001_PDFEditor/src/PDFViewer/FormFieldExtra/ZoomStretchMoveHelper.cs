@@ -46,8 +46,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             else if (e.Button == MouseButtons.None)
             {
 
-                Point crs = this.GetPointToClient();
-                UpdateCursorAndDirection(crs);
+                UpdateCursorAndDirection(this.GetPointToClient());
 
             }
 
@@ -481,8 +480,7 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
 
 
 
-            Point newLocation = new Point(desiredX, _client.Control.Location.Y);
-            _client.Control.Location = newLocation;
+            _client.Control.Location = new Point(desiredX, _client.Control.Location.Y);
             _client.Value.Location = _client.Control.Location;
             _client.Value.RememberThisLocation(_client.Value.Location);
 
@@ -650,12 +648,9 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             int mWidth = this._client.LastCalculatedPieces.GrabResize_N.Width;
             maxZoomBox.Offset((int)( - indentX* _client.Value.ZoomLevel), (int)(- indentX * _client.Value.ZoomLevel));
 
-            Rectangle result = new Rectangle( maxZoomBox.Location.X, maxZoomBox.Location.Y,  
+            return new Rectangle( maxZoomBox.Location.X, maxZoomBox.Location.Y,  
                 maxZoomBox.Width - _client.Control.Width + (int)((indentX + mWidth) * _client.Value.ZoomLevel* 1), 
                 (maxZoomBox.Height - _client.Control.Height + (int)((indentX + mWidth) * _client.Value.ZoomLevel* 1)));
-
-
-            return result;
         }
 
         private Rectangle GetRectangle_Resize_E()
@@ -673,11 +668,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
                 int indentY = this._client.LastCalculatedPieces.DottedBorder.Top;
                 // The left limit is the control's screen left plus the border indent plus the
                 // scaled minimum width, so the right edge cannot cross the left one.
-                Rectangle result = Rectangle.FromLTRB(location.X + indentX + mWidth,
+                return Rectangle.FromLTRB(location.X + indentX + mWidth,
                     maxZoomBox.Top,
                     maxZoomBox.Right,
                     maxZoomBox.Bottom);
-                return result;;
         }
 
 
@@ -696,11 +690,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             
             int indentX = lastDottedBorder.Left;
             int indentY = this._client.LastCalculatedPieces.DottedBorder.Top;
-            Rectangle result = Rectangle.FromLTRB(location.X + indentX + mWidth,
+            return Rectangle.FromLTRB(location.X + indentX + mWidth,
                 location.Y + indentY + mheight,
                 maxZoomBox.Right,
                 maxZoomBox.Bottom);
-            return result;
         }
 
 
@@ -720,11 +713,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             Rectangle lastDottedBorder = this._client.LastCalculatedPieces.DottedBorder;
             int indentX = lastDottedBorder.Left;
             int indentY = this._client.LastCalculatedPieces.DottedBorder.Top;
-            Rectangle result = Rectangle.FromLTRB(maxZoomBox.Left,
+            return Rectangle.FromLTRB(maxZoomBox.Left,
                 location.Y + indentY + mheight,
                 maxZoomBox.Right,
                 maxZoomBox.Bottom);
-            return result;
         }
 
         private Rectangle GetRectangle_Resize_SW()
@@ -750,11 +742,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             // The top limit is the press-time top plus the N grip and the scaled minimum height;
             // the right limit is the press-time right edge minus the E grip and the scaled minimum
             // width.
-            Rectangle result = Rectangle.FromLTRB(maxZoomBox.Left 
+            return Rectangle.FromLTRB(maxZoomBox.Left 
                 , location.Y + this._client.LastCalculatedPieces.GrabResize_N.Y + this._client.LastCalculatedPieces.GrabResize_N.Height + mheightF,
                         endPointScreen.X -  this._client.LastCalculatedPieces.GrabResize_E.Width - mWidthF,
                         maxZoomBox.Bottom);
-            return result;
         }
         private Rectangle GetRectangle_Resize_W()
         {
@@ -772,11 +763,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             int indentY = this._client.LastCalculatedPieces.DottedBorder.Top;
             int mWidth = lastDottedBorder.Width;
             int mheight = lastDottedBorder.Height ;
-            Rectangle result = Rectangle.FromLTRB(maxZoomBox.Left,
+            return Rectangle.FromLTRB(maxZoomBox.Left,
                         maxZoomBox.Top,
                         endPointScreen.X - this._client.LastCalculatedPieces.GrabResize_E.Width - mWidthF,
                         maxZoomBox.Bottom);
-            return result;
         }
 
 
@@ -801,11 +791,10 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
 
             // The bottom limit is the fixed bottom edge minus the N grip height and the scaled
             // minimum height, so the top edge cannot pass it.
-            Rectangle result = Rectangle.FromLTRB(maxZoomBox.Left,
+            return Rectangle.FromLTRB(maxZoomBox.Left,
                         maxZoomBox.Top,
                         maxZoomBox.Right,
                         endPointScreen.Y - this._client.LastCalculatedPieces.GrabResize_N.Height - mheightF);
-            return result;
         }
 
 
@@ -830,10 +819,9 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             int mheight = dottedBox.Height;
 
       
-                Rectangle result = Rectangle.FromLTRB(location.X + indentX + mWidthF, maxZoomBox.Top,
+                return Rectangle.FromLTRB(location.X + indentX + mWidthF, maxZoomBox.Top,
                      maxZoomBox.Right,
                     endPointScreen.Y - this._client.LastCalculatedPieces.GrabResize_N.Height - mheightF  );
-                return result;
             
         }
 
@@ -858,10 +846,9 @@ namespace PDFEditor.PDFViewer.FormFieldExtra
             int mheight = dottedBox.Height;
 
 
-            Rectangle result = Rectangle.FromLTRB(maxZoomBox.Left, maxZoomBox.Top, 
+            return Rectangle.FromLTRB(maxZoomBox.Left, maxZoomBox.Top, 
                 endPointScreen.X -  this._client.LastCalculatedPieces.GrabResize_E.Width - mWidthF,
                 endPointScreen.Y - this._client.LastCalculatedPieces.GrabResize_N.Height - mheightF);
-            return result;
            
         }
 

@@ -571,11 +571,7 @@ namespace PDFEditor.PDFViewer.IO
 
         private static RectangleF GetDrawingRectangle(RectangleF regularRectangle, TextOverlayValue textOverlay)
         {
-            RectangleF outputRectangle;
-            
-            outputRectangle = TextOverlayPrintingParameters.GetGlyphRectangleInPage(regularRectangle, textOverlay);
-            
-            return outputRectangle;
+            return TextOverlayPrintingParameters.GetGlyphRectangleInPage(regularRectangle, textOverlay);
         }
 
         /// <summary>

@@ -23,8 +23,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
         /// </summary>
         public static ImageOverlayPieces ForControlInitialization(ImageOverlayValue value)
         {
-            ImageOverlayPiecesAndValueUpdater iopvu = new ImageOverlayPiecesAndValueUpdater();
-            return (ImageOverlayPieces)iopvu.ForControlInitialization(value);
+            return (ImageOverlayPieces)new ImageOverlayPiecesAndValueUpdater().ForControlInitialization(value);
         }
     }
 }

@@ -135,8 +135,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
         {            
             ImageOverlayPieces pieces;                                    
             
-            int iAngleDegree = value.Angle;
-            double angle = DegreeToRadians(iAngleDegree);
+            double angle = DegreeToRadians(value.Angle);
                         
             double uw, uh;
 
@@ -172,8 +171,7 @@ namespace PDFEditor.PDFViewer.ImageOverlay
         {
             ImageOverlayPieces pieces;                     
             
-            int iAngleDegree = value.Angle;
-            double angle = DegreeToRadians(iAngleDegree);                        
+            double angle = DegreeToRadians(value.Angle);                        
 
             pieces = new ImageOverlayPieces();
             pieces.FullControlZoomedSize = fullContainerZoomedSize;

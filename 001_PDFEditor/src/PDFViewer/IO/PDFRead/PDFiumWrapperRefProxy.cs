@@ -160,14 +160,12 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
 
         public bool RenderPage(IntPtr handler)
         {           
-            bool render_ok = this._pdfViewerWrapper.RenderPage(handler);
-            return render_ok;
+            return this._pdfViewerWrapper.RenderPage(handler);
         }
 
         public bool DrawPageHDC(IntPtr hdc)
         {
-            bool render_ok = this._pdfViewerWrapper.DrawPageHDC(hdc);
-            return render_ok;
+            return this._pdfViewerWrapper.DrawPageHDC(hdc);
         }
 
         public int GetPageRotation(int pageNumber)
