@@ -378,14 +378,14 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             }
 
             double longestSide = rotatedSize.Width > rotatedSize.Height ? rotatedSize.Width : rotatedSize.Height;
-            double heightModifier = (longestSide - image.Width) / 2.0;
-            double widthModifier = (longestSide - image.Height) / 2.0;
+            double leftOffset = (longestSide - image.Width) / 2.0;
+            double topOffset = (longestSide - image.Height) / 2.0;
 
             using (Bitmap bitmap = new Bitmap(rotatedSize.Width, rotatedSize.Height))
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    Rectangle destDimensions = new Rectangle((int)heightModifier, (int)widthModifier, image.Width, image.Height);
+                    Rectangle destDimensions = new Rectangle((int)leftOffset, (int)topOffset, image.Width, image.Height);
                     Rectangle sourceDimensions = new Rectangle(0, 0, image.Width, image.Height);
                     graphics.DrawImage(image, destDimensions, sourceDimensions, GraphicsUnit.Pixel);
                 }
@@ -401,14 +401,14 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             }
 
             double size = rotatedSize.Width > rotatedSize.Height ? rotatedSize.Width : rotatedSize.Height;
-            double heightModifier = (size - image.Width) / 2.0;
-            double widthModifier = (size - image.Height) / 2.0;
+            double leftOffset = (size - image.Width) / 2.0;
+            double topOffset = (size - image.Height) / 2.0;
 
             using (Bitmap bitmap = new Bitmap((int)size, (int)size))
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    Rectangle destDimensions = new Rectangle((int)heightModifier, (int)widthModifier, image.Width, image.Height);
+                    Rectangle destDimensions = new Rectangle((int)leftOffset, (int)topOffset, image.Width, image.Height);
                     Rectangle sourceDimensions = new Rectangle(0, 0, image.Width, image.Height);
                     graphics.FillRectangle(new SolidBrush(Color.Green), 0, 0, bitmap.Width, bitmap.Height);
                     graphics.DrawImage(image, destDimensions, sourceDimensions, GraphicsUnit.Pixel);
@@ -425,8 +425,8 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             }
 
             double size = rotatedSize.Width > rotatedSize.Height ? rotatedSize.Width : rotatedSize.Height;
-            double heightModifier = (size - image.Width) / 2.0;
-            double widthModifier = (size - image.Height) / 2.0;
+            double leftOffset = (size - image.Width) / 2.0;
+            double topOffset = (size - image.Height) / 2.0;
 
             if (size < 1.0)
             {

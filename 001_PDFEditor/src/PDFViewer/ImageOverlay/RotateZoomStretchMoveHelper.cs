@@ -36,8 +36,8 @@ namespace PDFEditor.PDFViewer.ImageOverlay
             //Instead of absolute positions, it works better to use relative positions            
             int dxMouseMove = cursorLocation.X - _mousePreviousPointToClient.X;
 
-            float diameter = dxMouseMove / 1;
-            int dxRotation = (int)(diameter * 1f);                
+            float degrees = dxMouseMove / 1;
+            int dxRotation = (int)(degrees * 1f);                
             
             _userRotate = true;
             ((IRotateClient)_client).RotationAngle += dxRotation;

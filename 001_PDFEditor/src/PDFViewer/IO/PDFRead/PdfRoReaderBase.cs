@@ -126,8 +126,8 @@ namespace PDFEditor.PDFViewer.IO.PDFRead
                 // of 96 becomes 72.
                 Double ry = (_pdfDocViewer.GetPageSize(
                     _pdfDocViewer.CurrentPage).Height);
-                double zoomPercent = ry / _pdfDocViewer.PageHeight;
-                _pdfDocViewer.RenderDPI = _pdfDocViewer.RenderDPI * zoomPercent;
+                double zoomFactor = ry / _pdfDocViewer.PageHeight;
+                _pdfDocViewer.RenderDPI = _pdfDocViewer.RenderDPI * zoomFactor;
             }
             else
             {
