@@ -13,7 +13,7 @@ namespace PDFEditor.PDFViewer.MainView
         int _columns = 3;
         int _padding;
         int _displayCells = 1;
-        Zoomable _hoveded;
+        Zoomable _hovered;
         List<Zoomable> _zoomablePages;
         List<Zoomable> _zoomablePageBorders;
         ThreadSafeGraphicItemArray _pages = new ThreadSafeGraphicItemArray();
@@ -152,10 +152,10 @@ namespace PDFEditor.PDFViewer.MainView
             p.Dispose();
 
             // The hover outline is drawn after all pages so that no page paints over it.
-            if (_hoveded != null)
+            if (_hovered != null)
             {
                 Pen selectP = new Pen(Color.Aqua, 2);
-                rect = _hoveded.GetDrawingRectangle(zoomLevel);
+                rect = _hovered.GetDrawingRectangle(zoomLevel);
                 rect.Offset(0, _deltaY);
                 g.DrawRectangle(selectP, rect);
                 selectP.Dispose();
@@ -242,7 +242,7 @@ namespace PDFEditor.PDFViewer.MainView
         {
             get
             {
-                if (_hoveded == null)
+                if (_hovered == null)
                 {
                     return -1;
                 }
@@ -253,7 +253,7 @@ namespace PDFEditor.PDFViewer.MainView
                     {
                         foreach (var page in row)
                         {
-                            if (_hoveded == page)
+                            if (_hovered == page)
                             {
                                 return index;
                             }
@@ -272,7 +272,7 @@ namespace PDFEditor.PDFViewer.MainView
                     {
                         if (index == value)
                         {
-                            _hoveded = page;
+                            _hovered = page;
                             return;
                         }
                         index++;
@@ -305,7 +305,7 @@ namespace PDFEditor.PDFViewer.MainView
                     for (int i = 0; i < currentGItem.Fields.Count; i++)
                     {
                         var field = ordered[i];
-                        if (field.IsAnyWidgetImageClicked(point, zoomLevel, _hoveded, out widget))
+                        if (field.IsAnyWidgetImageClicked(point, zoomLevel, _hovered, out widget))
                         {
                             // Outside fill mode only extra-control widgets count; any other hit is
                             // dropped and the search goes on to the fields beneath it.

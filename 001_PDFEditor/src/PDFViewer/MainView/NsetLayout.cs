@@ -48,7 +48,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         private int _padding;
         private GraphicItem[] _pages;
-        private Zoomable _hoveded;
+        private Zoomable _hovered;
 
         private List<Zoomable> _zoomablePages;
         private List<Zoomable> _zoomablePageBorders;
@@ -238,12 +238,12 @@ namespace PDFEditor.PDFViewer.MainView
             
 
             //draw hovered border
-            if (this._hoveded != null)
+            if (this._hovered != null)
             {
                 // Drawn after all pages so the hover frame sits over neighbouring borders.
                 using (Pen p = new Pen(Color.Aqua, 2))
                 {
-                    g.DrawRectangle(p, _hoveded.GetDrawingRectangle(zoomLevel));
+                    g.DrawRectangle(p, _hovered.GetDrawingRectangle(zoomLevel));
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace PDFEditor.PDFViewer.MainView
             get
             {
                 // -1 means nothing is hovered.
-                if (_hoveded == null)
+                if (_hovered == null)
                 {
                     return -1;
                 }
@@ -365,7 +365,7 @@ namespace PDFEditor.PDFViewer.MainView
                     foreach (Zoomable z in r)
                     {
                         // Compared by reference; the result is the flat row-major position.
-                        if ((object)_hoveded == (object)z)
+                        if ((object)_hovered == (object)z)
                         {
                             return index;
                         }
@@ -385,7 +385,7 @@ namespace PDFEditor.PDFViewer.MainView
                     {
                         if (index == value)
                         {
-                            _hoveded = z;
+                            _hovered = z;
                             return;
                         }
 
@@ -417,7 +417,7 @@ namespace PDFEditor.PDFViewer.MainView
                 {
                     IField fWidget = fList[i];
                     //only form if clicked
-                    if (fWidget.IsAnyWidgetImageClicked(point, zoomLevel, _hoveded, out widget))
+                    if (fWidget.IsAnyWidgetImageClicked(point, zoomLevel, _hovered, out widget))
                     {
                         // Outside fill mode only extra controls react to a click. Other widgets
                         // are passed over so that a field beneath can still be hit.
