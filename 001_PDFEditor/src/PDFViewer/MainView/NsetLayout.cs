@@ -78,7 +78,7 @@ namespace PDFEditor.PDFViewer.MainView
             // Groups pages into rows of _columns slots in row-major order. A null page still takes
             // its slot but adds no width, so later pages in that row shift left. For example, 7
             // pages in 3 columns give rows of 3, 3 and 1.
-            List<Zoomable> zoombleOnPage = new List<Zoomable>();
+            List<Zoomable> zoomableRow = new List<Zoomable>();
 
             DisposeRows();
             this._rows = new List<List<Zoomable>>();
@@ -86,17 +86,16 @@ namespace PDFEditor.PDFViewer.MainView
             _zoomablePages = new List<Zoomable>();
             _zoomablePageBorders = new List<Zoomable>();
             double tLeft = 0, tTop = 0;
-            int row, index;
+            int column, rowCount;
             int rowHeight = 0;
             for (int i = 0; i < gItems.Length; i++)
             {
-                // "row" is the column position within the current row; "index" is the number of
-                // rows stored so far.
-                row = i % _columns;
-                index = _rows.Count();
-                if (row == 0)
+                // The position within the current row, and the number of rows stored so far.
+                column = i % _columns;
+                rowCount = _rows.Count();
+                if (column == 0)
                 {
-                    zoombleOnPage = new List<Zoomable>();
+                    zoomableRow = new List<Zoomable>();
                 }
 
                 if (gItems[i] != null)
@@ -104,8 +103,8 @@ namespace PDFEditor.PDFViewer.MainView
                     // Padding offsets grow with the slot. With padding 15, column 2 of row 1 (both
                     // 0-based) gets 45 on the left and 30 on top, on top of the accumulated page
                     // widths and heights.
-                    Zoomable zoomableObject = new Zoomable(_padding * (1 + row), 
-                        _padding * (1 + index),
+                    Zoomable zoomableObject = new Zoomable(_padding * (1 + column), 
+                        _padding * (1 + rowCount),
                         gItems[i].FullSize.Width, 
                         gItems[i].FullSize.Height, 
                         tLeft, 
@@ -114,7 +113,7 @@ namespace PDFEditor.PDFViewer.MainView
 
                     _zoomablePages.Add(zoomableObject);
                     _zoomablePageBorders.Add(zoomableObject);
-                    zoombleOnPage.Add(zoomableObject);
+                    zoomableRow.Add(zoomableObject);
 
                     tLeft += gItems[i].FullSize.Width;
                     if (rowHeight < gItems[i].FullSize.Height)
@@ -128,17 +127,17 @@ namespace PDFEditor.PDFViewer.MainView
                 if ((i + 1) % this._columns == 0)
                 {
                     tLeft = 0;
-                    this._rows.Add(zoombleOnPage);
-                    zoombleOnPage = new List<Zoomable>();
+                    this._rows.Add(zoomableRow);
+                    zoomableRow = new List<Zoomable>();
                     tTop += rowHeight;
                     rowHeight = 0;
                 }
             }
 
             // Only a partial last row needs adding here; full rows were stored inside the loop.
-            if (zoombleOnPage.Count > 0)
+            if (zoomableRow.Count > 0)
             {
-                this._rows.Add(zoombleOnPage);
+                this._rows.Add(zoomableRow);
             }
         }
 
@@ -293,7 +292,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         public double GetZoomForBestWidthFit(int width)
         {
-            Rectangle rButtonSelect;
+            Rectangle rect;
             int rWidth = 0;
             int wBestFit = 0;
             foreach (List<Zoomable> r in _rows)
@@ -301,10 +300,10 @@ namespace PDFEditor.PDFViewer.MainView
                 rWidth = 0;
                 foreach (Zoomable z in r)
                 {
-                    rButtonSelect = z.GetDrawingRectangle(1.0);
+                    rect = z.GetDrawingRectangle(1.0);
                     // The last page's right edge at zoom 1 gives the row width, including the
                     // padding to its left.
-                    rWidth = rButtonSelect.Left + rButtonSelect.Width;
+                    rWidth = rect.Left + rect.Width;
                 }
                 if (wBestFit < rWidth)
                 {
@@ -319,11 +318,11 @@ namespace PDFEditor.PDFViewer.MainView
 
             // Rounded down to hundredths, then one step lower, to stay under the limit. Example:
             // width 1017 with a 17 px scroll bar and wBestFit 500 gives 2.00, then 1.99.
-            double _p = (1.0 * width) / (1.0 * wBestFit);
-            _p = Math.Floor(_p*100);
-            _p--;
-            _p /= 100.0;
-            return _p;
+            double zoom = (1.0 * width) / (1.0 * wBestFit);
+            zoom = Math.Floor(zoom*100);
+            zoom--;
+            zoom /= 100.0;
+            return zoom;
         }
 
         public Rectangle[] GetPagesStretched(double zoomLevel)
@@ -341,8 +340,8 @@ namespace PDFEditor.PDFViewer.MainView
             {
                 foreach (Zoomable z in r)
                 {
-                    Rectangle rButtonSelect = z.GetDrawingRectangle(zoomLevel);
-                    rList.Add(rButtonSelect);
+                    Rectangle rect = z.GetDrawingRectangle(zoomLevel);
+                    rList.Add(rect);
                 }
             }
 
@@ -415,9 +414,9 @@ namespace PDFEditor.PDFViewer.MainView
 
                 for (int i = 0; i < page.Fields.Count; i++)
                 {
-                    IField fWidget = fList[i];
+                    IField field = fList[i];
                     //only form if clicked
-                    if (fWidget.IsAnyWidgetImageClicked(point, zoomLevel, _hovered, out widget))
+                    if (field.IsAnyWidgetImageClicked(point, zoomLevel, _hovered, out widget))
                     {
                         // Outside fill mode only extra controls react to a click. Other widgets
                         // are passed over so that a field beneath can still be hit.
@@ -429,7 +428,7 @@ namespace PDFEditor.PDFViewer.MainView
 
                         // The clicked field's ZIndex is updated and the list is re-sorted into
                         // drawing order.
-                        ZIndexSorter.UpdateZIndex(page.Fields, fWidget, null);
+                        ZIndexSorter.UpdateZIndex(page.Fields, field, null);
                         page.Fields = page.Fields.OrderByDescending(f => f.ZIndex).ToList();
                         return true;
                     }
