@@ -59,8 +59,8 @@ namespace PDFEditor.PDFViewer.MainView
                             // The state is applied to the field first, so the value passed to the
                             // reader already holds the restored state.
                             f.SetCurrentState(state);
-                            ImageOverlayValue ii = (ImageOverlayValue)f.Value;
-                            pdfView.GetImageReader().UpdateWatermark(ii);                            
+                            ImageOverlayValue value = (ImageOverlayValue)f.Value;
+                            pdfView.GetImageReader().UpdateWatermark(value);                            
                         }
                     }
                     break;
@@ -75,8 +75,8 @@ namespace PDFEditor.PDFViewer.MainView
                                 continue;
 
                             f.SetCurrentState(state);
-                            ImageOverlayValue ii = (ImageOverlayValue)f.Value;
-                            pdfView.GetImageReader().UpdateSignature(stateInfo.PageNumber, ii);
+                            ImageOverlayValue value = (ImageOverlayValue)f.Value;
+                            pdfView.GetImageReader().UpdateSignature(stateInfo.PageNumber, value);
                         }
                     }
                     break;
@@ -94,8 +94,8 @@ namespace PDFEditor.PDFViewer.MainView
                                 continue;
 
                             f.SetCurrentState(state);
-                            TextOverlay.TextOverlayValue ii = (TextOverlay.TextOverlayValue)f.Value;
-                            pdfView.GetImageReader().UpdateTextOverlay(stateInfo.PageNumber, ii);
+                            TextOverlay.TextOverlayValue value = (TextOverlay.TextOverlayValue)f.Value;
+                            pdfView.GetImageReader().UpdateTextOverlay(stateInfo.PageNumber, value);
                         }
                     }
                     break;
@@ -140,21 +140,21 @@ namespace PDFEditor.PDFViewer.MainView
                             // file has been moved or deleted since the control was created.
                             Image image = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue tmp1 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
-                            tmp1.Id = stateInfo.ID;
-                            tmp1.CreationParameters = p;
-                            tmp1.Image = image;
-                            tmp1.Angle = p.Angle;
-                            tmp1.ZoomLevel = p.ZoomLevel;
-                            tmp1.Location = p.Location;
-                            tmp1.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            tmp1.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+                            ImageOverlay.ImageOverlayValue watermark = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
+                            watermark.Id = stateInfo.ID;
+                            watermark.CreationParameters = p;
+                            watermark.Image = image;
+                            watermark.Angle = p.Angle;
+                            watermark.ZoomLevel = p.ZoomLevel;
+                            watermark.Location = p.Location;
+                            watermark.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            watermark.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
 
                             // The rebuilt location is remembered here, so later moves are measured
                             // from the restored position.
-                            tmp1.RememberThisLocation(tmp1.Location);
+                            watermark.RememberThisLocation(watermark.Location);
 
-                            reader.AddWatermark(tmp1);                            
+                            reader.AddWatermark(watermark);                            
                             
                             pdfView.CloseWidget();
                             pdfView.ForceReReadFields(skipRedraw: false);
@@ -164,18 +164,18 @@ namespace PDFEditor.PDFViewer.MainView
 
                             Image image2 = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue tmp2 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
-                            tmp2.Id = stateInfo.ID;
-                            tmp2.CreationParameters = p;
-                            tmp2.Image = image2;
-                            tmp2.Angle = p.Angle;
-                            tmp2.ZoomLevel = p.ZoomLevel;
-                            tmp2.Location = p.Location;
-                            tmp2.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            tmp2.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+                            ImageOverlay.ImageOverlayValue signature = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
+                            signature.Id = stateInfo.ID;
+                            signature.CreationParameters = p;
+                            signature.Image = image2;
+                            signature.Angle = p.Angle;
+                            signature.ZoomLevel = p.ZoomLevel;
+                            signature.Location = p.Location;
+                            signature.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            signature.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
 
-                            tmp2.RememberThisLocation(tmp2.Location);
-                            reader.AddSignature(stateInfo.PageNumber, tmp2);                            
+                            signature.RememberThisLocation(signature.Location);
+                            reader.AddSignature(stateInfo.PageNumber, signature);                            
                             
                             pdfView.CloseWidget();
                             pdfView.ForceReReadFields(skipRedraw: false);
@@ -187,20 +187,20 @@ namespace PDFEditor.PDFViewer.MainView
                             // parameters.
                             Image image3 = new Bitmap(150, 50);
 
-                            TextOverlay.TextOverlayValue tmp3 = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
-                            tmp3.Id = stateInfo.ID;
-                            tmp3.CreationParameters = p;
-                            tmp3.Image = image3;
-                            tmp3.Angle = p.Angle;
-                            tmp3.ZoomLevel = p.ZoomLevel;
-                            tmp3.Location = p.Location;
-                            tmp3.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            tmp3.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+                            TextOverlay.TextOverlayValue textOverlay = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
+                            textOverlay.Id = stateInfo.ID;
+                            textOverlay.CreationParameters = p;
+                            textOverlay.Image = image3;
+                            textOverlay.Angle = p.Angle;
+                            textOverlay.ZoomLevel = p.ZoomLevel;
+                            textOverlay.Location = p.Location;
+                            textOverlay.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            textOverlay.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
 
-                            tmp3.RememberThisLocation(tmp3.Location);
-                            tmp3.Textbehind = p.Textbehind;
-                            tmp3.StyleSettings = p.StyleSettings;
-                            reader.AddTextOverlay(stateInfo.PageNumber, tmp3);                            
+                            textOverlay.RememberThisLocation(textOverlay.Location);
+                            textOverlay.Textbehind = p.Textbehind;
+                            textOverlay.StyleSettings = p.StyleSettings;
+                            reader.AddTextOverlay(stateInfo.PageNumber, textOverlay);                            
                             
                             pdfView.CloseWidget();
                             pdfView.ForceReReadFields(skipRedraw: false);
@@ -316,19 +316,19 @@ namespace PDFEditor.PDFViewer.MainView
                         case EFieldType.Watermark:
                             Image image = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue tmp1 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
-                            tmp1.Id = stateInfo.ID;
-                            tmp1.CreationParameters = p;
-                            tmp1.Image = image;
-                            tmp1.Angle = p.Angle;
-                            tmp1.ZoomLevel = p.ZoomLevel;
-                            tmp1.Location = p.Location;
-                            tmp1.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            tmp1.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+                            ImageOverlay.ImageOverlayValue watermark = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
+                            watermark.Id = stateInfo.ID;
+                            watermark.CreationParameters = p;
+                            watermark.Image = image;
+                            watermark.Angle = p.Angle;
+                            watermark.ZoomLevel = p.ZoomLevel;
+                            watermark.Location = p.Location;
+                            watermark.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            watermark.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
 
-                            tmp1.RememberThisLocation(tmp1.Location);
+                            watermark.RememberThisLocation(watermark.Location);
 
-                            reader.AddWatermark(tmp1);
+                            reader.AddWatermark(watermark);
                             pdfView.CloseWidget();
 
                             break;
@@ -336,38 +336,38 @@ namespace PDFEditor.PDFViewer.MainView
 
                             Image image2 = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue tmp2 = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
-                            tmp2.Id = stateInfo.ID;
-                            tmp2.CreationParameters = p;
-                            tmp2.Image = image2;
-                            tmp2.Angle = p.Angle;
-                            tmp2.ZoomLevel = p.ZoomLevel;
-                            tmp2.Location = p.Location;
-                            tmp2.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            tmp2.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+                            ImageOverlay.ImageOverlayValue signature = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
+                            signature.Id = stateInfo.ID;
+                            signature.CreationParameters = p;
+                            signature.Image = image2;
+                            signature.Angle = p.Angle;
+                            signature.ZoomLevel = p.ZoomLevel;
+                            signature.Location = p.Location;
+                            signature.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            signature.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
 
-                            tmp2.RememberThisLocation(tmp2.Location);
-                            reader.AddSignature(stateInfo.PageNumber, tmp2);
+                            signature.RememberThisLocation(signature.Location);
+                            reader.AddSignature(stateInfo.PageNumber, signature);
                             pdfView.CloseWidget();
 
                             break;
                         case EFieldType.TextOverlay:
                             Image image3 = new Bitmap(150, 50);
 
-                            TextOverlay.TextOverlayValue tmp3 = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
-                            tmp3.Id = stateInfo.ID;
-                            tmp3.CreationParameters = p;
-                            tmp3.Image = image3;
-                            tmp3.Angle = p.Angle;
-                            tmp3.ZoomLevel = p.ZoomLevel;
-                            tmp3.Location = p.Location;
-                            tmp3.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            tmp3.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
+                            TextOverlay.TextOverlayValue textOverlay = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
+                            textOverlay.Id = stateInfo.ID;
+                            textOverlay.CreationParameters = p;
+                            textOverlay.Image = image3;
+                            textOverlay.Angle = p.Angle;
+                            textOverlay.ZoomLevel = p.ZoomLevel;
+                            textOverlay.Location = p.Location;
+                            textOverlay.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
+                            textOverlay.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
 
-                            tmp3.RememberThisLocation(tmp3.Location);
-                            tmp3.Textbehind = p.Textbehind;
-                            tmp3.StyleSettings = p.StyleSettings;
-                            reader.AddTextOverlay(stateInfo.PageNumber, tmp3);
+                            textOverlay.RememberThisLocation(textOverlay.Location);
+                            textOverlay.Textbehind = p.Textbehind;
+                            textOverlay.StyleSettings = p.StyleSettings;
+                            reader.AddTextOverlay(stateInfo.PageNumber, textOverlay);
                             pdfView.CloseWidget();
 
                             break;
