@@ -134,7 +134,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         private static Point GetDefaulControlCreationLocation(Zoomable zoombable, double zoomLevel, Rectangle visibleArea, Size controlSize, out Rectangle availableRoom, out bool isPageVisible)
         {
-            Rectangle rVal = new Rectangle();
+            Rectangle visiblePart = new Rectangle();
             Rectangle highlightedRectangle = zoombable.GetDrawingRectangle(zoomLevel);
             isPageVisible = true;
             int verticalScroll = visibleArea.Top;
@@ -142,53 +142,53 @@ namespace PDFEditor.PDFViewer.MainView
 
             // Pixels of the page hidden above the visible area. This is 0 when the page top is on
             // screen.
-            int denormalizedLeft = verticalScroll - highlightedRectangle.Top;
-            if (denormalizedLeft < 0)
+            int hiddenAbove = verticalScroll - highlightedRectangle.Top;
+            if (hiddenAbove < 0)
             {
-                denormalizedLeft = 0;
+                hiddenAbove = 0;
             }
 
             // Bottom edge of the visible area, in content coordinates.
-            int denormalizedTop = verticalScroll + visibleArea.Height;
+            int visibleBottom = verticalScroll + visibleArea.Height;
             // Pixels of the page hidden below the visible area, clamped to 0 below.
-            int denormalizedBottom = highlightedRectangle.Bottom - denormalizedTop;
-            if (denormalizedBottom < 0)
+            int hiddenBelow = highlightedRectangle.Bottom - visibleBottom;
+            if (hiddenBelow < 0)
             {
-                denormalizedBottom = 0;
+                hiddenBelow = 0;
             }
 
             // Pixels of the page hidden to the left of the visible area.
-            int denormalizedRight = horizontalScroll - highlightedRectangle.Left;
-            if (denormalizedRight < 0)
+            int hiddenLeft = horizontalScroll - highlightedRectangle.Left;
+            if (hiddenLeft < 0)
             {
-                denormalizedRight = 0;
+                hiddenLeft = 0;
             }
 
             int actualRightDrawingBoundary = (horizontalScroll + visibleArea.Width);
             // Pixels of the page hidden past the right edge of the parent's client area.
-            int denormalizedLeftForLeft = highlightedRectangle.Right - actualRightDrawingBoundary;
-            if (denormalizedLeftForLeft < 0)
+            int hiddenRight = highlightedRectangle.Right - actualRightDrawingBoundary;
+            if (hiddenRight < 0)
             {
-                denormalizedLeftForLeft = 0;
+                hiddenRight = 0;
             }
 
             // The visible part of the page, in page pixels at the current zoom. The hidden amounts
             // are subtracted from the full page size.
-            rVal = new Rectangle(denormalizedRight,
-                                  denormalizedLeft,
-                                  highlightedRectangle.Width - denormalizedLeftForLeft - denormalizedRight,
-                                  highlightedRectangle.Height - denormalizedBottom - denormalizedLeft);
+            visiblePart = new Rectangle(hiddenLeft,
+                                         hiddenAbove,
+                                         highlightedRectangle.Width - hiddenRight - hiddenLeft,
+                                         highlightedRectangle.Height - hiddenBelow - hiddenAbove);
             // Divide by the zoom to convert to unzoomed page units, which is where field
             // rectangles live. For example, 400 pixels at zoom 2 becomes 200.
-            rVal = new Rectangle((int)(1.0 * rVal.Left / zoomLevel),
-                                 (int)(1.0 * rVal.Top / zoomLevel),
-                                 (int)(1.0 * rVal.Width / zoomLevel),
-                                 (int)(1.0 * rVal.Height / zoomLevel));
-            availableRoom = rVal;
+            visiblePart = new Rectangle((int)(1.0 * visiblePart.Left / zoomLevel),
+                                        (int)(1.0 * visiblePart.Top / zoomLevel),
+                                        (int)(1.0 * visiblePart.Width / zoomLevel),
+                                        (int)(1.0 * visiblePart.Height / zoomLevel));
+            availableRoom = visiblePart;
             // Centre the control in the visible part of the page, clamped so it never starts at a
             // negative coordinate.
-            Point newLeftUpperCorner = new Point(rVal.Left + rVal.Width / 2 - controlSize.Width / 2,
-                                                 rVal.Top + rVal.Height / 2 - controlSize.Height / 2);
+            Point newLeftUpperCorner = new Point(visiblePart.Left + visiblePart.Width / 2 - controlSize.Width / 2,
+                                                 visiblePart.Top + visiblePart.Height / 2 - controlSize.Height / 2);
             if (newLeftUpperCorner.X < 0)
             {
                 newLeftUpperCorner.X = 0;
@@ -251,12 +251,12 @@ namespace PDFEditor.PDFViewer.MainView
                 // Move one band further from the centre. The step is positive while bandNumber is
                 // positive and negative once it has gone negative.
                 bandNumber += bandNumber < 0 ? -1 : 1;
-                Point rVal = new Point(availableRoom.Left + availableRoom.Width / 2,
-                                       availableRoom.Top + availableRoom.Height / 2);
+                Point centre = new Point(availableRoom.Left + availableRoom.Width / 2,
+                                         availableRoom.Top + availableRoom.Height / 2);
                 // Place the control on a band offset horizontally from the centre by 21 units per
                 // band.
-                Point upperLeftCorner = new Point(rVal.X - controlSize.Width / 2 + 21 * bandNumber,
-                                                 rVal.Y - controlSize.Height / 2);
+                Point upperLeftCorner = new Point(centre.X - controlSize.Width / 2 + 21 * bandNumber,
+                                                 centre.Y - controlSize.Height / 2);
 
                 if ((upperLeftCorner.Y < availableRoom.Top) ||
                     (upperLeftCorner.Y + controlSize.Height > availableRoom.Bottom) ||
@@ -269,8 +269,8 @@ namespace PDFEditor.PDFViewer.MainView
                         // The positive bands ran out of room, so switch to the first band on the
                         // left side.
                         bandNumber = -1;
-                        upperLeftCorner = new Point(rVal.X + 21 * bandNumber,
-                                                    rVal.Y);
+                        upperLeftCorner = new Point(centre.X + 21 * bandNumber,
+                                                    centre.Y);
                         if ((upperLeftCorner.Y < availableRoom.Top) ||
                             (upperLeftCorner.Y + controlSize.Height > availableRoom.Bottom) ||
                             (upperLeftCorner.X < availableRoom.Left) ||
@@ -417,11 +417,11 @@ namespace PDFEditor.PDFViewer.MainView
                 return;
             }
             CloseWidget();
-            int pageNumber = e.NewValue;
+            int scrollValue = e.NewValue;
             // Page images are only fetched once scrolling ends. While the thumb is being dragged,
             // only the layout offset moves.
             _queryImages = e.Type == ScrollEventType.EndScroll;
-            RedrawPages(pageNumber);
+            RedrawPages(scrollValue);
             Invalidate();
         }
 
@@ -583,11 +583,11 @@ namespace PDFEditor.PDFViewer.MainView
         protected override void ReadLayoutData(int pageNumber)
         {
             List<int> pagesRequiredForHDPages = new List<int>();
-            int dataRectangles = _layoutTemplate.DisplayCells;
+            int displayCells = _layoutTemplate.DisplayCells;
             List<GraphicItem> datasets = new List<GraphicItem>();
             GraphicItem itemDs;
             // Near the end of the document fewer pages than cells are left.
-            for (int i = 0; i < dataRectangles && pageNumber + i < PagesCount; i++)
+            for (int i = 0; i < displayCells && pageNumber + i < PagesCount; i++)
             {
                 itemDs = _imageReader.GetPage(pageNumber + i, !FillMode);
                 pagesRequiredForHDPages.Add(pageNumber + i);
