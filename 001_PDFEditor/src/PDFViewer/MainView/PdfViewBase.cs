@@ -254,7 +254,7 @@ namespace PDFEditor.PDFViewer.MainView
         /// </summary>
         protected void PDFView_MouseDown(object sender, MouseEventArgs e)
         {
-            var t = new Point(e.X, e.Y);
+            var point = new Point(e.X, e.Y);
 
             //to make sure there are no old widgets under the cursor, we close the last one, if any.
             CloseWidget();
@@ -265,7 +265,7 @@ namespace PDFEditor.PDFViewer.MainView
 
 
             Widget outW;
-            if (HelperFillableDocument.TryActivateControl(this, _layoutTemplate, ref _fieldControl, t, PDFView_CheckedChanged,
+            if (HelperFillableDocument.TryActivateControl(this, _layoutTemplate, ref _fieldControl, point, PDFView_CheckedChanged,
                                                       watermark_Modified, watermark_StateModified, watermark_Modified, t_Leave, out outW))
             {
                 Controls.Add(_fieldControl);

@@ -597,9 +597,9 @@ namespace PDFEditor.PDFViewer.MainView
         {
             // The delegate is copied to a local first so a handler removed on another thread
             // between the null check and the call cannot cause a null invocation.
-            var uiVersion = this.StateChanged;
-            if (uiVersion != null)
-                uiVersion(sender, e);
+            var handler = this.StateChanged;
+            if (handler != null)
+                handler(sender, e);
 
         }
 
@@ -645,7 +645,7 @@ namespace PDFEditor.PDFViewer.MainView
         private void Flows_UpdatePdfViewSizeAndLocation()
         {
             // some private varialbes to simplify the code:
-            Size _tmpSize = this.ClientSize;
+            Size clientSize = this.ClientSize;
 
             // Suppresses repaints and nested layout passes while the view's size and location
             // change below.
@@ -662,10 +662,10 @@ namespace PDFEditor.PDFViewer.MainView
             int finalLeft;
             // A page narrower than the usable width is centred horizontally; a wider one starts at
             // 0 and is reached through the horizontal scrollbar.
-            if (desiredSize.Width <= _tmpSize.Width - SystemInformation.HorizontalScrollBarHeight)
+            if (desiredSize.Width <= clientSize.Width - SystemInformation.HorizontalScrollBarHeight)
             {
                 // shift horizontal location
-                finalLeft = (_tmpSize.Width - SystemInformation.HorizontalScrollBarHeight - desiredSize.Width) / 2;
+                finalLeft = (clientSize.Width - SystemInformation.HorizontalScrollBarHeight - desiredSize.Width) / 2;
             }
             else
             {
@@ -675,7 +675,7 @@ namespace PDFEditor.PDFViewer.MainView
             bool hScrollVisible = finalWidth > this.ClientSize.Width - SystemInformation.HorizontalScrollBarHeight;
             // When the horizontal scrollbar is shown, the usable height shrinks by the width of
             // one scrollbar strip.
-            int wv = ClientRectangle.Height - (hScrollVisible ? SystemInformation.VerticalScrollBarWidth : 0);
+            int visibleHeight = ClientRectangle.Height - (hScrollVisible ? SystemInformation.VerticalScrollBarWidth : 0);
 
             // LargeChange is added because a scrollbar's Value can only reach Maximum -
             // LargeChange + 1, so without it the right edge of the page could not be scrolled into
@@ -688,14 +688,14 @@ namespace PDFEditor.PDFViewer.MainView
 
             // A page shorter than the usable height is centred vertically; a taller one is clipped
             // to the visible height and scrolled by the flow view.
-            if (wv > desiredSize.Height) // page smaller than visible area
+            if (visibleHeight > desiredSize.Height) // page smaller than visible area
             {
                 _pdfview.AsControl.Size = new Size(finalWidth, desiredSize.Height);
-                _pdfview.AsControl.Top = (wv - desiredSize.Height) / 2;
+                _pdfview.AsControl.Top = (visibleHeight - desiredSize.Height) / 2;
             }
             else
             {
-                _pdfview.AsControl.Size = new Size(finalWidth, wv);
+                _pdfview.AsControl.Size = new Size(finalWidth, visibleHeight);
                 _pdfview.AsControl.Top = 0;
             }
 

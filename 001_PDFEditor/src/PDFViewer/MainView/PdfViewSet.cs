@@ -54,20 +54,20 @@ namespace PDFEditor.PDFViewer.MainView
             // Cells are filled from pageNumber onward, so pageNumber 4 with two cells asks the
             // reader for pages 4 and 5.
             int displayCells = _layoutTemplate.DisplayCells;
-            List<int> list = new List<int>();
-            List<PDFEditor.PDFViewer.GraphicItem> list2 = new List<PDFEditor.PDFViewer.GraphicItem>();
+            List<int> pageNumbers = new List<int>();
+            List<PDFEditor.PDFViewer.GraphicItem> pages = new List<PDFEditor.PDFViewer.GraphicItem>();
             for (int i = 0; i < displayCells; i++)
             {
                 PDFEditor.PDFViewer.GraphicItem page = _imageReader.GetPage(pageNumber + i, !FillMode);
-                list.Add(pageNumber + i);
-                list2.Add(page);
+                pageNumbers.Add(pageNumber + i);
+                pages.Add(page);
             }
             // The layout gets the first page images before any better image is requested, so the
             // view has something to draw while the better images are read.
-            _layoutTemplate.SetData(list2.ToArray(), this);
-            for (int j = 0; j < list.Count; j++)
+            _layoutTemplate.SetData(pages.ToArray(), this);
+            for (int j = 0; j < pageNumbers.Count; j++)
             {
-                _imageReader.GetBetterPageImage(list[j], !FillMode);
+                _imageReader.GetBetterPageImage(pageNumbers[j], !FillMode);
             }
         }
 
