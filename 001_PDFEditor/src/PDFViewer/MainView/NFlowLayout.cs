@@ -487,8 +487,7 @@ namespace PDFEditor.PDFViewer.MainView
                 z++;
             }
             height += _padding * (_rows.Count() + 1);
-            var resultSize = new Size(width, height);
-            return resultSize;
+            return new Size(width, height);
         }
         GraphicItem GetGraphicItem(int itemIndex)
         {

@@ -186,9 +186,7 @@ namespace PDFEditor.PDFViewer.MainView
             }
 
             h += _padding * (this._rows.Count() + 1);
-            Size p = new Size(w, h);
-
-            return  p;
+            return new Size(w, h);
         }
         #endregion
 
@@ -340,8 +338,7 @@ namespace PDFEditor.PDFViewer.MainView
             {
                 foreach (Zoomable z in r)
                 {
-                    Rectangle rect = z.GetDrawingRectangle(zoomLevel);
-                    rList.Add(rect);
+                    rList.Add(z.GetDrawingRectangle(zoomLevel));
                 }
             }
 
@@ -467,8 +464,7 @@ namespace PDFEditor.PDFViewer.MainView
                     {
                         if (currInd == index)
                         {
-                            var _gItem = (GraphicItem) z.Reference;
-                            return _gItem;
+                            return (GraphicItem) z.Reference;
                         }
 
                         currInd++;

@@ -507,9 +507,7 @@ namespace PDFEditor.PDFViewer.MainView
             var x = 0 + rt.Left + point.X * _zoomLevel - Parent.ClientRectangle.Width / 2;
             var y = rt.Top + point.Y * _zoomLevel - Parent.ClientRectangle.Height / 2;
 
-            var p = new Point((int)x, (int)y);
-
-            ((Panel)Parent).AutoScrollPosition = p;
+            ((Panel)Parent).AutoScrollPosition = new Point((int)x, (int)y);
         }
 
         public int PagesCount { get { return _PagesCount; } set { _PagesCount = value; } }
@@ -634,8 +632,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         public double GetZoomForBestWidthFit(int width)
         {
-            var zlf = _layoutTemplate.GetZoomForBestWidthFit(width);
-            return zlf;
+            return _layoutTemplate.GetZoomForBestWidthFit(width);
         }
 
         /// <summary>
@@ -665,8 +662,7 @@ namespace PDFEditor.PDFViewer.MainView
         {
             // Size of the whole layout at the current zoom. Listeners use it to size the scroll
             // area.
-            var size = _layoutTemplate.GetSizeForZoom(_zoomLevel);
-            return size;
+            return _layoutTemplate.GetSizeForZoom(_zoomLevel);
         }
 
         public void CopyObject(PdfViewBase source, EDisplayMode displayMode, Action copyEventsCallback)

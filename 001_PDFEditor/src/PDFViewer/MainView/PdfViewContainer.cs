@@ -440,9 +440,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         private IPdfView GetNewPdfView()
         {
-            IPdfView view;
-            view = new PdfViewSet();
-            return view;
+            return new PdfViewSet();
         }
 
         private void SetEvents()

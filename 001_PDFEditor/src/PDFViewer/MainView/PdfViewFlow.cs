@@ -28,8 +28,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         protected override ILayoutTemplate GetNewDefaultLayout()
         {
-            ILayoutTemplate rVal = new NSetLayout(1, 1, 15);
-            return rVal;
+            return new NSetLayout(1, 1, 15);
         }
 
         protected override void SetLayout()

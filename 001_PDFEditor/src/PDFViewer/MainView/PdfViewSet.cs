@@ -24,8 +24,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         protected override ILayoutTemplate GetNewDefaultLayout()
         {
-            ILayoutTemplate layoutTemplate = new NSetLayout(1, 1, 15);
-            return layoutTemplate;
+            return new NSetLayout(1, 1, 15);
         }
 
         protected override void SetLayout()

@@ -116,11 +116,10 @@ namespace PDFEditor.PDFViewer.MainView
         {
             Size sz = GetSizeForZoom(zoomLevel);
             Point tl = GetTLForZoom(zoomLevel);
-            Rectangle rect = new Rectangle(
+            return new Rectangle(
                                     _originalX + tl.X,
                                     _originalY + tl.Y,
                                     sz.Width, sz.Height);
-            return rect;
         }
 
         /// <summary>
