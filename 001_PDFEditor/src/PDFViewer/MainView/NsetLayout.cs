@@ -361,7 +361,7 @@ namespace PDFEditor.PDFViewer.MainView
                     foreach (Zoomable z in r)
                     {
                         // Compared by reference; the result is the flat row-major position.
-                        if ((object)_hovered == (object)z)
+                        if (_hovered == z)
                         {
                             return index;
                         }

@@ -297,7 +297,7 @@ namespace PDFEditor.PDFViewer.MainView
         /// <param name="skipRedraw"></param>.
         public void DeleteExtraControl(bool skipRedraw = false)
         {
-            (_pdfview as IFillableDocument).DeleteExtraControl(skipRedraw);
+            _pdfview.DeleteExtraControl(skipRedraw);
         }
         public void ForceReReadPageAndFields()
         {
@@ -312,7 +312,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         public void ForceReReadFields(bool skipRedraw = false)
         {
-            (_pdfview as IPdfDocumentView).ForceReReadFields(skipRedraw);
+            _pdfview.ForceReReadFields(skipRedraw);
         }
 
         #region IPdfViewport Members
