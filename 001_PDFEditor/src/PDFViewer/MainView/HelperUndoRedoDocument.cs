@@ -140,7 +140,7 @@ namespace PDFEditor.PDFViewer.MainView
                             // file has been moved or deleted since the control was created.
                             Image image = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue watermark = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
+                            ImageOverlayValue watermark = ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
                             watermark.Id = stateInfo.ID;
                             watermark.CreationParameters = p;
                             watermark.Image = image;
@@ -164,7 +164,7 @@ namespace PDFEditor.PDFViewer.MainView
 
                             Image image2 = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue signature = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
+                            ImageOverlayValue signature = ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
                             signature.Id = stateInfo.ID;
                             signature.CreationParameters = p;
                             signature.Image = image2;
@@ -316,7 +316,7 @@ namespace PDFEditor.PDFViewer.MainView
                         case EFieldType.Watermark:
                             Image image = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue watermark = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
+                            ImageOverlayValue watermark = ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
                             watermark.Id = stateInfo.ID;
                             watermark.CreationParameters = p;
                             watermark.Image = image;
@@ -336,7 +336,7 @@ namespace PDFEditor.PDFViewer.MainView
 
                             Image image2 = Image.FromFile(p.FileName);
 
-                            ImageOverlay.ImageOverlayValue signature = ImageOverlay.ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
+                            ImageOverlayValue signature = ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
                             signature.Id = stateInfo.ID;
                             signature.CreationParameters = p;
                             signature.Image = image2;

@@ -12,7 +12,7 @@ namespace PDFEditor.PDFViewer.MainView
         /// </summary>
         void Draw(Graphics g, IFileReader graphicReader, bool queryImages);
 
-        System.Drawing.Rectangle Rectangle { get;set;}
+        Rectangle Rectangle { get;set;}
         int ContentItemIndex { get;set;}
         int SelectedItemIndex { get;set;}
 

@@ -46,7 +46,7 @@ namespace PDFEditor.PDFViewer.MainView
         /// Copies state from another view when the display mode changes; the callback lets the
         /// caller attach events again.
         /// </summary>
-        void CopyObject(PdfViewBase source, EDisplayMode displayMode, System.Action copyEventsCallback);
+        void CopyObject(PdfViewBase source, EDisplayMode displayMode, Action copyEventsCallback);
     }
 
     public interface IFillableDocument

@@ -804,7 +804,7 @@ namespace PDFEditor.PDFViewer.MainView
             return _imageReader;
         }
 
-        public System.Windows.Forms.Control AsControl { get { return this; } }
+        public Control AsControl { get { return this; } }
 
 
         public int PageSlots

@@ -17,7 +17,7 @@ namespace PDFEditor.PDFViewer.MainView
         private List<int> _pagesInActiveCalls4HDImage = new List<int>();
         private int _numberOfAvailableThreads;
         private int _maximumNumberOfThreads = 1;
-        private System.Threading.CancellationTokenSource _tokenSource = new CancellationTokenSource();
+        private CancellationTokenSource _tokenSource = new CancellationTokenSource();
         private System.ComponentModel.IContainer components;
 
         public PdfViewFlow() 
@@ -375,7 +375,7 @@ namespace PDFEditor.PDFViewer.MainView
                     VerticalScrollbar.Value = Math.Max(0, Math.Min((int)(ratio * (VerticalScrollbar.Maximum - VerticalScrollbar.LargeChange)), VerticalScrollbar.Maximum - VerticalScrollbar.LargeChange));
                     VerticalScrollbar.Minimum = 0;
                 }
-                OnNewPreferredSize(System.EventArgs.Empty);
+                OnNewPreferredSize(EventArgs.Empty);
                 RedrawPages(VerticalScrollbar.Value);
                 Invalidate();
             }

@@ -54,10 +54,10 @@ namespace PDFEditor.PDFViewer.MainView
             // reader for pages 4 and 5.
             int displayCells = _layoutTemplate.DisplayCells;
             List<int> pageNumbers = new List<int>();
-            List<PDFEditor.PDFViewer.GraphicItem> pages = new List<PDFEditor.PDFViewer.GraphicItem>();
+            List<GraphicItem> pages = new List<GraphicItem>();
             for (int i = 0; i < displayCells; i++)
             {
-                PDFEditor.PDFViewer.GraphicItem page = _imageReader.GetPage(pageNumber + i, !FillMode);
+                GraphicItem page = _imageReader.GetPage(pageNumber + i, !FillMode);
                 pageNumbers.Add(pageNumber + i);
                 pages.Add(page);
             }
@@ -73,10 +73,10 @@ namespace PDFEditor.PDFViewer.MainView
         protected override void ReadLayoutDataFields(int pageNumber)
         {
             int displayCells = _layoutTemplate.DisplayCells;
-            List<PDFEditor.PDFViewer.GraphicItem> list = new List<PDFEditor.PDFViewer.GraphicItem>();
+            List<GraphicItem> list = new List<GraphicItem>();
             for (int i = 0; i < displayCells; i++)
             {
-                PDFEditor.PDFViewer.GraphicItem pageFields = _imageReader.GetPageFields(pageNumber + i);
+                GraphicItem pageFields = _imageReader.GetPageFields(pageNumber + i);
                 // Fields are given their stacking order here, before the layout places them above
                 // the page.
                 ZIndexSorter.UpdateZIndex(pageFields.Fields, null, null);
