@@ -190,7 +190,7 @@ namespace PDFEditor.PDFViewer.MainView
         }
         #endregion
 
-        #region IGraphicLayout IMPLEMENTATION
+        #region ILayoutTemplate IMPLEMENTATION
 
         /// <summary>
         /// Requires SetData first, because _rows is read without a null check.

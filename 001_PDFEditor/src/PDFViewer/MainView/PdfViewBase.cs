@@ -29,7 +29,7 @@ namespace PDFEditor.PDFViewer.MainView
         private IContainer components;
 
 
-        #region #region Undo - Redo implementation
+        #region Undo - Redo implementation
 
         private object _stateOfCurrentlyActiveObject = null;
 
