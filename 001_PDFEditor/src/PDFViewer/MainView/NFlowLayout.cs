@@ -327,7 +327,6 @@ namespace PDFEditor.PDFViewer.MainView
         }
         public int GetHoveredPageNumber()
         {
-            var index = HoveredRectangleIndex;
             if (HoveredRectangleIndex == -1)
             {
                 HoveredRectangleIndex = 0;
@@ -464,7 +463,6 @@ namespace PDFEditor.PDFViewer.MainView
             {
                 return new Size(0, 0);
             }
-            int z = 0;
             foreach (var row in _rows)
             {
                 rowWidth = 0;
@@ -484,7 +482,6 @@ namespace PDFEditor.PDFViewer.MainView
                     width = rowWidth;
                 }
                 height += rowHeight;
-                z++;
             }
             height += _padding * (_rows.Count() + 1);
             return new Size(width, height);

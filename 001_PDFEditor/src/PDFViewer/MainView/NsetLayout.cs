@@ -442,7 +442,6 @@ namespace PDFEditor.PDFViewer.MainView
                 return 0;
             }
 
-            int index = HoveredRectangleIndex;
             if (HoveredRectangleIndex == -1)
             {
                 HoveredRectangleIndex = 0;
