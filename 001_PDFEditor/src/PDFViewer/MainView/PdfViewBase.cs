@@ -29,7 +29,7 @@ namespace PDFEditor.PDFViewer.MainView
         private IContainer components;
 
 
-        #region #region Undo - Redo implementation
+        #region Undo - Redo implementation
 
         private object _stateOfCurrentlyActiveObject = null;
 
@@ -254,7 +254,7 @@ namespace PDFEditor.PDFViewer.MainView
         /// </summary>
         protected void PDFView_MouseDown(object sender, MouseEventArgs e)
         {
-            var t = new Point(e.X, e.Y);
+            var point = new Point(e.X, e.Y);
 
             //to make sure there are no old widgets under the cursor, we close the last one, if any.
             CloseWidget();
@@ -265,7 +265,7 @@ namespace PDFEditor.PDFViewer.MainView
 
 
             Widget outW;
-            if (HelperFillableDocument.TryActivateControl(this, _layoutTemplate, ref _fieldControl, t, PDFView_CheckedChanged,
+            if (HelperFillableDocument.TryActivateControl(this, _layoutTemplate, ref _fieldControl, point, PDFView_CheckedChanged,
                                                       watermark_Modified, watermark_StateModified, watermark_Modified, t_Leave, out outW))
             {
                 Controls.Add(_fieldControl);
@@ -507,9 +507,7 @@ namespace PDFEditor.PDFViewer.MainView
             var x = 0 + rt.Left + point.X * _zoomLevel - Parent.ClientRectangle.Width / 2;
             var y = rt.Top + point.Y * _zoomLevel - Parent.ClientRectangle.Height / 2;
 
-            var p = new Point((int)x, (int)y);
-
-            ((Panel)Parent).AutoScrollPosition = p;
+            ((Panel)Parent).AutoScrollPosition = new Point((int)x, (int)y);
         }
 
         public int PagesCount { get { return _PagesCount; } set { _PagesCount = value; } }
@@ -634,8 +632,7 @@ namespace PDFEditor.PDFViewer.MainView
 
         public double GetZoomForBestWidthFit(int width)
         {
-            var zlf = _layoutTemplate.GetZoomForBestWidthFit(width);
-            return zlf;
+            return _layoutTemplate.GetZoomForBestWidthFit(width);
         }
 
         /// <summary>
@@ -665,8 +662,7 @@ namespace PDFEditor.PDFViewer.MainView
         {
             // Size of the whole layout at the current zoom. Listeners use it to size the scroll
             // area.
-            var size = _layoutTemplate.GetSizeForZoom(_zoomLevel);
-            return size;
+            return _layoutTemplate.GetSizeForZoom(_zoomLevel);
         }
 
         public void CopyObject(PdfViewBase source, EDisplayMode displayMode, Action copyEventsCallback)
@@ -808,7 +804,7 @@ namespace PDFEditor.PDFViewer.MainView
             return _imageReader;
         }
 
-        public System.Windows.Forms.Control AsControl { get { return this; } }
+        public Control AsControl { get { return this; } }
 
 
         public int PageSlots
