@@ -464,7 +464,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                         {
                             // Takes a rectangle of the pieces' image size centred in the scaled
                             // image, so only its middle lands inside the dotted border.
-                            Rectangle corpVertex = FormFieldExtraPieces.CreateCenteredRectangle(
+                            Rectangle cropRectangle = FormFieldExtraPieces.CreateCenteredRectangle(
                                     stretchedSourceImage.Width / 2,
                                     stretchedSourceImage.Height / 2,
                             pieces.ZoomedStretchedRotatationImage.Width, pieces.ZoomedStretchedRotatationImage.Height);
@@ -472,7 +472,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                             // text starts there rather than at the control origin.
                             _careIndent = new PointF(pieces.DottedBorder.X, pieces.DottedBorder.Y);
                             // rotatedsuORIGINALImg_zoom is bigger ,rectangle will CROP it
-                            graphics.DrawImage(stretchedSourceImage, pieces.DottedBorder, corpVertex, GraphicsUnit.Pixel);
+                            graphics.DrawImage(stretchedSourceImage, pieces.DottedBorder, cropRectangle, GraphicsUnit.Pixel);
                             // contains originalImg_zoomstretched (drawn text, image)
                         }
                     }
@@ -643,9 +643,9 @@ namespace PDFEditor.PDFViewer.TextOverlay
             {
                 using (Graphics gr = Graphics.FromImage(bmp))
                 {
-                    Rectangle RU_Reduced = new Rectangle((int)new_x, (int)new_y, image.Width, image.Height);
+                    Rectangle destinationRectangle = new Rectangle((int)new_x, (int)new_y, image.Width, image.Height);
                     Rectangle sourceRectangle = new Rectangle(0, 0, image.Width, image.Height);
-                    gr.DrawImage(image, RU_Reduced, sourceRectangle, GraphicsUnit.Pixel);
+                    gr.DrawImage(image, destinationRectangle, sourceRectangle, GraphicsUnit.Pixel);
                 }
                 return (Bitmap)bmp.Clone();
             }
@@ -670,11 +670,11 @@ namespace PDFEditor.PDFViewer.TextOverlay
             {
                 using (Graphics gr = Graphics.FromImage(bmp))
                 {
-                    Rectangle RU_Reduced = new Rectangle((int)new_x, (int)new_y, image.Width, image.Height);
+                    Rectangle destinationRectangle = new Rectangle((int)new_x, (int)new_y, image.Width, image.Height);
                     Rectangle sourceRectangle = new Rectangle(0, 0, image.Width, image.Height);
 
                     gr.FillRectangle(new SolidBrush(Color.Green), 0, 0, bmp.Width, bmp.Height);
-                    gr.DrawImage(image, RU_Reduced, sourceRectangle, GraphicsUnit.Pixel);
+                    gr.DrawImage(image, destinationRectangle, sourceRectangle, GraphicsUnit.Pixel);
                 }
                 return (Bitmap)bmp.Clone();
             }
@@ -705,10 +705,10 @@ namespace PDFEditor.PDFViewer.TextOverlay
             {
                 using (Graphics gr = Graphics.FromImage(bmp))
                 {
-                    Rectangle RU_Reduced = FormFieldExtraPieces.CreateCenteredRectangle(bmp.Width / 2, bmp.Height / 2, image.Width, image.Height);
+                    Rectangle destinationRectangle = FormFieldExtraPieces.CreateCenteredRectangle(bmp.Width / 2, bmp.Height / 2, image.Width, image.Height);
                     Rectangle sourceRectangle = new Rectangle(0, 0, image.Width, image.Height);
 
-                    gr.DrawImage(image, RU_Reduced, sourceRectangle, GraphicsUnit.Pixel);
+                    gr.DrawImage(image, destinationRectangle, sourceRectangle, GraphicsUnit.Pixel);
                 }
 
                 return (Bitmap)bmp.Clone();
