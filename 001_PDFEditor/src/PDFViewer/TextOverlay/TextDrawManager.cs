@@ -441,13 +441,13 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             float highlightHeight;
             TextSelection selection = textOverlayClient.GetSelection();
             highlightHeight = GetHighlightHeight(textOverlayClient.StyleSettings.Font);
-            string[] lines1 = GetAllLines(textOverlayClient.TextBehind, g, textOverlayClient.StyleSettings.Font, textOverlayClient.TargetRectangle.Width);
+            string[] textLines = GetAllLines(textOverlayClient.TextBehind, g, textOverlayClient.StyleSettings.Font, textOverlayClient.TargetRectangle.Width);
             for (int index = 0; index < visibleLinesCount; ++index) {
                 lineIndex = firstVisibleLineIndex + index;
                 // Line indexes outside the wrapped text are skipped, so scrolling past the end
                 // gives fewer line entries than visibleLinesCount.
-                if (lineIndex >= 0 && lineIndex <= lines1.Count() - 1) {
-                    var lineText = lines1[lineIndex];
+                if (lineIndex >= 0 && lineIndex <= textLines.Count() - 1) {
+                    var lineText = textLines[lineIndex];
                     TextOverlayLine line = CalculateLineDrawingData(g, ref location, highlightHeight, selection, lineText, textIndent, lineIndex, textOverlayClient, selectionColor);
                     lines.Add(line);
                 }
@@ -779,8 +779,8 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             end = Math.Min(prevpos + skipped, textBehind.Length);
             prevpos = end;
             for (int i = prevpos; i <= end; i++) {
-                String tempChar = textBehind.Substring(i);
-                if (tempChar.Length == 0) {
+                String restOfText = textBehind.Substring(i);
+                if (restOfText.Length == 0) {
                     return TextDrawManager.GetInTextBehindAdjustedPosition(fullLines, lineNo, inLinePosition, bestX, hAlign, containerWidth, font, textIndent, i);
                 }
                 else {
@@ -788,7 +788,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
                     // the line's first position, but only before it: the display lines keep such
                     // characters, so one that opens the line (a tab, a lone carriage return) is
                     // where it starts.
-                    if (i < end && char.IsControl(tempChar[0]) && !tempChar.StartsWith(Environment.NewLine)) {
+                    if (i < end && char.IsControl(restOfText[0]) && !restOfText.StartsWith(Environment.NewLine)) {
                         continue;
                     }
                     else {
