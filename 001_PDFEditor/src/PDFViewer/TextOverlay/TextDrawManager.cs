@@ -312,7 +312,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             // The 2-pixel top offset is added to the vertical padding. Lines above
             // FirstVisibleLineIndex get negative Y values. Example: padding 4, spacing 1.2, font
             // height 20 and line 3 with first visible 1 give 4 + 2 + 2*24 = 54.
-            float result = GetVerticalPadding() + ((float)2 + (virtualLineIndex - this.FirstVisibleLineIndex) * _textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height);
+            float result = GetVerticalPadding() + (2 + (virtualLineIndex - this.FirstVisibleLineIndex) * _textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height);
             return result;
         }
 
@@ -344,7 +344,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
         {
             // This is floor(height / (spacing * font height)). Example: height 100, spacing 1.2
             // and font height 20 give floor(100/24) = 4 full lines.
-            _visibleLinesCount = (int)Math.Floor((double)(_textOverlayClient.TargetRectangle.Height / (_textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height)));
+            _visibleLinesCount = (int)Math.Floor(_textOverlayClient.TargetRectangle.Height / (_textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height));
         }
 
         float GetTextDrawingIndent(Graphics g, float containerWidth) {
@@ -436,7 +436,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             List<TextOverlayLine> lines = new List<TextOverlayLine>();
             drawingData.Background = new TextOverlayBackground();
             drawingData.Background.Color = textOverlayClient.StyleSettings.Background;
-            drawingData.Background.Rectangle = new RectangleF(0, 0, (float)textOverlayClient.TargetRectangle.Width, (float)textOverlayClient.TargetRectangle.Height);
+            drawingData.Background.Rectangle = new RectangleF(0, 0, textOverlayClient.TargetRectangle.Width, textOverlayClient.TargetRectangle.Height);
             PointF location = new PointF(0f, GetVerticalPadding(textOverlayClient.StyleSettings.Font, textOverlayClient.StyleSettings.LineSpacing));
             float highlightHeight;
             TextSelection selection = textOverlayClient.GetSelection();

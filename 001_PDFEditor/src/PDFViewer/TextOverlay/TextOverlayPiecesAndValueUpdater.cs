@@ -84,13 +84,13 @@ namespace PDFEditor.PDFViewer.TextOverlay
                                                           new System.Drawing.Size(imgZoomedWidth, imgZoomedHeight));
 
             pieces.GrabResize_N = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width / 2, pieces.DottedBorder.Top, value.ZoomLevel);
-            pieces.GrabResize_N_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left + pieces.DottedBorder.Width), (int)(pieces.DottedBorder.Top), value.ZoomLevel);
-            pieces.GrabResize_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left + pieces.DottedBorder.Width), (int)(pieces.DottedBorder.Top + pieces.DottedBorder.Height / 2), value.ZoomLevel);
-            pieces.GrabResize_S_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left + pieces.DottedBorder.Width), (int)(pieces.DottedBorder.Top + pieces.DottedBorder.Height), value.ZoomLevel);
-            pieces.GrabResize_S = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left + pieces.DottedBorder.Width / 2), (int)(pieces.DottedBorder.Top + pieces.DottedBorder.Height), value.ZoomLevel);
-            pieces.GrabResize_S_W = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left), (int)(pieces.DottedBorder.Top + pieces.DottedBorder.Height), value.ZoomLevel);
-            pieces.GrabResize_W = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left), (int)(pieces.DottedBorder.Top + pieces.DottedBorder.Height / 2), value.ZoomLevel);
-            pieces.GrabResize_N_W = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle((int)(pieces.DottedBorder.Left), (int)(pieces.DottedBorder.Top), value.ZoomLevel);
+            pieces.GrabResize_N_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width, pieces.DottedBorder.Top, value.ZoomLevel);
+            pieces.GrabResize_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width, pieces.DottedBorder.Top + pieces.DottedBorder.Height / 2, value.ZoomLevel);
+            pieces.GrabResize_S_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width, pieces.DottedBorder.Top + pieces.DottedBorder.Height, value.ZoomLevel);
+            pieces.GrabResize_S = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width / 2, pieces.DottedBorder.Top + pieces.DottedBorder.Height, value.ZoomLevel);
+            pieces.GrabResize_S_W = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left, pieces.DottedBorder.Top + pieces.DottedBorder.Height, value.ZoomLevel);
+            pieces.GrabResize_W = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left, pieces.DottedBorder.Top + pieces.DottedBorder.Height / 2, value.ZoomLevel);
+            pieces.GrabResize_N_W = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left, pieces.DottedBorder.Top, value.ZoomLevel);
 
             //important for the control setting (manipulating) the container size etc:
             value.FullControlOriginalSize = pieces.FullControlOriginalSize;
@@ -107,8 +107,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             TextOverlayPieces allSizes = new TextOverlayPieces();
             allSizes.UnzoomedUnstretchedOriginalImage = new System.Drawing.Size(value.Image.Width, value.Image.Height);
-            allSizes.UnzoomedStretchedImage = new System.Drawing.Size((int)((double)value.ImageWidthStretchFactor * value.Image.Width),
-                                                         (int)((double)value.ImageHeightStretchFactor * value.Image.Height));
+            allSizes.UnzoomedStretchedImage = new System.Drawing.Size((int)(value.ImageWidthStretchFactor * value.Image.Width),
+                                                         (int)(value.ImageHeightStretchFactor * value.Image.Height));
 
             // This is the bounding box of the rotated rectangle. For example, 100 by 30 turned 90
             // degrees gives 30 by 100, and at 45 degrees each side is about 91.
@@ -121,8 +121,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
             allSizes.UnzoomedStretchedRotatationImage = new Size((int)x, (int)y);
 
             // image zoomed
-            allSizes.ZoomedStretchedImage = new Size((int)((double)value.ZoomLevel * allSizes.UnzoomedStretchedImage.Width),
-                                                    (int)((double)value.ZoomLevel * allSizes.UnzoomedStretchedImage.Height));
+            allSizes.ZoomedStretchedImage = new Size((int)(value.ZoomLevel * allSizes.UnzoomedStretchedImage.Width),
+                                                    (int)(value.ZoomLevel * allSizes.UnzoomedStretchedImage.Height));
 
             double zoomedX = x * value.ZoomLevel;
             double zoomedY = y * value.ZoomLevel;
@@ -147,13 +147,13 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             TextOverlayPieces allSizes = new TextOverlayPieces();
             allSizes.FullControlZoomedSize = fullContainerZoomedSize;
-            allSizes.FullControlOriginalSize = new System.Drawing.Size((int)((double)allSizes.FullControlZoomedSize.Width / value.ZoomLevel),
-                        (int)((double)allSizes.FullControlZoomedSize.Height / value.ZoomLevel));
+            allSizes.FullControlOriginalSize = new System.Drawing.Size((int)(allSizes.FullControlZoomedSize.Width / value.ZoomLevel),
+                        (int)(allSizes.FullControlZoomedSize.Height / value.ZoomLevel));
 
-            allSizes.ZoomedStretchedRotatationImage = new System.Drawing.Size((int)((double)allSizes.FullControlZoomedSize.Width - zoomedHalfDragHandleSize * 2),
-                                                              (int)((double)allSizes.FullControlZoomedSize.Height - zoomedHalfDragHandleSize * 2));
-            allSizes.UnzoomedStretchedRotatationImage = new Size((int)((double)allSizes.ZoomedStretchedRotatationImage.Width / value.ZoomLevel),
-                                                                (int)((double)allSizes.ZoomedStretchedRotatationImage.Height / value.ZoomLevel));
+            allSizes.ZoomedStretchedRotatationImage = new System.Drawing.Size((int)(allSizes.FullControlZoomedSize.Width - zoomedHalfDragHandleSize * 2),
+                                                              (int)(allSizes.FullControlZoomedSize.Height - zoomedHalfDragHandleSize * 2));
+            allSizes.UnzoomedStretchedRotatationImage = new Size((int)(allSizes.ZoomedStretchedRotatationImage.Width / value.ZoomLevel),
+                                                                (int)(allSizes.ZoomedStretchedRotatationImage.Height / value.ZoomLevel));
 
             // Solves the bounding-box equations backwards to recover the unrotated size. At 45
             // degrees the divisor is 0 and the result is not a finite number. Near 45 degrees
@@ -181,8 +181,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
             }
 
             allSizes.UnzoomedUnstretchedOriginalImage = new System.Drawing.Size(value.Image.Width, value.Image.Height);
-            allSizes.ZoomedStretchedImage = new Size((int)((double)value.ZoomLevel * allSizes.UnzoomedStretchedImage.Width),
-                                                    (int)((double)value.ZoomLevel * allSizes.UnzoomedStretchedImage.Height));
+            allSizes.ZoomedStretchedImage = new Size((int)(value.ZoomLevel * allSizes.UnzoomedStretchedImage.Width),
+                                                    (int)(value.ZoomLevel * allSizes.UnzoomedStretchedImage.Height));
 
             return allSizes;
         }

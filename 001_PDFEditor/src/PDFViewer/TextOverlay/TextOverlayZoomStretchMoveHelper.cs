@@ -49,7 +49,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 {
                     foreach (var item in drawingData.Value.Lines)
                     {
-                        TextOverlayLine line = (TextOverlayLine)item;
+                        TextOverlayLine line = item;
                         RectangleF highlightRect = line.Highlight.Rectangle;
                         // The line highlight rectangles are unzoomed, so they are scaled by zoom
                         // before being tested against the cursor in control pixels.
