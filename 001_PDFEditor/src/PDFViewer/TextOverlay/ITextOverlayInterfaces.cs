@@ -71,7 +71,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
         ICaretPositionManager CaretPositionManager { get; set;}
         ITextOverlayClient TextOverlayClient { get; set;}
 
-        void PasteText(string text, PDFEditor.PDFViewer.TextOverlay.TextSelection currentSelection);
+        void PasteText(string text, TextSelection currentSelection);
         void DeleteSelection(TextSelection currentSelection);
         /// <summary>
         /// Deletes the character before the caret, or the selection if there is one.
@@ -164,7 +164,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
         void Invalidate();
 
         StyleSettings StyleSettings{get;set;}
-        PDFEditor.PDFViewer.TextOverlay.TextSelection GetSelection();
+        TextSelection GetSelection();
         TextOverlayClientOptions OperationOptions { get; set;}
         /// <summary>
         /// Offset added to the caret drawing position.

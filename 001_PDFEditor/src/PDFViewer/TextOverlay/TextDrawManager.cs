@@ -754,7 +754,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             return ascentSizeInPixels + descentSizeInPixels;
         }
 
-        static int GetInTextBehindPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, string textBehind, System.Windows.Forms.HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent)
+        static int GetInTextBehindPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, string textBehind, HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent)
         {
             if (lineNo < 0) {
                 return 0;
@@ -800,7 +800,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             return 0;
         }
 
-        private static int GetInTextBehindAdjustedPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, System.Windows.Forms.HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent, int i)
+        private static int GetInTextBehindAdjustedPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent, int i)
         {
             // A position of -1 on a line past the last one maps to the last character of the final
             // line.

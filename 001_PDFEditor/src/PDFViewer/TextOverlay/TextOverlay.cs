@@ -35,12 +35,12 @@ namespace PDFEditor.PDFViewer.TextOverlay
             suspendCount -= 1;
         }
 
-        FormFieldExtra.EAlterationDirection _alteration = FormFieldExtra.EAlterationDirection.None;
-        public void SetAlterationMode(FormFieldExtra.EAlterationDirection alteration)
+        EAlterationDirection _alteration = EAlterationDirection.None;
+        public void SetAlterationMode(EAlterationDirection alteration)
         {
             _alteration = alteration;
             this.SuspendLayout();
-            if (_alteration == FormFieldExtra.EAlterationDirection.None)
+            if (_alteration == EAlterationDirection.None)
             {
                 BackColor = Color.Transparent;
             }
@@ -52,7 +52,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
         }
         
         private TextOverlayZoomStretchMoveHelper _zoomStretchMoveHelper;
-        protected FormFieldExtra.IPiecesAndValueUpdater _piecesAndValueUpdater;
+        protected IPiecesAndValueUpdater _piecesAndValueUpdater;
         private StyleSettings _styleSettings;
         private string _textBehind = string.Empty;
         private Caret _caret;
@@ -256,11 +256,11 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 return EDrawStyle.No;
             }
 
-            if (_alteration == FormFieldExtra.EAlterationDirection.None)
+            if (_alteration == EAlterationDirection.None)
             {
                 return EDrawStyle.ForContentChanged;
             }
-            else if (_alteration == FormFieldExtra.EAlterationDirection.Move)
+            else if (_alteration == EAlterationDirection.Move)
             {
                 return EDrawStyle.No;
             }
@@ -371,7 +371,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
         /// Paints the box onto a page graphics at the value's location, without border or handles.
         /// Does nothing when the control has no area.
         /// </summary>
-        public void DrawOnPage(Graphics g, FormFieldExtra.FormFieldExtraValue myvalue, Rectangle movingSlack)
+        public void DrawOnPage(Graphics g, FormFieldExtraValue myvalue, Rectangle movingSlack)
         {
             if (Size.Width < 1 || Size.Height < 1)
             {
@@ -944,8 +944,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
             this.Invalidate();
         }
 
-        public FormFieldExtra.FormFieldExtraPieces LastCalculatedPieces { get { return _pieces; } }
-        public FormFieldExtra.IPiecesAndValueUpdater PiecesAndValueUpdater { get { return _piecesAndValueUpdater; } }
+        public FormFieldExtraPieces LastCalculatedPieces { get { return _pieces; } }
+        public IPiecesAndValueUpdater PiecesAndValueUpdater { get { return _piecesAndValueUpdater; } }
         public Size MinSize { get { return new Size(10, 10); } }
 
         /// <summary>
@@ -980,7 +980,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
         /// <summary>
         /// The setter casts, so only a TextOverlayValue or null may be assigned.
         /// </summary>
-        public FormFieldExtra.FormFieldExtraValue Value
+        public FormFieldExtraValue Value
         {
             get
             {

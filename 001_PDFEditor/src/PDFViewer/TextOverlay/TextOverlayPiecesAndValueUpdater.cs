@@ -74,14 +74,14 @@ namespace PDFEditor.PDFViewer.TextOverlay
             // example, an image of 100 by 30 with a half handle of 4 gives 108 by 38.
             if (!containerResizeForced)
             {
-                pieces.FullControlZoomedSize = new System.Drawing.Size((int)(zoomedHalfDragHandleSize * 2 + imgZoomedWidth),
+                pieces.FullControlZoomedSize = new Size((int)(zoomedHalfDragHandleSize * 2 + imgZoomedWidth),
                                                                   (int)(zoomedHalfDragHandleSize * 2 + imgZoomedHeight));
             }
 
             // The dotted border sits inset by half a handle, so the grab handles centred on its
             // edges stay inside the control.
-            pieces.DottedBorder = new System.Drawing.Rectangle(new System.Drawing.Point((int)(zoomedHalfDragHandleSize * 1), (int)(zoomedHalfDragHandleSize * 1)),
-                                                          new System.Drawing.Size(imgZoomedWidth, imgZoomedHeight));
+            pieces.DottedBorder = new Rectangle(new Point((int)(zoomedHalfDragHandleSize * 1), (int)(zoomedHalfDragHandleSize * 1)),
+                                                          new Size(imgZoomedWidth, imgZoomedHeight));
 
             pieces.GrabResize_N = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width / 2, pieces.DottedBorder.Top, value.ZoomLevel);
             pieces.GrabResize_N_E = FormFieldExtraPiecesAndValueUpdater.CreateGrabHadle(pieces.DottedBorder.Left + pieces.DottedBorder.Width, pieces.DottedBorder.Top, value.ZoomLevel);
@@ -106,8 +106,8 @@ namespace PDFEditor.PDFViewer.TextOverlay
             double radian = FormFieldExtraPiecesAndValueUpdater.DegreeToRadians(angle);
 
             TextOverlayPieces allSizes = new TextOverlayPieces();
-            allSizes.UnzoomedUnstretchedOriginalImage = new System.Drawing.Size(value.Image.Width, value.Image.Height);
-            allSizes.UnzoomedStretchedImage = new System.Drawing.Size((int)(value.ImageWidthStretchFactor * value.Image.Width),
+            allSizes.UnzoomedUnstretchedOriginalImage = new Size(value.Image.Width, value.Image.Height);
+            allSizes.UnzoomedStretchedImage = new Size((int)(value.ImageWidthStretchFactor * value.Image.Width),
                                                          (int)(value.ImageHeightStretchFactor * value.Image.Height));
 
             // This is the bounding box of the rotated rectangle. For example, 100 by 30 turned 90
@@ -130,7 +130,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
             allSizes.ZoomedStretchedRotatationImage = new Size((int)zoomedX, (int)zoomedY);
 
             // This size uses the unzoomed rotated image together with the unzoomed handle size.
-            allSizes.FullControlOriginalSize = new System.Drawing.Size((int)(HALF_DRAG_HANDLE_SIZE * 2 + allSizes.UnzoomedStretchedRotatationImage.Width),
+            allSizes.FullControlOriginalSize = new Size((int)(HALF_DRAG_HANDLE_SIZE * 2 + allSizes.UnzoomedStretchedRotatationImage.Width),
                                                                   (int)(HALF_DRAG_HANDLE_SIZE * 2 + allSizes.UnzoomedStretchedRotatationImage.Height));
 
 
@@ -139,7 +139,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
             return allSizes;
         }
 
-        private static TextOverlayPieces PropertiesFromSize(ref System.Drawing.Size fullContainerZoomedSize,
+        private static TextOverlayPieces PropertiesFromSize(ref Size fullContainerZoomedSize,
             TextOverlayValue value, double zoomedHalfDragHandleSize, bool forceStretch)
         {
             int angle = value.Angle;
@@ -147,10 +147,10 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             TextOverlayPieces allSizes = new TextOverlayPieces();
             allSizes.FullControlZoomedSize = fullContainerZoomedSize;
-            allSizes.FullControlOriginalSize = new System.Drawing.Size((int)(allSizes.FullControlZoomedSize.Width / value.ZoomLevel),
+            allSizes.FullControlOriginalSize = new Size((int)(allSizes.FullControlZoomedSize.Width / value.ZoomLevel),
                         (int)(allSizes.FullControlZoomedSize.Height / value.ZoomLevel));
 
-            allSizes.ZoomedStretchedRotatationImage = new System.Drawing.Size((int)(allSizes.FullControlZoomedSize.Width - zoomedHalfDragHandleSize * 2),
+            allSizes.ZoomedStretchedRotatationImage = new Size((int)(allSizes.FullControlZoomedSize.Width - zoomedHalfDragHandleSize * 2),
                                                               (int)(allSizes.FullControlZoomedSize.Height - zoomedHalfDragHandleSize * 2));
             allSizes.UnzoomedStretchedRotatationImage = new Size((int)(allSizes.ZoomedStretchedRotatationImage.Width / value.ZoomLevel),
                                                                 (int)(allSizes.ZoomedStretchedRotatationImage.Height / value.ZoomLevel));
@@ -180,7 +180,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 value.ImageHeightStretchFactor = stretchedImageHeight;
             }
 
-            allSizes.UnzoomedUnstretchedOriginalImage = new System.Drawing.Size(value.Image.Width, value.Image.Height);
+            allSizes.UnzoomedUnstretchedOriginalImage = new Size(value.Image.Width, value.Image.Height);
             allSizes.ZoomedStretchedImage = new Size((int)(value.ZoomLevel * allSizes.UnzoomedStretchedImage.Width),
                                                     (int)(value.ZoomLevel * allSizes.UnzoomedStretchedImage.Height));
 

@@ -1,5 +1,4 @@
 using System;
-using PDFEditor.PDFViewer.TextOverlay;
 using PDFEditor.PDFViewer.FormFieldExtra;
 using System.Windows.Forms;
 using System.Drawing;
@@ -62,7 +61,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                             // Over a text line, the cursor is an arrow and nothing is moved, so
                             // clicks there can place the caret.
                             _direction = EAlterationDirection.None;
-                            _client.Control.Cursor = System.Windows.Forms.Cursors.Arrow;
+                            _client.Control.Cursor = Cursors.Arrow;
 
                             return;
                         }
@@ -71,7 +70,7 @@ namespace PDFEditor.PDFViewer.TextOverlay
                 // Inside the border but away from any text line, the cursor shows that dragging
                 // moves the whole box.
                 _direction = EAlterationDirection.Move;
-                _client.Control.Cursor = System.Windows.Forms.Cursors.SizeAll;
+                _client.Control.Cursor = Cursors.SizeAll;
 
             }
         }
