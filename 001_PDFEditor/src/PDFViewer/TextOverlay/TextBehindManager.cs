@@ -127,11 +127,9 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
             // Expects start not after stop, as the Selection property returns it; otherwise the
             // length is negative and Substring throws.
-            var selection = _textOverlayClient.TextBehind.Substring(
+            return _textOverlayClient.TextBehind.Substring(
                         currentSelection.StartIndex.Option1.InTextBehindPosition
                     , currentSelection.StopIndex.Option1.InTextBehindPosition - currentSelection.StartIndex.Option1.InTextBehindPosition);
-
-            return selection;
         }
 
         private string RemoveFirstChars(string text, int count)

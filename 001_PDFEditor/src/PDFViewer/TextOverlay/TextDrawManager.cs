@@ -138,8 +138,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
         public float GetTextLineWidth(String textLine) {
             using (Image image = new Bitmap(2 * _textOverlayClient.TargetRectangle.Width, _textOverlayClient.TargetRectangle.Height))
             using (Graphics g = Graphics.FromImage(image)) {
-                float width = GetHighlightWidthCorrect(textLine, g, _textOverlayClient.StyleSettings.Font, image.Width) + GetTextDrawingIndent();
-                return width;
+                return GetHighlightWidthCorrect(textLine, g, _textOverlayClient.StyleSettings.Font, image.Width) + GetTextDrawingIndent();
             }
         }
 
@@ -298,8 +297,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
 
                     option3.IsOptionAvailable = true;
                 }
-                CaretDisplayPositionOptions options = new CaretDisplayPositionOptions() { Option1 = option1, Option2 = option2, Option3 = option3 };
-                return options;
+                return new CaretDisplayPositionOptions() { Option1 = option1, Option2 = option2, Option3 = option3 };
             }
         }
 
@@ -312,8 +310,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             // The 2-pixel top offset is added to the vertical padding. Lines above
             // FirstVisibleLineIndex get negative Y values. Example: padding 4, spacing 1.2, font
             // height 20 and line 3 with first visible 1 give 4 + 2 + 2*24 = 54.
-            float result = GetVerticalPadding() + (2 + (virtualLineIndex - this.FirstVisibleLineIndex) * _textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height);
-            return result;
+            return GetVerticalPadding() + (2 + (virtualLineIndex - this.FirstVisibleLineIndex) * _textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height);
         }
 
 
@@ -397,8 +394,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             int imageWidth = 2 * containerWidth;
             using (Image image = new Bitmap(imageWidth, _textOverlayClient.TargetRectangle.Height))
             using (Graphics g = Graphics.FromImage(image)) {
-                var result = GetCharacterXInLine(line, charIndex, textIndent, hAlign, containerWidth, g, _textOverlayClient.StyleSettings.Font, imageWidth);
-                return result;
+                return GetCharacterXInLine(line, charIndex, textIndent, hAlign, containerWidth, g, _textOverlayClient.StyleSettings.Font, imageWidth);
             }
         }
 
@@ -426,8 +422,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             // The padding is the spare space left in a line slot after the ascent plus descent
             // height. It can be negative when LineSpacing is below 1.
             float totalLineSpace = lineSpacing * font.Height;
-            var result = totalLineSpace - highlightHeight;
-            return result;
+            return totalLineSpace - highlightHeight;
         }
 
         static TextOverlayDrawingData CalculateDrawingData(Graphics g, ITextOverlayClient textOverlayClient, int firstVisibleLineIndex, int visibleLinesCount, float textIndent, Color selectionColor) {
@@ -643,8 +638,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             layoutRect = stringRegions[0].GetBounds(g);
             // Right edge plus one pixel, so an empty measurable range still yields a small
             // positive width instead of zero.
-            var result = layoutRect.Right + 1;
-            return result;
+            return layoutRect.Right + 1;
         }
 
 
