@@ -75,21 +75,21 @@ namespace PDFEditor.PDFViewer.TextOverlay
 
         public static StyleSettings Default()
         {
-            StyleSettings thiss = new StyleSettings();
-            thiss.Bold = false;
-            thiss.FontFamily = "Arial";
-            thiss.FontSize = 16; 
-            thiss.ForeColor = Color.Black;
-            thiss.HAlign = HorizontalAlignment.Center;
-            thiss.Highlight = Color.Yellow;
-            thiss.Italic = false;
-            thiss.LineSpacing = 1.5F;
-            thiss.Strike = false;
-            thiss.Underline = false;
-            thiss.Background = Color.CornflowerBlue;
-            thiss.UpdateFont();
+            StyleSettings settings = new StyleSettings();
+            settings.Bold = false;
+            settings.FontFamily = "Arial";
+            settings.FontSize = 16; 
+            settings.ForeColor = Color.Black;
+            settings.HAlign = HorizontalAlignment.Center;
+            settings.Highlight = Color.Yellow;
+            settings.Italic = false;
+            settings.LineSpacing = 1.5F;
+            settings.Strike = false;
+            settings.Underline = false;
+            settings.Background = Color.CornflowerBlue;
+            settings.UpdateFont();
 
-            return thiss;
+            return settings;
         }
 
         /// <summary>
