@@ -138,8 +138,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
         public float GetTextLineWidth(String textLine) {
             using (Image image = new Bitmap(2 * _textOverlayClient.TargetRectangle.Width, _textOverlayClient.TargetRectangle.Height))
             using (Graphics g = Graphics.FromImage(image)) {
-                float width = GetHighlightWidthCorrect(textLine, g, _textOverlayClient.StyleSettings.Font, image.Width) + GetTextDrawingIndent();
-                return width;
+                return GetHighlightWidthCorrect(textLine, g, _textOverlayClient.StyleSettings.Font, image.Width) + GetTextDrawingIndent();
             }
         }
 
@@ -298,8 +297,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
 
                     option3.IsOptionAvailable = true;
                 }
-                CaretDisplayPositionOptions options = new CaretDisplayPositionOptions() { Option1 = option1, Option2 = option2, Option3 = option3 };
-                return options;
+                return new CaretDisplayPositionOptions() { Option1 = option1, Option2 = option2, Option3 = option3 };
             }
         }
 
@@ -312,8 +310,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             // The 2-pixel top offset is added to the vertical padding. Lines above
             // FirstVisibleLineIndex get negative Y values. Example: padding 4, spacing 1.2, font
             // height 20 and line 3 with first visible 1 give 4 + 2 + 2*24 = 54.
-            float result = GetVerticalPadding() + ((float)2 + (virtualLineIndex - this.FirstVisibleLineIndex) * _textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height);
-            return result;
+            return GetVerticalPadding() + (2 + (virtualLineIndex - this.FirstVisibleLineIndex) * _textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height);
         }
 
 
@@ -344,7 +341,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
         {
             // This is floor(height / (spacing * font height)). Example: height 100, spacing 1.2
             // and font height 20 give floor(100/24) = 4 full lines.
-            _visibleLinesCount = (int)Math.Floor((double)(_textOverlayClient.TargetRectangle.Height / (_textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height)));
+            _visibleLinesCount = (int)Math.Floor(_textOverlayClient.TargetRectangle.Height / (_textOverlayClient.StyleSettings.LineSpacing * _textOverlayClient.StyleSettings.Font.Height));
         }
 
         float GetTextDrawingIndent(Graphics g, float containerWidth) {
@@ -397,8 +394,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             int imageWidth = 2 * containerWidth;
             using (Image image = new Bitmap(imageWidth, _textOverlayClient.TargetRectangle.Height))
             using (Graphics g = Graphics.FromImage(image)) {
-                var result = GetCharacterXInLine(line, charIndex, textIndent, hAlign, containerWidth, g, _textOverlayClient.StyleSettings.Font, imageWidth);
-                return result;
+                return GetCharacterXInLine(line, charIndex, textIndent, hAlign, containerWidth, g, _textOverlayClient.StyleSettings.Font, imageWidth);
             }
         }
 
@@ -426,8 +422,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             // The padding is the spare space left in a line slot after the ascent plus descent
             // height. It can be negative when LineSpacing is below 1.
             float totalLineSpace = lineSpacing * font.Height;
-            var result = totalLineSpace - highlightHeight;
-            return result;
+            return totalLineSpace - highlightHeight;
         }
 
         static TextOverlayDrawingData CalculateDrawingData(Graphics g, ITextOverlayClient textOverlayClient, int firstVisibleLineIndex, int visibleLinesCount, float textIndent, Color selectionColor) {
@@ -436,18 +431,18 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             List<TextOverlayLine> lines = new List<TextOverlayLine>();
             drawingData.Background = new TextOverlayBackground();
             drawingData.Background.Color = textOverlayClient.StyleSettings.Background;
-            drawingData.Background.Rectangle = new RectangleF(0, 0, (float)textOverlayClient.TargetRectangle.Width, (float)textOverlayClient.TargetRectangle.Height);
+            drawingData.Background.Rectangle = new RectangleF(0, 0, textOverlayClient.TargetRectangle.Width, textOverlayClient.TargetRectangle.Height);
             PointF location = new PointF(0f, GetVerticalPadding(textOverlayClient.StyleSettings.Font, textOverlayClient.StyleSettings.LineSpacing));
             float highlightHeight;
             TextSelection selection = textOverlayClient.GetSelection();
             highlightHeight = GetHighlightHeight(textOverlayClient.StyleSettings.Font);
-            string[] lines1 = GetAllLines(textOverlayClient.TextBehind, g, textOverlayClient.StyleSettings.Font, textOverlayClient.TargetRectangle.Width);
+            string[] textLines = GetAllLines(textOverlayClient.TextBehind, g, textOverlayClient.StyleSettings.Font, textOverlayClient.TargetRectangle.Width);
             for (int index = 0; index < visibleLinesCount; ++index) {
                 lineIndex = firstVisibleLineIndex + index;
                 // Line indexes outside the wrapped text are skipped, so scrolling past the end
                 // gives fewer line entries than visibleLinesCount.
-                if (lineIndex >= 0 && lineIndex <= lines1.Count() - 1) {
-                    var lineText = lines1[lineIndex];
+                if (lineIndex >= 0 && lineIndex <= textLines.Count() - 1) {
+                    var lineText = textLines[lineIndex];
                     TextOverlayLine line = CalculateLineDrawingData(g, ref location, highlightHeight, selection, lineText, textIndent, lineIndex, textOverlayClient, selectionColor);
                     lines.Add(line);
                 }
@@ -643,8 +638,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             layoutRect = stringRegions[0].GetBounds(g);
             // Right edge plus one pixel, so an empty measurable range still yields a small
             // positive width instead of zero.
-            var result = layoutRect.Right + 1;
-            return result;
+            return layoutRect.Right + 1;
         }
 
 
@@ -754,7 +748,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             return ascentSizeInPixels + descentSizeInPixels;
         }
 
-        static int GetInTextBehindPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, string textBehind, System.Windows.Forms.HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent)
+        static int GetInTextBehindPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, string textBehind, HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent)
         {
             if (lineNo < 0) {
                 return 0;
@@ -779,8 +773,8 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             end = Math.Min(prevpos + skipped, textBehind.Length);
             prevpos = end;
             for (int i = prevpos; i <= end; i++) {
-                String tempChar = textBehind.Substring(i);
-                if (tempChar.Length == 0) {
+                String restOfText = textBehind.Substring(i);
+                if (restOfText.Length == 0) {
                     return TextDrawManager.GetInTextBehindAdjustedPosition(fullLines, lineNo, inLinePosition, bestX, hAlign, containerWidth, font, textIndent, i);
                 }
                 else {
@@ -788,7 +782,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
                     // the line's first position, but only before it: the display lines keep such
                     // characters, so one that opens the line (a tab, a lone carriage return) is
                     // where it starts.
-                    if (i < end && char.IsControl(tempChar[0]) && !tempChar.StartsWith(Environment.NewLine)) {
+                    if (i < end && char.IsControl(restOfText[0]) && !restOfText.StartsWith(Environment.NewLine)) {
                         continue;
                     }
                     else {
@@ -800,7 +794,7 @@ namespace PDFEditor.PDFViewer.TextOverlay {
             return 0;
         }
 
-        private static int GetInTextBehindAdjustedPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, System.Windows.Forms.HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent, int i)
+        private static int GetInTextBehindAdjustedPosition(string[] fullLines, int lineNo, int inLinePosition, float bestX, HorizontalAlignment hAlign, int containerWidth, Font font, float textIndent, int i)
         {
             // A position of -1 on a line past the last one maps to the last character of the final
             // line.
