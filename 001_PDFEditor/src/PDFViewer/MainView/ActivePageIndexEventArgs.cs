@@ -1,5 +1,4 @@
 using System;
-using System.Runtime;
 
 namespace PDFEditor.PDFViewer.MainView 
 {
@@ -10,7 +9,6 @@ namespace PDFEditor.PDFViewer.MainView
 
 		/// <summary>Initialize an instance of ActivePageIndexEventArgs.</summary>
 		/// <param name="pageIndex">The current page index property.</param>
-        [TargetedPatchingOptOut("Performance critical to inline this type of method across NGen image boundaries")]
 		public ActivePageIndexEventArgs(int pageIndex)
 		{
 			_pageIndex = pageIndex;
