@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PDFEditor.PDFViewer;
 using PDFEditor.PDFViewer.MainView;
 using Xunit;
 
@@ -166,6 +167,35 @@ namespace PDFEditor.Tests
             }
             string[] file = { FourPages() };
             Run(file, file, steps.ToArray());
+        }
+
+        [Fact]
+        public void TwoPagesZoomsTheLastSetOfAnOddPageCountFormWithItsFieldRead()
+        {
+            // Three pages, a text field on the last.
+            string[] file = { TestPdf.Write(Path.GetRandomFileName() + " odd form.pdf",
+                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [5 0 R] /DA (/Helv 12 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
+                "<< /Type /Pages /Kids [3 0 R 3 0 R 4 0 R] /Count 3 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Annots [5 0 R] >>",
+                "<< /Type /Annot /Subtype /Widget /F 4 /P 4 0 R /FT /Tx /T (name) /V (Ann) /Rect [20 340 280 380] >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>") };
+            Run(file, file, window =>
+            {
+                if (PageBox(window) != "1 of 3")
+                    return false;
+                Editor.Field<Button>(window, "btnShowOnly2Pages").PerformClick();
+                TextBox box = Editor.Field<TextBox>(window, "txtPageNumber");
+                box.Focus();
+                box.Text = "3";
+                Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                Editor.Field<Button>(window, "btnZoomOut").PerformClick();
+                PdfViewBase set = Editor.View(window).Controls.OfType<PdfViewBase>().Single();
+                GraphicItem[] pages = (GraphicItem[])Editor.Private(Editor.Private(set, "_layoutTemplate"), "_pages");
+                Assert.Equal(3, pages[0].ItemIndex);
+                Assert.Equal("name", pages[0].Fields.Single().Name);
+                return true;
+            });
         }
 
         [Fact]

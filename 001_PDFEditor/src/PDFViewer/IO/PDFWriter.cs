@@ -187,9 +187,10 @@ namespace PDFEditor.PDFViewer.IO
                 bool hasDrawingData = extraFieldsManager.GetTextOverlay(pageNumber, 0).DrawingData != null;
             }
 
-            if (HasForm)
+            if (HasForm && pageNumber < FormsViewerInstance.Pages.Count)
             {
-                // Read order: form fields first, then watermarks, signatures and text overlays.
+                // Read order: form fields first, then watermarks, signatures and text overlays. A
+                // page past the last one, such as the empty cell of a last set, has no form fields.
                 ReadBasicFields(pageNumber, page);
             }
             ReadWatermarks(pageNumber, extraFieldsManager, page);
