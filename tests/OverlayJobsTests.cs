@@ -145,6 +145,36 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void UndoOfTheDeleteOfATextOverlayJustTypedIntoBringsItBackWithTheTypedText()
+        {
+            Editor.Run(new[] { Pdf(1) }, FileJobsTests.ClickWhenOpen("btnTextOverlay"), window =>
+            {
+                if (Editor.DarkPixels(Editor.View(window)) == 0)
+                    return false;
+                IPdfViewContainer view = (IPdfViewContainer)Editor.View(window);
+                Func<string> text = () => ((TextOverlayValue)view.GetImageReader().GetPageFields(0).Fields.Single().Value).Textbehind;
+                Click(window, 0);
+                Editor.Type(window, "^{END}+{HOME}Alpha");
+                // A click on the page below the overlay closes it: the press, then the release's click.
+                Point overlay = ((FormFieldExtraValue)view.GetImageReader().GetPageFields(0).Fields[0].Value).Location;
+                PdfViewBase page = Editor.View(window).Controls.OfType<PdfViewBase>().Single();
+                Mouse(page, "OnMouseDown", MouseButtons.Left, overlay + new Size(30, 200));
+                Editor.Raise(page, "OnClick", EventArgs.Empty);
+                Click(window, 0);
+                Editor.Type(window, "^{END}+{HOME}Beta");
+                Editor.Field<RibbonButton>(window, "btnDeleteSignature").PerformClick();
+                Editor.Field<RibbonButton>(window, "btnUndo").PerformClick();
+                Assert.Equal("Beta", text());
+                Editor.Field<RibbonButton>(window, "btnUndo").PerformClick();
+                Assert.Equal("Alpha", text());
+                Editor.Field<RibbonButton>(window, "btnRedo").PerformClick();
+                Editor.Field<RibbonButton>(window, "btnRedo").PerformClick();
+                Assert.Empty(view.GetImageReader().GetPageFields(0).Fields);
+                return true;
+            });
+        }
+
+        [Fact]
         public void AnImageMovedResizedAndRotatedIsSavedOnItsPageWhereItIsShown()
         {
             string pdf = Pdf(2), png = SignaturePng(), saved = Temp(".pdf");

@@ -182,8 +182,9 @@ namespace PDFEditor.PDFViewer.MainView
             HelperFillableDocument.CloseWidget(this, _w, _fieldControl, PDFView_CheckedChanged);
 
             // This must run while _w is still set, because the record is built from the widget and
-            // from the state captured when it was activated or at its last recorded step.
-            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, false);
+            // from the state captured when it was activated or at its last recorded step. The
+            // recorded state is kept, so a delete that follows records the overlay as it is.
+            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, true);
 
             _fieldControl = null;
             _w = null;
