@@ -412,9 +412,9 @@ namespace PDFEditor.PDFViewer.MainView
         /// <summary>
         /// Records an undo entry only if the widget's root field differs from the given earlier
         /// state. Form fields are keyed by name, while extra fields are keyed by ID and creation
-        /// parameters. With updateStateReference the caller's state becomes the recorded new state.
+        /// parameters. The caller's state becomes the recorded new state.
         /// </summary>
-        public static void NotifyControlChanged(IPdfView pdfView, Widget w, ref object stateOfCurrentlyActiveObject, EUserOperationType userOperationType, bool updateStateReference = false)
+        public static void NotifyControlChanged(IPdfView pdfView, Widget w, ref object stateOfCurrentlyActiveObject, EUserOperationType userOperationType)
         {
             if (!w.RootField.IsChanged(stateOfCurrentlyActiveObject))
                 return;
@@ -467,8 +467,7 @@ namespace PDFEditor.PDFViewer.MainView
 
             // Adding a state clears the redo stack.
             pdfView.StateManager.AddState(stateInfo);           
-            if(updateStateReference == true)
-                stateOfCurrentlyActiveObject = newstate;
+            stateOfCurrentlyActiveObject = newstate;
 
 
         }

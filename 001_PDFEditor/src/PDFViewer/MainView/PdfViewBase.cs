@@ -184,7 +184,7 @@ namespace PDFEditor.PDFViewer.MainView
             // This must run while _w is still set, because the record is built from the widget and
             // from the state captured when it was activated or at its last recorded step. The
             // recorded state is kept, so a delete that follows records the overlay as it is.
-            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, true);
+            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged);
 
             _fieldControl = null;
             _w = null;
@@ -384,7 +384,7 @@ namespace PDFEditor.PDFViewer.MainView
         void watermark_StateModified(object sender, EventArgs e)
         {
             // Records each value change as a separate undo step, from the state the last step left.
-            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged, true);
+            HelperUndoRedoDocument.NotifyControlChanged(this, _w, ref _stateOfCurrentlyActiveObject, EUserOperationType.ControlChanged);
         }
 
 
