@@ -120,16 +120,25 @@ namespace PDFEditor.PDFViewer.MainView
         }
 
         /// <summary>
-        /// Rebuilds a watermark, signature or text overlay from its stored creation parameters,
-        /// reusing the original ID so that later records still match it. Other field types do
-        /// nothing.
+        /// Rebuilds a watermark, signature or text overlay from its stored creation parameters.
+        /// Other field types do nothing.
         /// </summary>
         public static void RedoControlCreated(IPdfView pdfView, StateInformation stateInfo)
         {
-            
+            if (AddExtraControl(pdfView.GetImageReader(), stateInfo))
+            {
+                pdfView.CloseWidget();
+                pdfView.ForceReReadFields(skipRedraw: false);
+            }
+        }
 
-                
-                    IFileReader reader = pdfView.GetImageReader();
+        /// <summary>
+        /// Rebuilds a watermark, signature or text overlay from its stored creation parameters and
+        /// adds it to the reader, reusing the original ID so that later records still match it.
+        /// Other field types are not rebuilt and give false.
+        /// </summary>
+        private static bool AddExtraControl(IFileReader reader, StateInformation stateInfo)
+        {
                     ExtraFieldCreationParameters p = stateInfo.CreationParameters;
 
 
@@ -156,10 +165,7 @@ namespace PDFEditor.PDFViewer.MainView
 
                             reader.AddWatermark(watermark);                            
                             
-                            pdfView.CloseWidget();
-                            pdfView.ForceReReadFields(skipRedraw: false);
-
-                            return;
+                            return true;
                         case EFieldType.Signature:
 
                             Image image2 = Image.FromFile(p.FileName);
@@ -177,10 +183,7 @@ namespace PDFEditor.PDFViewer.MainView
                             signature.RememberThisLocation(signature.Location);
                             reader.AddSignature(stateInfo.PageNumber, signature);                            
                             
-                            pdfView.CloseWidget();
-                            pdfView.ForceReReadFields(skipRedraw: false);
-
-                            return;
+                            return true;
                         case EFieldType.TextOverlay:
                             // Text overlays have no image file; a fresh 150 by 50 bitmap acts as
                             // the surface, and the text and style come from the creation
@@ -202,12 +205,9 @@ namespace PDFEditor.PDFViewer.MainView
                             textOverlay.StyleSettings = p.StyleSettings;
                             reader.AddTextOverlay(stateInfo.PageNumber, textOverlay);                            
                             
-                            pdfView.CloseWidget();
-                            pdfView.ForceReReadFields(skipRedraw: false);
-
-                            return;
+                            return true;
                     }
-                
+                    return false;
         }
 
         /// <summary>
@@ -308,70 +308,8 @@ namespace PDFEditor.PDFViewer.MainView
             
                 
                     IFileReader reader = pdfView.GetImageReader();
-                    ExtraFieldCreationParameters p = stateInfo.CreationParameters;
-
-
-                    switch (stateInfo.FieldType)
-                    {
-                        case EFieldType.Watermark:
-                            Image image = Image.FromFile(p.FileName);
-
-                            ImageOverlayValue watermark = ImageOverlayValue.CreateDefaultFormFieldExtraValue(image);
-                            watermark.Id = stateInfo.ID;
-                            watermark.CreationParameters = p;
-                            watermark.Image = image;
-                            watermark.Angle = p.Angle;
-                            watermark.ZoomLevel = p.ZoomLevel;
-                            watermark.Location = p.Location;
-                            watermark.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            watermark.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
-
-                            watermark.RememberThisLocation(watermark.Location);
-
-                            reader.AddWatermark(watermark);
-                            pdfView.CloseWidget();
-
-                            break;
-                        case EFieldType.Signature:
-
-                            Image image2 = Image.FromFile(p.FileName);
-
-                            ImageOverlayValue signature = ImageOverlayValue.CreateDefaultFormFieldExtraValue(image2);
-                            signature.Id = stateInfo.ID;
-                            signature.CreationParameters = p;
-                            signature.Image = image2;
-                            signature.Angle = p.Angle;
-                            signature.ZoomLevel = p.ZoomLevel;
-                            signature.Location = p.Location;
-                            signature.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            signature.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
-
-                            signature.RememberThisLocation(signature.Location);
-                            reader.AddSignature(stateInfo.PageNumber, signature);
-                            pdfView.CloseWidget();
-
-                            break;
-                        case EFieldType.TextOverlay:
-                            Image image3 = new Bitmap(150, 50);
-
-                            TextOverlay.TextOverlayValue textOverlay = TextOverlay.TextOverlayValue.CreateDefaultFormFieldExtraValue(image3);
-                            textOverlay.Id = stateInfo.ID;
-                            textOverlay.CreationParameters = p;
-                            textOverlay.Image = image3;
-                            textOverlay.Angle = p.Angle;
-                            textOverlay.ZoomLevel = p.ZoomLevel;
-                            textOverlay.Location = p.Location;
-                            textOverlay.ImageHeightStretchFactor = p.ImageHeightStretchFactor;
-                            textOverlay.ImageWidthStretchFactor = p.ImageWidthStretchFactor;
-
-                            textOverlay.RememberThisLocation(textOverlay.Location);
-                            textOverlay.Textbehind = p.Textbehind;
-                            textOverlay.StyleSettings = p.StyleSettings;
-                            reader.AddTextOverlay(stateInfo.PageNumber, textOverlay);
-                            pdfView.CloseWidget();
-
-                            break;
-                    }
+                    if (AddExtraControl(reader, stateInfo))
+                        pdfView.CloseWidget();
 
                     // The page fields are read again after adding, so the newly created field is
                     // included in the search.
