@@ -884,24 +884,9 @@ internal partial class Module1
         s->_Mysize = 0U;
         s->_Myres = 0U;
         TidyString(s, false, 0U);
-        uint _Length;
         // The byte length is counted up to the first zero. An empty input gives length 0. _Ptr
         // must not be null.
-        if (*_Ptr == 0)
-        {
-            _Length = 0;
-        }
-        else
-        {
-            sbyte* _Ptr2 = _Ptr;
-            do
-            {
-                _Ptr2++;
-            }
-            while (*_Ptr2 != 0);
-            _Length = (uint)(_Ptr2 - _Ptr);
-        }
-        Assign(s, _Ptr, _Length);
+        Assign(s, _Ptr, StringLength(_Ptr));
         return s;
     }
 
@@ -922,22 +907,7 @@ internal partial class Module1
 
     internal static unsafe StdString* AssignOperator(StdString* s, sbyte* _Ptr)
     {
-        uint _Length;
-        if (*_Ptr == 0)
-        {
-            _Length = 0;
-        }
-        else
-        {
-            sbyte* _Ptr2 = _Ptr;
-            do
-            {
-                _Ptr2++;
-            }
-            while (*_Ptr2 != 0);
-            _Length = (uint)(_Ptr2 - _Ptr);
-        }
-        return Assign(s, _Ptr, _Length);
+        return Assign(s, _Ptr, StringLength(_Ptr));
     }
 
     internal static unsafe StdString* AssignString(StdString* s, StdString* _Right)
@@ -947,22 +917,7 @@ internal partial class Module1
 
     internal static unsafe StdString* AssignString(StdString* s, sbyte* _Ptr)
     {
-        uint _Length;
-        if (*_Ptr == 0)
-        {
-            _Length = 0;
-        }
-        else
-        {
-            sbyte* _Ptr2 = _Ptr;
-            do
-            {
-                _Ptr2++;
-            }
-            while (*_Ptr2 != 0);
-            _Length = (uint)(_Ptr2 - _Ptr);
-        }
-        return Assign(s, _Ptr, _Length);
+        return Assign(s, _Ptr, StringLength(_Ptr));
     }
 
     internal static unsafe uint StringSize(StdString* s)
