@@ -157,6 +157,32 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void FillFormStaysOnThroughEveryViewModeSwitch()
+        {
+            WithForm((pdf, saved) =>
+            {
+                Editor.Run(new[] { pdf }, window =>
+                {
+                    if (!FillForm(window))
+                        return false;
+                    // One Page again first, then each other mode and back.
+                    foreach (string mode in new[] { "btnShowOnly1Page", "btnShowOnly2Pages", "btnShow1Column", "btnShow2Columns", "btnShowOnly1Page" })
+                    {
+                        Editor.Field<Button>(window, mode).PerformClick();
+                        Assert.True(Editor.Field<RibbonItem>(window, "btnFillForm").Checked, mode);
+                        // Drawn first, as a user sees the page before clicking it: the fields take
+                        // their places on the page when drawn.
+                        View(window).Refresh();
+                        ClickPage(window, 100, 30);
+                        Assert.True(Editing<TextBox>(window) != null, mode);
+                        ClickPage(window, 290, 390);
+                    }
+                    return true;
+                });
+            });
+        }
+
+        [Fact]
         public void SaveAsWritesTheFilledFieldsIntoTheNewPdf()
         {
             WithForm((pdf, saved) =>

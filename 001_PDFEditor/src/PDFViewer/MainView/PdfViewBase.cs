@@ -679,6 +679,7 @@ namespace PDFEditor.PDFViewer.MainView
             Visible = source.Visible;
             _displayMode = displayMode;
             _zoomLevel = source._zoomLevel;
+            _fillMode = source._fillMode;
             _verticalScrollbar = source._verticalScrollbar;
             _horizontalScrollbar = source._horizontalScrollbar;
 
