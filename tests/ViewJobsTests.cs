@@ -34,6 +34,20 @@ namespace PDFEditor.Tests
                 "<< /Type /Page /Parent 2 0 R /MediaBox [" + mediaBox + "] >>");
         }
 
+        /// <summary>Three 300 x 400 pages, the first black all over, the others white; a text field on the last.</summary>
+        static string ThreePagesWithAFieldOnTheLast()
+        {
+            return TestPdf.Write(Path.GetRandomFileName() + " odd form.pdf",
+                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [5 0 R] /DA (/Helv 12 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
+                "<< /Type /Pages /Kids [7 0 R 3 0 R 4 0 R] /Count 3 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Annots [5 0 R] >>",
+                "<< /Type /Annot /Subtype /Widget /F 4 /P 4 0 R /FT /Tx /T (name) /V (Ann) /Rect [20 340 280 380] >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Contents 8 0 R >>",
+                TestPdf.Stream("0 g 0 0 300 400 re f"));
+        }
+
         static IPdfViewContainer View(Form window)
         {
             return (IPdfViewContainer)Editor.View(window);
@@ -42,6 +56,25 @@ namespace PDFEditor.Tests
         static string PageBox(Form window)
         {
             return Editor.Field<TextBox>(window, "txtPageNumber").Text;
+        }
+
+        /// <summary>Types the page into the page box and presses Enter.</summary>
+        static void GoToPage(Form window, string page)
+        {
+            TextBox box = Editor.Field<TextBox>(window, "txtPageNumber");
+            box.Focus();
+            box.Text = page;
+            Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+        }
+
+        static PdfViewBase PageView(Form window)
+        {
+            return Editor.View(window).Controls.OfType<PdfViewBase>().Single();
+        }
+
+        static void FillForm(Form window)
+        {
+            ((RibbonButton)Editor.Field<RibbonItem>(window, "btnFillForm")).PerformClick();
         }
 
         /// <summary>The share of the view's area drawn dark, from 0 to 1.</summary>
@@ -172,28 +205,43 @@ namespace PDFEditor.Tests
         [Fact]
         public void TwoPagesZoomsTheLastSetOfAnOddPageCountFormWithItsFieldRead()
         {
-            // Three pages, a text field on the last.
-            string[] file = { TestPdf.Write(Path.GetRandomFileName() + " odd form.pdf",
-                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [5 0 R] /DA (/Helv 12 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
-                "<< /Type /Pages /Kids [3 0 R 3 0 R 4 0 R] /Count 3 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 400] /Annots [5 0 R] >>",
-                "<< /Type /Annot /Subtype /Widget /F 4 /P 4 0 R /FT /Tx /T (name) /V (Ann) /Rect [20 340 280 380] >>",
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>") };
+            string[] file = { ThreePagesWithAFieldOnTheLast() };
             Run(file, file, window =>
             {
                 if (PageBox(window) != "1 of 3")
                     return false;
                 Editor.Field<Button>(window, "btnShowOnly2Pages").PerformClick();
-                TextBox box = Editor.Field<TextBox>(window, "txtPageNumber");
-                box.Focus();
-                box.Text = "3";
-                Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                GoToPage(window, "3");
                 Editor.Field<Button>(window, "btnZoomOut").PerformClick();
-                PdfViewBase set = Editor.View(window).Controls.OfType<PdfViewBase>().Single();
+                PdfViewBase set = PageView(window);
                 GraphicItem[] pages = (GraphicItem[])Editor.Private(Editor.Private(set, "_layoutTemplate"), "_pages");
                 Assert.Equal(3, pages[0].ItemIndex);
                 Assert.Equal("name", pages[0].Fields.Single().Name);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void AColumnViewAfterFillFormShowsThePageOfThePageBoxFromItsTop()
+        {
+            string[] file = { ThreePagesWithAFieldOnTheLast() };
+            Func<Form, int> pageTop = window =>
+            {
+                PdfViewBase flow = PageView(window);
+                return ((ILayoutTemplate)Editor.Private(flow, "_layoutTemplate")).GetPagesStretched(flow.ZoomLevel)[2].Top;
+            };
+            Run(file, file, window =>
+            {
+                if (PageBox(window) != "1 of 3")
+                    return false;
+                GoToPage(window, "3");
+                FillForm(window);
+                Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                Assert.Equal("3 of 3", PageBox(window));
+                Assert.Equal(2, View(window).GetHighlighedPage());
+                int top = pageTop(window);
+                GoToPage(window, "3");
+                Assert.Equal(pageTop(window), top);
                 return true;
             });
         }
@@ -212,7 +260,7 @@ namespace PDFEditor.Tests
                 if (PageBox(window) != "1 of 3")
                     return false;
                 Editor.Field<Button>(window, "btnShow1Column").PerformClick();
-                PdfViewBase flow = Editor.View(window).Controls.OfType<PdfViewBase>().Single();
+                PdfViewBase flow = PageView(window);
                 Rectangle[] pages = ((ILayoutTemplate)Editor.Private(flow, "_layoutTemplate")).GetPagesStretched(flow.ZoomLevel);
                 Assert.Equal(pages[1].Top - pages[0].Bottom, pages[2].Top - pages[1].Bottom, 1.0);
                 return true;
@@ -277,7 +325,7 @@ namespace PDFEditor.Tests
                     Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                     // Down to the end of the second page, which leaves the first, the highlighted
                     // one, out of sight.
-                    Editor.Raise(Editor.View(window).Controls.OfType<PdfViewBase>().Single(), "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -100000));
+                    Editor.Raise(PageView(window), "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -100000));
                     Editor.Field<RibbonButton>(window, "btnTextOverlay").PerformClick();
                     return true;
                 },
@@ -321,10 +369,7 @@ namespace PDFEditor.Tests
                 window => Dark(window) < 0.05,
                 window =>
                 {
-                    TextBox box = Editor.Field<TextBox>(window, "txtPageNumber");
-                    box.Focus();
-                    box.Text = "4";
-                    Editor.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    GoToPage(window, "4");
                     Assert.Equal("4 of 4", PageBox(window));
                     Editor.Field<Button>(window, "btnPrevPage").PerformClick();
                     Assert.Equal("3 of 4", PageBox(window));

@@ -76,6 +76,8 @@ namespace PDFEditor.MainWindowControl
                 double zoomForBestWidthFit = pdfView.GetZoomForBestWidthFit(pdfView.AsControl.ClientRectangle.Width);
 
                 pdfView.ZoomLevel = zoomForBestWidthFit;
+                // The page is put in sight again at the new zoom, as the page box puts it.
+                pdfView.SetHighlighedPage(pdfView.GetHighlighedPage());
                 pdfView.ForceUpdateUI();
                 _zoomController.UpdateUI();
             }

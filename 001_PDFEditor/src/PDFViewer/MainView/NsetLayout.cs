@@ -248,10 +248,12 @@ namespace PDFEditor.PDFViewer.MainView
         public void SetData(GraphicItem[] pages, Control container)
         {
             // Subclass cleanup of the old pages runs before they are replaced; the rows are then
-            // rebuilt from the new array.
+            // rebuilt from the new array, and the hovered slot is kept.
+            int hovered = HoveredRectangleIndex;
             DisposePages();
             this._pages = pages;
             SetSizesAndGroupOnRows(pages);
+            HoveredRectangleIndex = hovered;
         }
 
         public void SetDataFields(GraphicItem[] pages, Control container)
