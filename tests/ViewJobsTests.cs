@@ -247,6 +247,33 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void FillFormInAColumnViewReadsEveryPageInSightAgain()
+        {
+            string[] file = { ThreePagesWithAFieldOnTheLast() };
+            Run(file, file,
+                window =>
+                {
+                    if (PageBox(window) != "1 of 3")
+                        return false;
+                    Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                    GoToPage(window, "2");
+                    // Back by 200 pixels: the end of the black first page comes in sight above the second.
+                    Editor.Raise(PageView(window), "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, 200));
+                    return true;
+                },
+                window => Dark(window) > 0.2,
+                window =>
+                {
+                    FillForm(window);
+                    // Each page in sight is read again, so none is drawn blank.
+                    PdfViewBase flow = PageView(window);
+                    NFlowLayout layout = (NFlowLayout)Editor.Private(flow, "_layoutTemplate");
+                    Assert.Equal(new[] { 1, 2 }, layout.GetAlreadyAvailablePages().Select(page => page.ItemIndex));
+                    return true;
+                });
+        }
+
+        [Fact]
         public void TheColumnLayoutPutsEachPageUnderThePageAboveItWhateverItsHeight()
         {
             // A page twice as high as the two after it.

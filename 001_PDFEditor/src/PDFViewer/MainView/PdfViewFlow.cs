@@ -661,7 +661,8 @@ namespace PDFEditor.PDFViewer.MainView
 
         public override void ForceReReadPageAndFields()
         {
-            ReadData(HighlightedPageInSet);
+            // The pages in sight are read again, from the first of them.
+            ReadData(((NFlowLayout)_layoutTemplate).GetVisiblePageNumbers(_zoomLevel, ClientRectangle).FirstOrDefault() - 1);
             _updateUI = true;
             ForceRedraw();
         }
