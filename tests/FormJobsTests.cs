@@ -183,6 +183,29 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void AValueTypedInAColumnViewIsKeptWhenTheScrollbarArrowClosesItsBox()
+        {
+            WithForm((pdf, saved) =>
+            {
+                Editor.Run(new[] { pdf }, window =>
+                {
+                    if (!FillForm(window))
+                        return false;
+                    Editor.Field<Button>(window, "btnShow1Column").PerformClick();
+                    View(window).Refresh();
+                    ClickPage(window, 100, 30);
+                    Editing<TextBox>(window).Text = "Zed";
+                    Control scrollbar = (Control)Editor.Private(Editor.View(window), "_verticalScrollbar");
+                    Press(scrollbar, scrollbar.Width / 2, scrollbar.Height - 5);
+                    Assert.Null(Editing<TextBox>(window));
+                    ClickPage(window, 100, 30);
+                    Assert.Equal("Zed", Editing<TextBox>(window).Text);
+                    return true;
+                });
+            });
+        }
+
+        [Fact]
         public void SaveAsWritesTheFilledFieldsIntoTheNewPdf()
         {
             WithForm((pdf, saved) =>

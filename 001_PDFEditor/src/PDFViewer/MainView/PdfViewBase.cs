@@ -192,8 +192,10 @@ namespace PDFEditor.PDFViewer.MainView
             if (ActiveControlDestroyed != null)
                 ActiveControlDestroyed(this, EventArgs.Empty);
 
-            // This redraws only when _updateUI is false. See UpdateUI.
-            UpdateUI();
+            // The page shows the fields read again when the editor opened, not the one it edited,
+            // so they are read again to show the value just taken; a click that opens the field
+            // again starts from it.
+            ForceReReadFields();
         }
 
         public void GetActiveControl(out Widget w, out Control fieldControl)
