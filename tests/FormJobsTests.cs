@@ -183,6 +183,26 @@ namespace PDFEditor.Tests
         }
 
         [Fact]
+        public void OneClickOnAnotherFieldWhileABoxIsOpenInOnePageOpensThatField()
+        {
+            WithForm((pdf, saved) =>
+            {
+                Editor.Run(new[] { pdf }, window =>
+                {
+                    if (!FillForm(window))
+                        return false;
+                    ClickPage(window, 100, 30);
+                    Editing<TextBox>(window).Text = "Zed";
+                    // Near the check box's bottom-right corner, which a field not yet drawn in its
+                    // place misses.
+                    ClickPage(window, 55, 115);
+                    Assert.NotNull(Editing<CheckBox>(window));
+                    return true;
+                });
+            });
+        }
+
+        [Fact]
         public void AValueTypedInAColumnViewIsKeptWhenTheScrollbarArrowClosesItsBox()
         {
             WithForm((pdf, saved) =>

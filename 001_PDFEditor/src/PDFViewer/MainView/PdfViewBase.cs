@@ -194,8 +194,10 @@ namespace PDFEditor.PDFViewer.MainView
 
             // The page shows the fields read again when the editor opened, not the one it edited,
             // so they are read again to show the value just taken; a click that opens the field
-            // again starts from it.
+            // again starts from it. They are drawn at once, as a field takes its place on the page
+            // when drawn, so the click that closed the editor finds the field under it.
             ForceReReadFields();
+            Update();
         }
 
         public void GetActiveControl(out Widget w, out Control fieldControl)
